@@ -1,0 +1,19 @@
+using EvsaNia.Call;
+
+namespace EvsaNia.Call
+{
+    /// <summary>
+    /// 主叫与被叫的SIP通话
+    /// </summary>
+    public class PowerDialerCallInfo
+    {
+        public int call_id { get; set; }
+        public bool has_video { get; set; }
+        public string opposite_user_id { get; set; }
+        public bool isIncoming { get; set; }
+        public long start_time { get; set; }
+        public string head_image { get; set; }
+        public string display_name { get; set; }
+        public string recordurl { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace EvsaNia.CallCenter
+{
+    class CallCenterAPI
+    {
+
+        public CallCenterAPI()
+        {
+        }
+
+
+    }
+}

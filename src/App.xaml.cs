@@ -10,7 +10,6 @@ using System.Diagnostics;
 using System.Windows;
 using EvsaNia.Utils;
 using static EvsaNia.PJSIPFunc;
-using EvsaNia.Config;
 using System.Security.Principal;
 using System.Reflection;
 namespace EvsaNia

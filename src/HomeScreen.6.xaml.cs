@@ -5,7 +5,7 @@ using EvsaNia.Meeting;
 using EvsaNia.Messages;
 using EvsaNia.Sockets;
 using EvsaNia.Lanvolio;
-using EvsaNia.Widgets.ContactsListItem;
+using static EvsaNia.Widgets.ContactsListItem;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -6,7 +6,6 @@ using EvsaNia.Model;
 using EvsaNia.PJSIP;
 using EvsaNia.Settings;
 using EvsaNia.Lanvolio;
-using PBXClient_WPF;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -24,7 +23,6 @@ using System.Windows.Threading;
 
 using WebSocketSharp;
 using EvsaNia.Messages;
-using EvsaNia.Organization;
 using EvsaNia.Lanvolio;
 using EvsaNia.User;
 using EvsaNia.user;

@@ -1,12 +1,8 @@
 using EvsaNia.Call;
 using EvsaNia.Conference;
 using EvsaNia.Contacts;
-using EvsaNia.Facebook;
-using EvsaNia.History;
 using EvsaNia.Http;
-using EvsaNia.Info;
 using EvsaNia.Model;
-using EvsaNia.Pages;
 using EvsaNia.Settings;
 using EvsaNia.Sockets;
 using EvsaNia.user;
@@ -28,13 +24,8 @@ using System.Windows.Threading;
 using System.Media;
 using System.Windows.Input;
 using static EvsaNia.CylanexConstants;
-using static EvsaNia.Http.CylanexHtppListenerHelper;
-using EvsaNia.Consultation;
 using System.IO.Compression;
 using EvsaNia.Messages;
-using EvsaNia.Transfers;
-using EvsaNia.Conferences;
-using static EvsaNia.Conferences.ConferenceFlag;
 using EvsaNia.PJSIP;
 using EvsaNia.Http;
 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Media;
 using EvsaNia.Utils;
-using EvsaNia.Config;
 using Microsoft.Win32;
 
 namespace EvsaNia.Call

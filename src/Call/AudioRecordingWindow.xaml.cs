@@ -6,7 +6,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Media;
 using EvsaNia.Utils;
-using EvsaNia.Config;
 using Microsoft.Win32;
 
 namespace EvsaNia.Call

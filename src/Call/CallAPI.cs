@@ -10,9 +10,7 @@ using EvsaNia.http;
 using EvsaNia;
 using System.Windows.Controls;
 using System.Collections;
-using EvsaNia.Chat;
 using EvsaNia.Widgets;
-using EvsaNia.SipPhone;
 using System.Data.SQLite;
 
 namespace EvsaNia.Call

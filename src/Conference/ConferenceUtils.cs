@@ -1,4 +1,3 @@
-using EvsaNia.Message;
 using EvsaNia.Utils;
 using System;
 using System.Windows.Media.Imaging;

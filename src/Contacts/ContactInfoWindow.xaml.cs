@@ -16,8 +16,6 @@ using EvsaNia.http;
 using EvsaNia;
 using EvsaNia.Widgets;
 using System.Collections.ObjectModel;
-using EvsaNia.callhistory;
-using EvsaNia.push;
 using System.IO.IsolatedStorage;
 using EvsaNia.PJSIP;
 using System.Windows.Controls.Primitives;

@@ -6,12 +6,9 @@ using System.Windows.Input;
 using System.Windows.Threading;
 
 using EvsaNia.user;
-using EvsaNia.sip;
-using EvsaNia.Echat.util;
 using EvsaNia.Widgets;
 using EvsaNia.Messages;
 using EvsaNia.Settings;
-using EvsaNia.SelectPicsCross;
 
 namespace EvsaNia.Contacts
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using EvsaNia.SelectPicsCross;
 using EvsaNia.Messages;
 using EvsaNia.SqliteHelpers;
 

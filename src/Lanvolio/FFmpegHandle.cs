@@ -15,7 +15,6 @@ using System.Windows;
 
 using Baidu.Aip.Speech;
 using System.ComponentModel;
-using Aliyun.OSS.Common;
 
 namespace EvsaNia.Lanvolio
 {

@@ -18,9 +18,6 @@ using System.Windows;
 using EvsaNia.http;
 using EvsaNia;
 using EvsaNia.Messages;
-using EvsaNia.Queue;
-using EvsaNia.pbx;
-using EvsaNia.backend;
 using EvsaNia.Contacts;
 
 namespace EvsaNia.Lanvolio

@@ -11,18 +11,12 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using EvsaNia.Call;
 using System.Threading;
-using EvsaNia.UserInfo;
 using EvsaNia.Messages;
 using EvsaNia.Contacts;
-using EvsaNia.Notification;
-using EvsaNia.Starter;
-using EvsaNia.Chat;
 using System.Diagnostics.Contracts;
-using EvsaNia.Feedback;
 using System.Windows.Media.Animation;
 using System.Windows.Resources;
 using EvsaNia.AudioRecord;
-using EvsaNia.Chat.File;
  
 
 

@@ -1,4 +1,3 @@
-using EvsaNia.ViewModel;
 using EvsaNia.Utils;
 using System;
 using System.Windows;

@@ -8,7 +8,6 @@
  * until it closes.
  */
 using EvsaNia.Contacts;
-using EvsaNia.Local;
 using EvsaNia.SqliteHelpers;
 using System;
 using System.Collections.Generic;

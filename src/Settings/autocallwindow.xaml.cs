@@ -18,8 +18,6 @@ using System.Management;
 using System.Windows.Threading;
 using System.Web.Script.Serialization;
 
-using EvsaNia.Widget;
-using EvsaNia.PJSIPInterface;
 using System.Windows.Interop;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;

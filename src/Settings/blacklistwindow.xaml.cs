@@ -11,8 +11,6 @@ using System.Net.Sockets;
 using System.Management;
 using System.Windows.Threading;
 using System.Web.Script.Serialization;
-using EvsaNia.Widget;
-using EvsaNia.PJSIPInterface;
 using System.Windows.Interop;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;

@@ -637,7 +637,7 @@ namespace EvsaNia.user
             Dictionary<String, Object> values = new Dictionary<string, object>();
 
             values[SQLiteHelperUtils.USER_ID] = bean.userid;
-            values[SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_EASIID_ID] = bean.primary_cylanex_id;
+            values[SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_TORTARO_ID] = bean.primary_cylanex_id;
             values[SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_ACCOUNT_ID] = bean.account_id;
             values[SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PHONE] = bean.phone;
             values[SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_SIP_AUTHID] = bean.sip_authid;
@@ -661,14 +661,14 @@ namespace EvsaNia.user
                 + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_HOST + "='" + escapeSql(bean.host) + "',"
                 + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_TRANSPORT + "='" + escapeSql(bean.transport) + "',"
                 + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PORT + "='" + escapeSql(bean.port) + "' "
-                + " WHERE " + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_EASIID_ID + "='" + escapeSql(bean.primary_cylanex_id) + "'"
+                + " WHERE " + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_TORTARO_ID + "='" + escapeSql(bean.primary_cylanex_id) + "'"
                 + " AND " + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PHONE + "='" + escapeSql(bean.phone) + "'");
         }
 
         public static bool clearSecondaryAcc(String primary_cylanex_id, String phone)
         {
             return SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.SecondaryAccountTable.TABLE_NAME
-                + " WHERE " + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_EASIID_ID + " = " + "'" + escapeSql(primary_cylanex_id) + "'"
+                + " WHERE " + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_TORTARO_ID + " = " + "'" + escapeSql(primary_cylanex_id) + "'"
                 + " AND " + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PHONE + " = " + "'" + escapeSql(phone) + "'");
         }
 
@@ -715,7 +715,7 @@ namespace EvsaNia.user
                         {
                             SecondaryAccBean item = new SecondaryAccBean();
                             item.userid = dataTable.Rows[i][SQLiteHelperUtils.USER_ID].ToString();
-                            item.primary_cylanex_id = dataTable.Rows[i][SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_EASIID_ID].ToString();
+                            item.primary_cylanex_id = dataTable.Rows[i][SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_TORTARO_ID].ToString();
                             item.account_id = dataTable.Rows[i][SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_ACCOUNT_ID].ToString();
                             item.phone = dataTable.Rows[i][SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PHONE].ToString();
                             item.sip_authid = dataTable.Rows[i][SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_SIP_AUTHID].ToString();
@@ -762,7 +762,7 @@ namespace EvsaNia.user
                     {
                         string sql = "INSERT INTO " + SQLiteHelperUtils.SecondaryAccountTable.TABLE_NAME + "("
                             + SQLiteHelperUtils.USER_ID + ","
-                            + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_EASIID_ID + ","
+                            + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PRIMARY_TORTARO_ID + ","
                             + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_ACCOUNT_ID + ","
                             + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_PHONE + ","
                             + SQLiteHelperUtils.SecondaryAccountTable.SEC_ACC_SIP_AUTHID + ","

@@ -1,0 +1,8 @@
+namespace EvsaNia.SqliteHelpers.DataAccess
+{
+    public enum ColType
+    {
+        Text,
+        Integer
+    }
+}

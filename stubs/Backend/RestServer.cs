@@ -1,0 +1,89 @@
+using System.Net;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace Backend;
+
+/// <summary>What a handler gets: the path match, the form or JSON body, and the account whose token came along.</summary>
+public record Request(Match Path, Dictionary<string, string> Form, string Body, string User);
+
+/// <summary>The REST endpoints, one route each: method, path pattern, whether a token is needed, handler.</summary>
+public class RestServer
+{
+    private readonly Store store;
+    private readonly PushServer push;
+    private readonly HttpListener listener = new();
+    private readonly List<(string Method, Regex Path, bool Auth, Func<Request, (int, JsonNode)> Handle)> routes = new();
+
+    public RestServer(Store store, PushServer push, int port)
+    {
+        this.store = store;
+        this.push = push;
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        LoginRoutes.Add(this, store);
+    }
+
+    public void Route(string method, string pattern, bool auth, Func<Request, (int, JsonNode)> handle) =>
+        routes.Add((method, new Regex("^" + pattern + "$"), auth, handle));
+
+    public void Start()
+    {
+        listener.Start();
+        new Thread(() =>
+        {
+            while (listener.IsListening)
+            {
+                var ctx = listener.GetContext();
+                ThreadPool.QueueUserWorkItem(_ => Serve(ctx));
+            }
+        }) { IsBackground = true }.Start();
+    }
+
+    private void Serve(HttpListenerContext ctx)
+    {
+        int status = 404;
+        JsonNode reply = new JsonObject { ["status"] = "error", ["message"] = "no such endpoint" };
+        try
+        {
+            string path = ctx.Request.Url!.AbsolutePath.TrimStart('/');
+            string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            foreach (var route in routes)
+            {
+                var m = route.Path.Match(path);
+                if (!m.Success || route.Method != ctx.Request.HttpMethod) continue;
+                string auth = ctx.Request.Headers["Authorization"];
+                string user = store.Check(auth != null && auth.StartsWith("Bearer ") ? auth.Substring(7) : null);
+                if (route.Auth && user == null)
+                {
+                    (status, reply) = (401, new JsonObject { ["status"] = "error", ["message"] = "invalid token" });
+                    break;
+                }
+                (status, reply) = route.Handle(new Request(m, ParseForm(ctx.Request.ContentType, body), body, user));
+                break;
+            }
+        }
+        catch (Exception e)
+        {
+            (status, reply) = (500, new JsonObject { ["status"] = "error", ["message"] = e.Message });
+        }
+        Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url!.AbsolutePath} -> {status}");
+        byte[] bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
+        ctx.Response.StatusCode = status;
+        ctx.Response.ContentType = "application/json; charset=utf-8";
+        ctx.Response.ContentLength64 = bytes.Length;
+        ctx.Response.OutputStream.Write(bytes);
+        ctx.Response.Close();
+    }
+
+    private static Dictionary<string, string> ParseForm(string contentType, string body)
+    {
+        var form = new Dictionary<string, string>();
+        if (contentType == null || !contentType.StartsWith("application/x-www-form-urlencoded")) return form;
+        var parsed = HttpUtility.ParseQueryString(body);
+        foreach (string key in parsed.AllKeys)
+            if (key != null) form[key] = parsed[key];
+        return form;
+    }
+}

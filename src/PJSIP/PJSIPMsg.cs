@@ -40,6 +40,15 @@ namespace EvsaNia.PJSIP
         public const int TYPE_UPDATE_MEETING_MESSAGE = 24;
         public const int TYPE_MAKE_ALARM_CALL = 25;
 
+        /// <summary>
+        /// Older names of two TYPE_ codes.
+        /// </summary>
+        public enum PJSIP_ACTION_ID_t
+        {
+            MSG_ACTION_CALL = TYPE_JOIN_MEETING,
+            MSG_ACTION_SETTINGS_RESOLUTION = TYPE_SET_VIDEO_RESOLUTION
+        }
+
         public bool audio_p2p { get; set; }
 
         /// <summary>

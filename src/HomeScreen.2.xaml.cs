@@ -291,6 +291,8 @@ namespace EvsaNia
 
                     IncomingScreen incomingScreen = new IncomingScreen(status.id, status.hasvideo, status.str, true, status.isAlarmCall);
                     incomingScreen.Show();
+                    Bomb_Screen(status.str);
+                    if (userInfo.is_crm_project_member == 1) getContactAndTickets(status.str);
                     if(!string.IsNullOrEmpty(status.queue_name))
                     {
                         getQueueInfo(status.queue_name);

@@ -414,6 +414,74 @@ namespace EvsaNia
             }
         }
 
+        // open the push channel: frames go to messageQueue, webSocketBackgroundWorker handles them
+        private void web_socket_start_listen()
+        {
+            try
+            {
+                if (messageQueue == null) messageQueue = new Queue<string>();
+                if (autoResetEvent == null) autoResetEvent = new AutoResetEvent(false);
+                if (webSocketBackgroundWorker == null)
+                {
+                    webSocketBackgroundWorker = new BackgroundWorker();
+                    webSocketBackgroundWorker.WorkerReportsProgress = true;
+                    webSocketBackgroundWorker.WorkerSupportsCancellation = true;
+                    webSocketBackgroundWorker.DoWork += webSocketBackgroundWorker_DoWork;
+                    webSocketBackgroundWorker.ProgressChanged += webSocketBackgroundWorker_ProgressChanged;
+                    webSocketBackgroundWorker.RunWorkerCompleted += webSocketBackgroundWorker_RunWorkerCompleted;
+                    webSocketBackgroundWorker.RunWorkerAsync();
+                }
+                if (webSocketTimer == null)
+                {
+                    webSocketTimer = new System.Windows.Threading.DispatcherTimer();
+                    webSocketTimer.Interval = TimeSpan.FromMilliseconds(5000);
+                    webSocketTimer.Tick += MCheckTimer_Tick;
+                    webSocketTimer.Start();
+                }
+                string url = WebSocketsAPI.getChannelUrl();
+                if (string.IsNullOrEmpty(url)) return;
+                webSocket = new WebSocket(url);
+                webSocket.OnMessage += (s, e) =>
+                {
+                    lock (messageQueue)
+                    {
+                        messageQueue.Enqueue(e.Data);
+                    }
+                    autoResetEvent.Set();
+                };
+                webSocket.OnError += (s, e) => CylanexConstants.showLog("[CYLANEX]HomeScreen:WebSocket error: " + e.Message);
+                webSocket.OnClose += (s, e) => CylanexConstants.showLog("[CYLANEX]HomeScreen:WebSocket closed: " + e.Code);
+                webSocket.ConnectAsync();
+                webSocket_running = true;
+            }
+            catch (Exception ex)
+            {
+                CylanexConstants.showLog("[CYLANEX]HomeScreen:web_socket_start_listen failed.ex:" + ex.Message.ToString());
+            }
+        }
+
+        private void web_socket_stop_listen()
+        {
+            try
+            {
+                if (webSocketTimer != null)
+                {
+                    webSocketTimer.Stop();
+                    webSocketTimer = null;
+                }
+                if (webSocket != null)
+                {
+                    webSocket.Close();
+                    webSocket = null;
+                }
+                webSocket_running = false;
+            }
+            catch (Exception ex)
+            {
+                CylanexConstants.showLog("[CYLANEX]HomeScreen:web_socket_stop_listen failed.ex:" + ex.Message.ToString());
+            }
+        }
+
         //时间轮询，如果失去连接，重连
         private void MCheckTimer_Tick(object sender, EventArgs e)
         {

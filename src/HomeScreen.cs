@@ -372,6 +372,8 @@ namespace EvsaNia
             CylanexConfig.initInConferenceCallGroupUUID();
             initPJSIP();
             initView();
+            initSecondaryAcc();
+            initCallAccountComboBox();
             if (!CylanexConstants.SIPMLE_AUDIO_ONLY && !CylanexConstants.SIPMLE_VIDEO_ONLY)
             {
                 updateUnreadMessageView();
@@ -432,6 +434,7 @@ namespace EvsaNia
                 bool succeed = handler.EndInvoke(asyncresult);
                 if (succeed)
                 {
+                    refreshComboBox();
                 }
             };
 
@@ -504,6 +507,7 @@ namespace EvsaNia
             CylanexConstants.showLog(TAG + "initView...");
             DomainBean domainBean = DomainDAO.getDomainBean(mUserId);
             CylanexConfig.setDomainBean(domainBean);
+            Sockets.WebSocketsAPI.setUimUrl(domainBean.uim);
             
             initHeadView();                                                    
             if (CylanexConstants.SIPMLE_AUDIO_ONLY)

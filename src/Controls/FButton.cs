@@ -1,0 +1,8 @@
+using System.Windows.Controls;
+
+namespace EvsaNia.Controls
+{
+    public class FButton : Button
+    {
+    }
+}

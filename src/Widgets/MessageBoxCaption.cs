@@ -1,0 +1,10 @@
+namespace EvsaNia.Widgets
+{
+    public enum MessageBoxCaption
+    {
+        None,
+        Notify,
+        Warning,
+        Error
+    }
+}

@@ -54,7 +54,6 @@ namespace EvsaNia
             CallConstants.IS_AUTO_CALL = false;
             CallConstants.CALL_RECORD_FILE_PATH = string.Empty;
             CallConstants.CALL_RECORD_PLAY_ID = -1;
-            this.Close();
         }
 
         /// <summary>

@@ -140,13 +140,15 @@ namespace EvsaNia.Call
                 {
                     if (AutoCallWindow.mIsAutoAnswer == true && (AutoCallWindow.mIsAutoCall == true || AutoCallWindow.IsProjectAutoCall() == true))
                     {
-                        answerVoiceCall();
+                        if (mHasVideo)
+                        {
+                            answerVideoCall();
+                        }
+                        else answerVoiceCall();
+                        checkMultiCallScreen();
+                        CylanexConfig.RemoveIncomingCallByCall_id(mCallId);
                     }
-                    if (mHasVideo)
-                    {
-                        answerVideoCall();
-                    }
-                    else answerVoiceCall();
+                    else return;
 
                     //结束线程  
                     if (AutoAnswerTh != null && AutoAnswerTh.IsAlive)

@@ -1,4 +1,4 @@
-using EvsaNia.Settings;
+using EvsaNia.Conference;
 using EvsaNia.SqliteHelpers;
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,7 @@ namespace EvsaNia.Meeting
         /// </summary>
         /// <param name="userid"></param>
         /// <returns></returns>
-        public static bool saveMeetingMember(ObservableCollection<AddMembersToCallQueueWindow.SelectedContacts> mInviteMemberlist
+        public static bool saveMeetingMember(ObservableCollection<CreateNewConfOrGroupChatScreen.SelectedContacts> mInviteMemberlist
             , String userid, String meetingkey)
         {
             // 清空之前的成员
@@ -38,7 +38,7 @@ namespace EvsaNia.Meeting
             if(mInviteMemberlist == null || mInviteMemberlist.Count<=0) return false;
 
             List<string> sqlLsit = new List<string>();
-            foreach (AddMembersToCallQueueWindow.SelectedContacts contact in mInviteMemberlist)
+            foreach (CreateNewConfOrGroupChatScreen.SelectedContacts contact in mInviteMemberlist)
             {
 
                 String sql = "INSERT INTO " + SQLiteHelperUtils.MeetingMemberTable.TABLE_NAME
@@ -76,7 +76,7 @@ namespace EvsaNia.Meeting
         /// <param name="meetingkey"></param>
         /// <param name="contact"></param>
         /// <returns></returns>
-        public static bool addInviteMemberItem(String userid, String meetingkey, AddMembersToCallQueueWindow.SelectedContacts contact)
+        public static bool addInviteMemberItem(String userid, String meetingkey, CreateNewConfOrGroupChatScreen.SelectedContacts contact)
         {
             int iResult = SQLiteHelperUtils.executeScalar("SELECT " + SQLiteHelperUtils.ID + " FROM " + SQLiteHelperUtils.MeetingMemberTable.TABLE_NAME + " WHERE "
                 + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userid) + "' AND " + SQLiteHelperUtils.MeetingMemberTable.MEETING_KEY + " = '" + escapeSql(meetingkey) + "' AND "
@@ -101,7 +101,7 @@ namespace EvsaNia.Meeting
         /// <param name="meetingkey"></param>
         /// <param name="contact"></param>
         /// <returns></returns>
-        public static bool removeInviteMemberItem(String userid, String meetingkey, AddMembersToCallQueueWindow.SelectedContacts contact)
+        public static bool removeInviteMemberItem(String userid, String meetingkey, CreateNewConfOrGroupChatScreen.SelectedContacts contact)
         {
             return SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.MeetingMemberTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID 
                 + " = '" + escapeSql(userid) + "' AND " + SQLiteHelperUtils.MeetingMemberTable.MEETING_KEY + " = '" + escapeSql(meetingkey) 

@@ -471,7 +471,7 @@ namespace EvsaNia.Messages
                 MessageJSONBean messageJSONBean = new MessageJSONBean();
                 
                 messageJSONBean.msg_type = MessageType.MSG_TYPE_TEXT;
-                messageJSONBean.create_time = (long)(DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0)).TotalMilliseconds;
+                messageJSONBean.create_time = MessageUtils.getNetDatetime();
 
                 if (jObjMessage.Property(JSON_TYPE) != null)
                 {

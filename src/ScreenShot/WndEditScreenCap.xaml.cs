@@ -4,7 +4,8 @@
  * is shown. It sizes the picture and the ink layer to the region, makes the window 28 pixels
  * taller, and places the 110-pixel-wide tool strip under the bottom right corner. OK renders both
  * layers into one bitmap, writes it with a PNG encoder to a file named by a new GUID in the
- * application's base directory, and closes with a true dialog result; Cancel closes with false.
+ * application's base directory, keeps its path in ImagePath, and closes with a true dialog result;
+ * Cancel closes with false.
  */
 using System;
 using System.Windows;
@@ -96,6 +97,7 @@ namespace EvsaNia.ScreenShot
             {
                 png.Save(stream);
             }
+            ImagePath = path;
 
             this.DialogResult = true;
             this.Close();

@@ -1,0 +1,7 @@
+namespace EvsaNia.Meeting
+{
+    public enum InviteStatus
+    {
+        DEFAULT = 0
+    }
+}

@@ -171,7 +171,7 @@ namespace EvsaNia
         }
 
         // Returns the resource key of the error, or null once the account is logged in and saved.
-        private string login(string account, string password, int loginStatus, out string userId)
+        internal static string login(string account, string password, int loginStatus, out string userId)
         {
             userId = null;
             try
@@ -227,7 +227,7 @@ namespace EvsaNia
             }
         }
 
-        private string ldapLogin(string account, string password, int loginStatus, out string userId)
+        internal static string ldapLogin(string account, string password, int loginStatus, out string userId)
         {
             userId = null;
             try

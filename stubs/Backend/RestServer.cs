@@ -23,6 +23,12 @@ public class RestServer
         this.push = push;
         listener.Prefixes.Add($"http://127.0.0.1:{port}/");
         LoginRoutes.Add(this, store);
+        ContactsRoutes.Add(this, store);
+        CallRoutes.Add(this, store);
+        MessageRoutes.Add(this, store);
+        MeetingRoutes.Add(this, store);
+        SettingsRoutes.Add(this, store);
+        ConferenceRoutes.Add(this, store);
     }
 
     public void Route(string method, string pattern, bool auth, Func<Request, (int, JsonNode)> handle) =>

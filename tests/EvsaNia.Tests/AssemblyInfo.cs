@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share one database file and one backend stand-in.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]

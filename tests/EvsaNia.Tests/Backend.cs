@@ -1,0 +1,54 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using EvsaNia.SqliteHelpers;
+using EvsaNia.SqliteHelpers.DataAccess;
+using EvsaNia.user;
+using Xunit;
+
+namespace EvsaNia.Tests
+{
+    /// <summary>The backend stand-in (stubs/Backend), started once on the port that App.config names.</summary>
+    public sealed class Backend : IDisposable
+    {
+        public const int Port = 18480;
+        public const string Url = "http://127.0.0.1:18480/";
+        private readonly Process process;
+
+        public Backend()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "Backend"))) root = Path.GetDirectoryName(root);
+            string dll = Path.Combine(root, "stubs", "Backend", "bin", "Debug", "net10.0", "Backend.dll");
+            string accounts = Path.Combine(root, "tests", "EvsaNia.Tests", "accounts.json");
+            var info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + Port + " \"" + accounts + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            process = Process.Start(info);
+            string line;
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("ready")) { }
+            new System.Threading.Thread(() => process.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch (InvalidOperationException) { }
+        }
+
+        /// <summary>An empty database and alice logged in through the login window's chain.</summary>
+        public static string LogIn(string account = "alice", string password = "alice-pass")
+        {
+            File.Delete(config.DataSourcePath);
+            SQLiteHelperUtils.initDatabase();
+            string userId;
+            string error = LoginWindow.login(account, password, UserInfo.USER_LOGIN_STATUS_REMEMBER, out userId);
+            Assert.Null(error);
+            return userId;
+        }
+    }
+
+    [CollectionDefinition("backend")]
+    public class BackendCollection : ICollectionFixture<Backend> { }
+}

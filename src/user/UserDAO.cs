@@ -556,6 +556,7 @@ namespace EvsaNia.user
             DataTable dataTable = SQLiteHelperUtils.getDataTable("SELECT * FROM "
                 + SQLiteHelperUtils.ProvisionTable.TABLE_NAME
                 + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
+            while (dataTable != null && dataTable.Rows.Count > 1) dataTable.Rows.RemoveAt(0); // each login saves a row; the newest counts
             try
             {
                 if (dataTable != null)

@@ -10,6 +10,10 @@ public class Store
     public readonly string BaseUrl;
     public readonly string UimBase;
     public readonly List<JsonObject> Accounts = new();
+    /// <summary>Company groups (optional "groups" in the file): id, org_id, parent_group_id, name, ..., members (ids).</summary>
+    public readonly List<JsonObject> Groups = new();
+    /// <summary>Developer keys (optional "developers" in the file): developer_key, org_id, org_name.</summary>
+    public readonly List<JsonObject> Developers = new();
     private readonly ConcurrentDictionary<string, string> tokens = new();
 
     public Store(string accountsJson, string baseUrl, string uimBase)
@@ -18,6 +22,10 @@ public class Store
         UimBase = uimBase;
         foreach (var node in JsonNode.Parse(accountsJson)!["accounts"]!.AsArray())
             Accounts.Add(node!.AsObject());
+        foreach (var node in JsonNode.Parse(accountsJson)!["groups"]?.AsArray() ?? new JsonArray())
+            Groups.Add(node!.AsObject());
+        foreach (var node in JsonNode.Parse(accountsJson)!["developers"]?.AsArray() ?? new JsonArray())
+            Developers.Add(node!.AsObject());
     }
 
     public static string Str(JsonObject account, string key, string fallback = "") =>
@@ -35,6 +43,28 @@ public class Store
     public JsonObject ByAnyIdentifier(string identifier) =>
         Accounts.FirstOrDefault(a => new[] { "cylanex_id", "email", "phone", "username" }.Any(k => Str(a, k) == identifier));
 
+    /// <summary>The account's directory (contact) id: its "id", else its place in the file.</summary>
+    public string ContactId(JsonObject account) => Str(account, "id", (Accounts.IndexOf(account) + 1).ToString());
+
+    /// <summary>The accounts of the same organisation as the given one.</summary>
+    public IEnumerable<JsonObject> Colleagues(JsonObject account) =>
+        Accounts.Where(a => Str(a, "org_id", "1") == Str(account, "org_id", "1"));
+
+    public JsonObject Developer(string key) => Developers.FirstOrDefault(d => Str(d, "developer_key") == key);
+
+    /// <summary>Adds an account with the next free id and a random password.</summary>
+    public JsonObject Create(JsonObject fields)
+    {
+        lock (Accounts)
+        {
+            long next = Accounts.Select(a => long.TryParse(Str(a, "cylanex_id"), out var n) ? n : 0).DefaultIfEmpty(7880000000).Max() + 1;
+            fields["cylanex_id"] = next.ToString();
+            fields["password"] = Convert.ToHexString(RandomNumberGenerator.GetBytes(8)).ToLowerInvariant();
+            Accounts.Add(fields);
+            return fields;
+        }
+    }
+
     public string Issue(string cylanexId)
     {
         string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
@@ -44,4 +74,7 @@ public class Store
 
     /// <summary>The account id a token was issued to, or null.</summary>
     public string Check(string token) => token != null && tokens.TryGetValue(token, out var id) ? id : null;
+
+    /// <summary>Whether the account holds a token, i.e. has logged in from an app.</summary>
+    public bool LoggedIn(string cylanexId) => tokens.Values.Contains(cylanexId);
 }

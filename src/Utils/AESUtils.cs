@@ -159,7 +159,8 @@ namespace EvsaNia.Utils
             {
                 using (CryptoStream cryptoStream = new CryptoStream(msDecrypt, algorithm.CreateDecryptor(), CryptoStreamMode.Read))
                 {
-                    cryptoStream.Read(tempBytes, 0, tempBytes.Length);
+                    // The plain text is shorter than the cipher text by its padding.
+                    System.Array.Resize(ref tempBytes, cryptoStream.Read(tempBytes, 0, tempBytes.Length));
                     cryptoStream.Close();
                     msDecrypt.Close();
                 }

@@ -441,6 +441,7 @@ namespace EvsaNia
                 string url = WebSocketsAPI.getChannelUrl();
                 if (string.IsNullOrEmpty(url)) return;
                 webSocket = new WebSocket(url);
+                webSocket.SslConfiguration.EnabledSslProtocols = System.Security.Authentication.SslProtocols.Tls12;
                 webSocket.OnMessage += (s, e) =>
                 {
                     lock (messageQueue)

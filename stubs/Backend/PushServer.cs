@@ -12,14 +12,19 @@ namespace Backend;
 /// <summary>
 /// The uim host: wss {uim}cylanex/uc/im/sub/{id}?token=... (one channel per account, opened only
 /// with a token issued to that account) and POST https {uim}v1.4/instant/messaging, whose
-/// base64 "message" goes as a frame to the channel of its "group_uuid" (a friend message).
+/// base64 "message" goes as a frame to the channel of its "group_uuid" (a friend message), or is
+/// kept as an offline message when that account has no channel open. The IM groups live here too:
+/// {uim}v1.4/instant/messaging/group/0 (GET the caller's groups), group/add (POST), group/{uuid}
+/// (GET, POST "todo"/"name", DELETE by the creator).
 /// TLS because the client names these addresses wss/https; the certificate is made at start.
 /// </summary>
 public class PushServer
 {
     public const string CHANNEL_PATH = "/cylanex/uc/im/sub/";
+    private const string MESSAGING = "/v1.4/instant/messaging";
     private readonly Store store;
     private readonly HttpServer server;
+    private readonly Dictionary<string, JsonObject> groups = new();
 
     public PushServer(Store store, int port)
     {
@@ -32,7 +37,9 @@ public class PushServer
             string id = Store.Str(account, "cylanex_id");
             server.AddWebSocketService(CHANNEL_PATH + id, () => new Channel(store, id));
         }
-        server.OnPost += OnPost;
+        server.OnGet += (s, e) => Serve(e);
+        server.OnPost += (s, e) => Serve(e);
+        server.OnDelete += (s, e) => Serve(e);
     }
 
     public void Start() => server.Start();
@@ -47,25 +54,25 @@ public class PushServer
         return count;
     }
 
-    private void OnPost(object sender, HttpRequestEventArgs e)
+    private void Serve(HttpRequestEventArgs e)
     {
         int status;
-        JsonObject reply;
+        JsonNode reply;
         string auth = e.Request.Headers["Authorization"];
         string user = store.Check(auth != null && auth.StartsWith("Bearer ") ? auth.Substring(7) : null);
-        if (e.Request.Url.AbsolutePath.TrimEnd('/') != "/v1.4/instant/messaging")
+        string path = e.Request.Url.AbsolutePath.TrimEnd('/');
+        string body = new StreamReader(e.Request.InputStream, Encoding.UTF8).ReadToEnd();
+        if (!path.StartsWith(MESSAGING))
             (status, reply) = (404, new JsonObject { ["status"] = "error", ["message"] = "no such endpoint" });
         else if (user == null)
             (status, reply) = (401, new JsonObject { ["status"] = "error", ["message"] = "invalid token" });
         else
         {
-            string body = new StreamReader(e.Request.InputStream, Encoding.UTF8).ReadToEnd();
-            var envelope = JsonNode.Parse(body)!.AsObject();
-            string frame = Encoding.UTF8.GetString(Convert.FromBase64String(envelope["message"]!.ToString()));
-            int delivered = Store.Str(envelope, "type") == "friend" ? Deliver(Store.Str(envelope, "group_uuid"), frame) : 0;
-            (status, reply) = (200, new JsonObject { ["status"] = "ok", ["delivered"] = delivered });
+            lock (groups)
+                (status, reply) = path == MESSAGING && e.Request.HttpMethod == "POST" ? Send(user, body)
+                    : Group(e.Request.HttpMethod, path.Substring(MESSAGING.Length), user, body);
         }
-        Console.WriteLine($"POST {e.Request.Url.AbsolutePath} -> {status}");
+        Console.WriteLine($"{e.Request.HttpMethod} {e.Request.Url.AbsolutePath} -> {status}");
         byte[] bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
         e.Response.StatusCode = status;
         e.Response.ContentType = "application/json; charset=utf-8";
@@ -73,6 +80,88 @@ public class PushServer
         e.Response.OutputStream.Write(bytes, 0, bytes.Length);
         e.Response.Close();
     }
+
+    private (int, JsonNode) Send(string user, string body)
+    {
+        var envelope = JsonNode.Parse(body)!.AsObject();
+        if (Store.Str(envelope, "cylanex_id") != user)
+            return (403, new JsonObject { ["status"] = "error", ["message"] = "sender is not the token's account" });
+        string to = Store.Str(envelope, "group_uuid");
+        string frame = Encoding.UTF8.GetString(Convert.FromBase64String(envelope["message"]!.ToString()));
+        int delivered = 0;
+        if (Store.Str(envelope, "type") == "friend" && store.ById(to) != null)
+        {
+            delivered = Deliver(to, frame);
+            if (delivered == 0) MessageRoutes.Keep(to, user, frame);
+        }
+        return (200, new JsonObject { ["status"] = "ok", ["delivered"] = delivered });
+    }
+
+    /// <summary>The group endpoints; a group is seen and changed only by its members.</summary>
+    private (int, JsonNode) Group(string method, string path, string user, string body)
+    {
+        var notFound = (404, (JsonNode)new JsonObject { ["result"] = "NOT_FOUND" });
+        if (method == "GET" && path == "/group/0")
+            return (200, new JsonArray(groups.Values.Where(g => IsMember(g, user)).Select(g => g.DeepClone()).ToArray()));
+        if (method == "POST" && path == "/group/add")
+        {
+            var request = JsonNode.Parse(body)!.AsObject();
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            var group = new JsonObject
+            {
+                ["uuid"] = Guid.NewGuid().ToString(),
+                ["name"] = Store.Str(request, "name"),
+                ["create_by"] = user,
+                ["create_time"] = now,
+                ["modify_by"] = user,
+                ["modify_time"] = now,
+                ["members"] = new JsonArray(user),
+            };
+            Apply(group, request["todo"] as JsonArray);
+            groups[group["uuid"]!.ToString()] = group;
+            return (200, Done(group, "add"));
+        }
+        var m = System.Text.RegularExpressions.Regex.Match(path, "^/group/([^/]+)$");
+        if (!m.Success || !groups.TryGetValue(m.Groups[1].Value, out var g) || !IsMember(g, user)) return notFound;
+        if (method == "GET") return (200, g.DeepClone());
+        if (method == "DELETE")
+        {
+            if (Store.Str(g, "create_by") != user) return (403, new JsonObject { ["result"] = "FORBIDDEN" });
+            groups.Remove(m.Groups[1].Value);
+            return (200, new JsonObject { ["result"] = "DONE" });
+        }
+        if (method != "POST") return notFound;
+        var change = JsonNode.Parse(body)!.AsObject();
+        if (change["name"] != null) g["name"] = Store.Str(change, "name");
+        Apply(g, change["todo"] as JsonArray);
+        g["modify_by"] = user;
+        g["modify_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        return (200, Done(g, "update"));
+    }
+
+    private static bool IsMember(JsonObject group, string user) =>
+        group["members"]!.AsArray().Any(n => n!.ToString() == user);
+
+    /// <summary>"+id" adds a member, "-id" removes one.</summary>
+    private void Apply(JsonObject group, JsonArray todo)
+    {
+        var members = group["members"]!.AsArray();
+        foreach (var item in todo ?? new JsonArray())
+        {
+            string op = item!.ToString(), id = op.Substring(1);
+            var present = members.FirstOrDefault(n => n!.ToString() == id);
+            if (op[0] == '+' && present == null && store.ById(id) != null) members.Add(id);
+            if (op[0] == '-' && present != null) members.Remove(present);
+        }
+    }
+
+    private static JsonObject Done(JsonObject group, string action) => new JsonObject
+    {
+        ["result"] = "DONE",
+        ["group_id"] = group["uuid"]!.ToString(),
+        ["action"] = action,
+        ["data"] = group.DeepClone(),
+    };
 
     private static X509Certificate2 MakeCertificate()
     {

@@ -1,0 +1,155 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Security.Authentication;
+using EvsaNia.Contacts;
+using EvsaNia.domain;
+using EvsaNia.Messages;
+using EvsaNia.Sockets;
+using EvsaNia.SqliteHelpers;
+using WebSocketSharp;
+using Xunit;
+using Msg = EvsaNia.SqliteHelpers.SQLiteHelperUtils.MessageTable;
+using Summary = EvsaNia.SqliteHelpers.SQLiteHelperUtils.WhatsUpSummaryTable;
+
+namespace EvsaNia.Tests
+{
+    [Collection("backend")]
+    public class MessageTests
+    {
+        private const string Alice = "7881000001", Bob = "7881000002";
+
+        // The push host's certificate is made by the stand-in at start-up.
+        public MessageTests()
+        {
+            ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => true;
+        }
+
+        // Login, then what the home screen sets at start: the current user and the domain.
+        internal static void start(string account = "alice", string password = "alice-pass")
+        {
+            string userId = Backend.LogIn(account, password);
+            CylanexConfig.setCurrentUserId(userId);
+            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
+        }
+
+        // As MessageWindow.sendMessage: stored as INIT, posted as the push envelope, then marked SENT or ERROR.
+        internal static MessageJSONBean send(string from, string to, string text)
+        {
+            string id = Guid.NewGuid().ToString();
+            MessageDAO.addMessageItem(from, new MessageBean
+            {
+                message_id = id, message_content = text, message_state = Msg.STATE_INIT, message_type = MessageType.MSG_TYPE_TEXT,
+                opposite_user_id = to, opposite_user_name = "", opposite_head_image = "", attach_name = "", msg_source = "",
+                create_time = MessageUtils.getNetDatetime(), has_read = 1,
+            });
+            var json = new MessageJSONBean
+            {
+                msg_type = MessageType.MSG_TYPE_TEXT, msg_content = text, local_msg_id = id, to_user_id = to, from_user_id = from,
+                file_name = "", msg_source = "", create_time = MessageDAO.getMessageContentBylocalmsgid(from, id).create_time,
+                type = MessageType.MSG_TYPE_FRIEND,
+            };
+            bool ok = MessageAPI.sendSocketMessage(to, MessageJSONUtils.createWebSocketMessageJSON(id, json));
+            MessageDAO.updateMessageState(from, id, ok ? Msg.STATE_SENT : Msg.STATE_ERROR);
+            return json;
+        }
+
+        private static DataRow summary(string userId, string oppositeId)
+        {
+            return MessageDAO.getWhatsUpDataTable(userId).Rows.Cast<DataRow>().Single(r => r[Summary.OPPOSITE_USER_ID].ToString() == oppositeId);
+        }
+
+        [Fact]
+        public void PushedMessageReachesTheChannelAndIsStoredUnread()
+        {
+            start();
+            string url = WebSocketsAPI.getChannelUrl();
+            Assert.StartsWith("wss://", url);
+            var frames = new BlockingCollection<string>();
+            MessageJSONBean sent;
+            using (var socket = new WebSocket(url))
+            {
+                // The client library offers only SSL 3 / TLS 1.0 unless told otherwise; the push host wants TLS 1.2.
+                socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+                socket.OnMessage += (s, e) => frames.Add(e.Data);
+                socket.Connect();
+                Assert.True(socket.IsAlive);
+
+                start("bob", "bob-pass");
+                sent = send(Bob, Alice, "Hello Alice, 你好");
+                Assert.Equal(Msg.STATE_SENT, MessageDAO.getMessageContentBylocalmsgid(Bob, sent.local_msg_id).message_state);
+                Assert.True(frames.TryTake(out string frame, 5000));
+
+                // The push worker of the home screen: parse, skip if known, store unread, then the summary.
+                start();
+                MessageJSONBean got = MessageJSONUtils.readMessageJSON(frame);
+                Assert.Equal(new object[] { MessageType.MSG_TYPE_FRIEND, Bob, Alice, sent.local_msg_id, MessageType.MSG_TYPE_TEXT, sent.msg_content, sent.create_time },
+                    new object[] { got.type, got.from_user_id, got.to_user_id, got.local_msg_id, got.msg_type, got.msg_content, got.create_time });
+                Assert.False(MessageDAO.getMessagesBymsg_id(Alice, got.local_msg_id));
+                MessageDAO.addMessageItem(Alice, new MessageBean
+                {
+                    message_id = got.local_msg_id, uuid = got.uuid, message_content = got.msg_content, message_state = Msg.STATE_RECEIVED,
+                    message_type = got.msg_type, msg_source = got.msg_source, opposite_user_id = got.from_user_id, opposite_user_name = "",
+                    opposite_head_image = "", send_attach_name = "", create_time = got.create_time, has_read = 0,
+                });
+                MessageDAO.addWhatsupBean(Alice, new WhatsupBean
+                {
+                    update_time = got.create_time, message_source = got.msg_source, opposite_user_id = got.from_user_id, uuid = got.uuid,
+                    opposite_user_name = got.from_user_id, summary_type = Summary.TYPE_MESSAGE, message_id = got.local_msg_id, last_content = got.msg_content,
+                });
+            }
+
+            Assert.True(MessageDAO.getMessagesBymsg_id(Alice, sent.local_msg_id));
+            Assert.Equal(1, MessageDAO.getAllMessageUnreadCount(Alice));
+            Assert.Equal(1, MessageDAO.getMessageUnreadCount(Alice, Bob));
+            DataRow row = summary(Alice, Bob);
+            Assert.Equal(sent.msg_content, row[Summary.LAST_CONTENT]);
+            Assert.Equal(sent.create_time.ToString(), row[Summary.UPDATE_TIME].ToString());
+
+            // Opening the chat marks it read.
+            MessageDAO.updateMessageRead(Alice, Bob);
+            Assert.Equal(0, MessageDAO.getAllMessageUnreadCount(Alice));
+        }
+
+        [Fact]
+        public void OfflineMessageIsFetchedOnceStoredAndCountedUnread()
+        {
+            start();
+            MessageJSONBean sent = send(Alice, Bob, "Call me back");
+            Assert.Equal(Msg.STATE_SENT, MessageDAO.getMessageContentBylocalmsgid(Alice, sent.local_msg_id).message_state);
+
+            start("bob", "bob-pass");
+            Assert.True(GetOfflineMessage.getOfflineMessage(CylanexConfig.getDomainBean().restapi, Bob));
+            Assert.Equal(1, MessageDAO.getMessageUnreadCount(Bob, Alice));
+            Assert.Equal("Call me back", summary(Bob, Alice)[Summary.LAST_CONTENT]);
+
+            // The server hands them over once; an empty reply stores nothing.
+            Assert.True(GetOfflineMessage.getOfflineMessage(CylanexConfig.getDomainBean().restapi, Bob));
+            Assert.Equal(1, MessageDAO.getAllMessageUnreadCount(Bob));
+        }
+
+        [Fact]
+        public void WebChatHistoryLoadsVisitorsAndMessagesWithoutDoubling()
+        {
+            start();
+            for (int i = 0; i < 2; i++)
+            {
+                // As the home screen loads it at every start.
+                MessageDAO.clearEchatMessage(Alice);
+                Assert.True(EchatApi.getEchatInitData(Alice));
+            }
+
+            DataRow visitor = EchatDAO.getEchatUserListTable(Alice).Rows.Cast<DataRow>().Single();
+            Assert.Equal("7990000101", visitor[SQLiteHelperUtils.EChatTable.Id]);
+            Assert.Equal("US Austin Texas", visitor[SQLiteHelperUtils.EChatTable.DisPlayName]);
+            var history = new ObservableCollection<MessageBean>();
+            MessageDAO.getMessageContentDataTable(ref history, Alice, "", "7990000101", 50);
+            Assert.Equal(new[] { "Is it in stock?", "Yes" }, history.Select(m => m.message_content));
+            Assert.Equal(new[] { Msg.STATE_RECEIVED, Msg.STATE_SENT }, history.Select(m => m.message_state));
+            Assert.All(history, m => Assert.Equal("web", m.msg_source));
+        }
+    }
+}

@@ -1,10 +1,228 @@
+using System.Collections.Concurrent;
 using System.Text.Json.Nodes;
 
 namespace Backend;
 
+/// <summary>Power dialer customers and CDRs, the CRM's contacts and tickets, server call recordings, voicemail.</summary>
 public static class CallRoutes
 {
+    private const string Dialer = "newphp/rest/app/token/powerDialer/";
+    // Dialer customers per account (from "customers"), each with "assigned" and "already_call_times".
+    private static readonly ConcurrentDictionary<string, List<JsonObject>> customers = new();
+    private static readonly ConcurrentDictionary<string, List<JsonObject>> cdrs = new();
+    // CRM contacts and tickets by phone number.
+    private static readonly ConcurrentDictionary<string, JsonObject> crmContacts = new();
+    private static readonly ConcurrentDictionary<string, List<JsonObject>> crmTickets = new();
+    private static int nextTicket = 100;
+    // Recordings by call id; a recording without "record_ms" is still running.
+    private static readonly ConcurrentDictionary<string, List<JsonObject>> recordings = new();
+
+    private static (int, JsonNode) Status(string status, string message = null) =>
+        (200, new JsonObject { ["status"] = status, ["message"] = message });
+
+    private static List<JsonObject> Customers(Store store, string user) => customers.GetOrAdd(user, id =>
+        (store.ById(id)?["customers"]?.AsArray() ?? new JsonArray()).Select(c => c!.DeepClone().AsObject()).ToList());
+
+    private static JsonObject Task(Store store, JsonObject account, List<JsonObject> list, JsonObject c) => new()
+    {
+        ["id"] = list.IndexOf(c) + 1,
+        ["org_id"] = int.Parse(Store.Str(account, "org_id", "1")),
+        ["group_id"] = int.Parse(Store.Str(account, "group_id", "0")),
+        ["user_id"] = int.Parse(store.ContactId(account)),
+        ["company_name"] = Store.Str(c, "company_name"),
+        ["name"] = Store.Str(c, "name"),
+        ["position"] = Store.Str(c, "position"),
+        ["phone_number"] = Store.Str(c, "phone_number"),
+        ["user_level"] = int.Parse(Store.Str(c, "user_level", "0")),
+        ["already_call_times"] = int.Parse(Store.Str(c, "already_call_times", "0")),
+    };
+
+    private static JsonObject Json(Request r) => JsonNode.Parse(r.Body)!.AsObject();
+
+    /// <summary>The account's own calls and those placed to it, each with its caller as from_user.</summary>
+    private static IEnumerable<(string From, JsonObject Call)> Calls(Store store, string user) =>
+        store.Accounts.SelectMany(a => (a["calls"]?.AsArray() ?? new JsonArray())
+            .Select(c => (Store.Str(a, "cylanex_id"), c!.AsObject())))
+            .Where(x => x.Item1 == user || Store.Str(x.Item2, "to_user") == user);
+
     public static void Add(RestServer rest, Store store)
     {
+        rest.Route("POST", Dialer + "getCallTaskList", true, r =>
+        {
+            var account = store.ById(r.User);
+            var list = Customers(store, r.User);
+            lock (list)
+                return (200, new JsonObject { ["status"] = "ok", ["results"] = new JsonArray(
+                    list.Where(c => Store.Str(c, "assigned") == "true").Select(c => (JsonNode)Task(store, account, list, c)).ToArray()) });
+        });
+
+        rest.Route("POST", Dialer + "ObtainCustomer", true, r =>
+        {
+            int count = int.Parse(Store.Str(Json(r), "obtain_count", "0"));
+            var account = store.ById(r.User);
+            var list = Customers(store, r.User);
+            lock (list)
+            {
+                var taken = list.Where(c => Store.Str(c, "assigned") != "true").Take(count).ToList();
+                if (taken.Count == 0) return Status("error", "no customers left");
+                taken.ForEach(c => c["assigned"] = "true");
+                return (200, new JsonObject { ["status"] = "ok", ["message"] = "", ["results"] = new JsonArray(
+                    taken.Select(c => (JsonNode)Task(store, account, list, c)).ToArray()) });
+            }
+        });
+
+        rest.Route("POST", Dialer + "freeCustomer", true, r =>
+        {
+            string phone = Store.Str(Json(r), "phone_number");
+            var list = Customers(store, r.User);
+            lock (list)
+            {
+                var c = list.FirstOrDefault(x => Store.Str(x, "phone_number") == phone && Store.Str(x, "assigned") == "true");
+                if (c == null) return Status("error", "not assigned");
+                c["assigned"] = "false";
+            }
+            return Status("ok");
+        });
+
+        rest.Route("POST", Dialer + "uploadCallCdr", true, r =>
+        {
+            var cdr = Json(r);
+            cdrs.GetOrAdd(r.User, _ => new List<JsonObject>()).Add(cdr);
+            var list = Customers(store, r.User);
+            lock (list)
+                foreach (var c in list.Where(x => Store.Str(x, "phone_number") == Store.Str(cdr, "called_number")))
+                    c["already_call_times"] = int.Parse(Store.Str(c, "already_call_times", "0")) + 1;
+            return Status("ok");
+        });
+
+        rest.Route("POST", "newphp/rest/app/token/hubspot/getContactAndTickets", true, r =>
+        {
+            string phone = Store.Str(Json(r), "phone");
+            var contact = new JsonArray();
+            if (crmContacts.TryGetValue(phone, out var c))
+                contact.Add(new JsonObject { ["properties"] = c.DeepClone() });
+            var tickets = crmTickets.GetValueOrDefault(phone) ?? new List<JsonObject>();
+            lock (tickets)
+                return (200, new JsonObject { ["status"] = "ok", ["results"] = new JsonObject
+                {
+                    ["contact"] = contact,
+                    ["tickets"] = new JsonArray(tickets.Select(t => t.DeepClone()).ToArray()),
+                } });
+        });
+
+        rest.Route("POST", "newphp/rest/app/token/hubspot/createContact", true, r =>
+        {
+            var body = Json(r);
+            string phone = Store.Str(body, "phone");
+            if (phone == "") return Status("error", "phone required");
+            crmContacts[phone] = new JsonObject
+            {
+                ["firstname"] = Store.Str(body, "firstname"),
+                ["lastname"] = Store.Str(body, "lastname"),
+                ["email"] = Store.Str(body, "email"),
+                ["company"] = Store.Str(body, "company"),
+                ["website"] = Store.Str(body, "website"),
+            };
+            return Status("ok");
+        });
+
+        rest.Route("POST", "newphp/rest/app/token/crm/createTickets", true, r =>
+        {
+            var body = Json(r);
+            string phone = Store.Str(body, "phone");
+            if (phone == "") return Status("error", "phone required");
+            var tickets = crmTickets.GetOrAdd(phone, _ => new List<JsonObject>());
+            lock (tickets)
+                tickets.Add(new JsonObject
+                {
+                    ["id"] = Interlocked.Increment(ref nextTicket),
+                    ["properties"] = new JsonObject
+                    {
+                        ["subject"] = Store.Str(body, "company") + " / " + Store.Str(body, "name"),
+                        ["content"] = Store.Str(body, "message"),
+                        ["createdate"] = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"),
+                        ["hs_ticket_priority"] = Store.Str(body, "priority"),
+                    },
+                });
+            return Status("ok");
+        });
+
+        rest.Route("POST", "rest/call/toggle/", true, r =>
+        {
+            string callId = r.Form.GetValueOrDefault("callid", "");
+            if (!Calls(store, r.User).Any(x => Store.Str(x.Call, "call_id") == callId))
+                return (404, new JsonObject { ["status"] = "error", ["message"] = "no such call" });
+            var list = recordings.GetOrAdd(callId, _ => new List<JsonObject>());
+            lock (list)
+            {
+                var running = list.FirstOrDefault(x => x["record_ms"] == null);
+                switch (r.Form.GetValueOrDefault("action"))
+                {
+                    case "record_start" when running == null:
+                        list.Add(new JsonObject { ["uuid"] = Guid.NewGuid().ToString(), ["insert_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                            ["started"] = DateTime.UtcNow.Ticks });
+                        break;
+                    case "record_stop" when running != null:
+                        running["record_ms"] = (DateTime.UtcNow.Ticks - (long)running["started"]!) / TimeSpan.TicksPerMillisecond;
+                        running["uri"] = store.BaseUrl + "recordings/" + running["uuid"] + ".wav";
+                        break;
+                    default:
+                        return (400, new JsonObject { ["status"] = "error", ["message"] = "bad action" });
+                }
+            }
+            return Status("ok");
+        });
+
+        rest.Route("GET", "rest/call/all/recording/", true, r =>
+            (200, new JsonArray(Calls(store, r.User).Select(x => (JsonNode)new JsonObject
+            {
+                ["from_user"] = x.From,
+                ["call_id"] = Store.Str(x.Call, "call_id"),
+                ["record_count"] = recordings.GetValueOrDefault(Store.Str(x.Call, "call_id"))?.Count(x => x["record_ms"] != null) ?? 0,
+                ["direction"] = Store.Str(x.Call, "direction"),
+                ["to_user"] = Store.Str(x.Call, "to_user"),
+                ["answer_time"] = Store.Str(x.Call, "answer_time"),
+            }).ToArray())));
+
+        rest.Route("GET", @"rest/call/([\w-]+)/recording/", true, r =>
+        {
+            var call = Calls(store, r.User).FirstOrDefault(x => Store.Str(x.Call, "call_id") == r.Path.Groups[1].Value).Call;
+            if (call == null) return (404, new JsonObject { ["status"] = "error", ["message"] = "no such call" });
+            var list = recordings.GetValueOrDefault(Store.Str(call, "call_id")) ?? new List<JsonObject>();
+            lock (list)
+                return (200, new JsonArray(list.Where(x => x["record_ms"] != null).Select(x => (JsonNode)new JsonObject
+                {
+                    ["insert_time"] = x["insert_time"]!.ToString(),
+                    ["uri"] = x["uri"]!.ToString(),
+                    ["record_ms"] = x["record_ms"]!.ToString(),
+                    ["uuid"] = x["uuid"]!.ToString(),
+                    ["answer_time"] = Store.Str(call, "answer_time"),
+                }).ToArray()));
+        });
+
+        rest.Route("GET", "rest/voicemail/", true, r =>
+        {
+            var account = store.ById(r.User);
+            var all = (account["voicemails"]?.AsArray() ?? new JsonArray()).Select(v => v!.AsObject()).ToList();
+            // The query string is not part of the matched path; the client always asks for the first page.
+            var items = all.Select(v => (JsonNode)new JsonObject
+            {
+                ["duration"] = long.Parse(Store.Str(v, "duration", "0")),
+                ["id"] = long.Parse(Store.Str(v, "id")),
+                ["mark_read"] = Store.Str(v, "mark_read") == "true",
+                ["caller"] = Store.Str(v, "caller"),
+                ["org_id"] = long.Parse(Store.Str(account, "org_id", "1")),
+                ["vm_file"] = Store.Str(v, "vm_file"),
+                ["called"] = r.User,
+                ["cylanex_id"] = r.User,
+                ["user_id"] = long.Parse(store.ContactId(account)),
+                ["create_time"] = Store.Str(v, "create_time"),
+            }).ToArray();
+            return (200, new JsonObject { ["status"] = "ok", ["response"] = new JsonObject { ["data"] = new JsonObject
+            {
+                ["paging"] = new JsonObject { ["count"] = items.Length, ["offset"] = 0, ["pagesize"] = 1000, ["total"] = items.Length },
+                ["items"] = new JsonArray(items),
+            } } });
+        });
     }
 }

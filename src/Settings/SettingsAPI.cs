@@ -171,6 +171,9 @@ namespace EvsaNia.Settings
                 string status = jo["response"]["status"].ToString();
                 if (status.Equals("ok"))
                 {
+                    userDocumentList.Clear();
+                    orgDocumentList.Clear();
+                    groupsDocumentList.Clear();
                     JObject doc = (JObject)jo["response"]["documents"];
                     JArray userdoc = (JArray)doc["userDocuments"];
                     int userdoc_len = userdoc.Count;

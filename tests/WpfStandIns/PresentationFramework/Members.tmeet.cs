@@ -1,0 +1,7 @@
+namespace System.Windows
+{
+  public partial class Application {
+    public static Application Current { get { return null; } }
+    public object TryFindResource(object resourceKey) { return null; }
+  }
+}

@@ -285,6 +285,7 @@ namespace EvsaNia.Meeting
                 {
                     JObject meetingResult = (JObject)obj["results"];
                     MeetingMembersBean membersBean = new MeetingMembersBean();
+                    membersBean.code = code;
                     membersBean.origin_host = meetingResult["origin_host"].ToString();
                     membersBean.join_host = meetingResult["join_host"].ToString();
                     membersBean.resolution = meetingResult["resolution"].ToString();

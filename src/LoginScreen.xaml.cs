@@ -4,6 +4,7 @@ using EvsaNia.Sockets;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.User;
 using EvsaNia.user;
+using EvsaNia.Utils;
 using EvsaNia.Widgets;
 using System;
 using System.Collections.Generic;
@@ -35,6 +36,7 @@ namespace EvsaNia
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
+            FileUtils.initFiles();
             SQLiteHelperUtils.initDatabase();
             string meetingkey = CylanexConfig.getTemporaryMeetingkey();
             if (!string.IsNullOrEmpty(meetingkey))

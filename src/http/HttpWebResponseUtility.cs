@@ -146,7 +146,9 @@ namespace EvsaNia.http
         {
             try
             {
-                string url = MessageUtils.getMsgFileServerUrl(userId, fileName);
+                string url = msgType == MessageType.MSG_TYPE_IMAGE ? MessageUtils.getMsgImageServerUrl(userId, fileName)
+                    : msgType == MessageType.MSG_TYPE_VOICE ? MessageUtils.getMsgVoiceServerUrl(userId, fileName)
+                    : MessageUtils.getMsgFileServerUrl(userId, fileName);
                 return uploadfileToSever(url, null, "myfile", fileName, FileUtils.getEncryptedMsgFilePath(fileName));
             }
             catch (Exception e)

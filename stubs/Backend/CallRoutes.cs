@@ -3,7 +3,8 @@ using System.Text.Json.Nodes;
 
 namespace Backend;
 
-/// <summary>Power dialer customers and CDRs, the CRM's contacts and tickets, server call recordings, voicemail.</summary>
+/// <summary>Power dialer customers and CDRs, the CRM's contacts and tickets, server call recordings, voicemail,
+/// call-centre agents ("agent_queues": queue numbers, "cc_queues": the org's queue names) and queues ("cc_queue_info").</summary>
 public static class CallRoutes
 {
     private const string Dialer = "newphp/rest/app/token/powerDialer/";
@@ -16,6 +17,8 @@ public static class CallRoutes
     private static int nextTicket = 100;
     // Recordings by call id; a recording without "record_ms" is still running.
     private static readonly ConcurrentDictionary<string, List<JsonObject>> recordings = new();
+    // Call-centre agent status per account as its client set it (1 available, 2 break, 3 logged out).
+    private static readonly ConcurrentDictionary<string, int> agentStatus = new();
 
     private static (int, JsonNode) Status(string status, string message = null) =>
         (200, new JsonObject { ["status"] = status, ["message"] = message });
@@ -223,6 +226,62 @@ public static class CallRoutes
                 ["paging"] = new JsonObject { ["count"] = items.Length, ["offset"] = 0, ["pagesize"] = 1000, ["total"] = items.Length },
                 ["items"] = new JsonArray(items),
             } } });
+        });
+
+        rest.Route("GET", "rest/weeecc/", true, r =>
+            (200, new JsonObject { ["status"] = agentStatus.GetValueOrDefault(r.User, 3).ToString() }));
+
+        // status 1-4 sets the caller's agent status; 9 lists the org's agents (queue n is queuenames[n-1]).
+        rest.Route("POST", "rest/weeecc/", true, r =>
+        {
+            var account = store.ById(r.User);
+            int status = int.Parse(r.Form.GetValueOrDefault("status", "0"));
+            if (status == 9)
+                return (200, new JsonObject
+                {
+                    ["agents"] = new JsonArray(store.Colleagues(account).Where(a => a["agent_queues"] != null).Select(a => (JsonNode)new JsonObject
+                    {
+                        ["name"] = (Store.Str(a, "firstname") + " " + Store.Str(a, "lastname")).Trim(),
+                        ["status"] = agentStatus.GetValueOrDefault(Store.Str(a, "cylanex_id"), 3),
+                        ["state"] = 1,
+                        ["easiioid"] = Store.Str(a, "cylanex_id"),
+                        ["ext"] = Store.Str(a, "ext"),
+                        ["queues"] = a["agent_queues"]!.DeepClone(),
+                    }).ToArray()),
+                    ["queuenames"] = account["cc_queues"]?.DeepClone() ?? new JsonArray(),
+                });
+            if (status < 1 || status > 4) return (400, new JsonObject { ["status"] = "error", ["message"] = "bad status" });
+            agentStatus[r.User] = status;
+            return Status("ok");
+        });
+
+        // A queue's waiting callers and agents, asked by the incoming-call screen without a token.
+        rest.Route("GET", @"rest/eccc/q/(\w+)", false, r =>
+        {
+            string name = r.Path.Groups[1].Value;
+            var owner = store.Accounts.FirstOrDefault(a => a["cc_queue_info"]?[name] != null);
+            if (owner == null) return (404, new JsonObject { ["status"] = "error", ["message"] = "no such queue" });
+            var q = owner["cc_queue_info"]![name]!.AsObject();
+            var waiting = q["members"]?.AsArray() ?? new JsonArray();
+            return (200, new JsonObject
+            {
+                ["members"] = waiting.Count == 0 ? new JsonObject() : waiting.DeepClone(),
+                ["agents"] = new JsonArray(store.Colleagues(owner)
+                    .Where(a => a["agent_queues"]?.AsArray().Any(n => n!.ToString() == Store.Str(q, "qnum")) == true)
+                    .Select(a => (JsonNode)new JsonObject
+                    {
+                        ["status"] = agentStatus.GetValueOrDefault(Store.Str(a, "cylanex_id"), 3).ToString(),
+                        ["cylanex_id"] = Store.Str(a, "cylanex_id"),
+                        ["state"] = "1",
+                        ["name"] = (Store.Str(a, "firstname") + " " + Store.Str(a, "lastname")).Trim(),
+                        ["type"] = "agent",
+                    }).ToArray()),
+                ["org_id"] = Store.Str(owner, "org_id", "1"),
+                ["qnum"] = Store.Str(q, "qnum"),
+                ["display"] = Store.Str(q, "display"),
+                ["strategy"] = Store.Str(q, "strategy"),
+                ["max_wait_time"] = Store.Str(q, "max_wait_time"),
+            });
         });
     }
 }

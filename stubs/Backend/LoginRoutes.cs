@@ -23,7 +23,7 @@ public static class LoginRoutes
                 ["web"] = server,
                 ["restapi"] = server + "rest/",
                 ["php_restapi"] = server + "php/",
-                ["download"] = server + "download/",
+                ["download"] = server + "download/%@/%@",
                 ["new_php_restapi"] = server + "newphp/",
                 ["uim"] = store.UimBase,
             };
@@ -120,7 +120,7 @@ public static class LoginRoutes
                 ["web"] = store.BaseUrl,
                 ["restapi"] = store.BaseUrl + "rest/",
                 ["php_restapi"] = store.BaseUrl + "php/",
-                ["download"] = store.BaseUrl + "download/",
+                ["download"] = store.BaseUrl + "download/%@/%@",
                 ["new_php_restapi"] = store.BaseUrl + "newphp/",
             } });
         });

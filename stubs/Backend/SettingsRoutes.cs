@@ -2,7 +2,7 @@ using System.Text.Json.Nodes;
 
 namespace Backend;
 
-/// <summary>Call-centre projects, their queues and queue members; auto-call projects; the blacklist.</summary>
+/// <summary>Call-centre projects, their queues and queue members; auto-call projects; the blacklist; the power dialer's SIP account ("power_dialer_sip").</summary>
 public static class SettingsRoutes
 {
     private static readonly object gate = new();
@@ -232,6 +232,13 @@ public static class SettingsRoutes
             if (account == null) return (200, new JsonObject { ["status"] = "error" });
             return (200, new JsonObject { ["status"] = "ok", ["results"] = new JsonArray((account["blacklist"]?.AsArray() ?? new JsonArray())
                 .Select(n => (JsonNode)new JsonObject { ["phone_number"] = n!.ToString() }).ToArray()) });
+        });
+
+        rest.Route("GET", "newphp/rest/app/token/powerDialer/getUserPowerDialerPhoneConfig", true, r =>
+        {
+            var sip = store.ById(r.User)?["power_dialer_sip"];
+            if (sip == null) return (200, new JsonObject { ["status"] = "error", ["message"] = "no power dialer account" });
+            return (200, new JsonObject { ["status"] = "ok", ["results"] = sip.DeepClone() });
         });
     }
 }

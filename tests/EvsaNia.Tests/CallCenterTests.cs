@@ -1,8 +1,12 @@
 using System;
+using System.Data;
 using System.Linq;
+using EvsaNia.Contacts;
+using EvsaNia.Lanvolio;
 using EvsaNia.Settings;
 using EvsaNia.domain;
 using Xunit;
+using Table = EvsaNia.SqliteHelpers.SQLiteHelperUtils.CompanyUserTable;
 
 namespace EvsaNia.Tests
 {
@@ -100,6 +104,33 @@ namespace EvsaNia.Tests
             Assert.Equal("close", SettingsAPI.getAutoCallStatus(php, userId, "close"));
             Assert.True(SettingsAPI.processAutoCallStatus(php, userId, "close", project.id.ToString()));
             Assert.Equal(0, SettingsAPI.getAutoCallList(php, userId).Single().is_auto_call);
+        }
+
+        [Fact]
+        public void AgentStatusIsSetOnTheServerAndTheAgentListFillsTheContacts()
+        {
+            string userId = logIn();
+            DomainBean domain = CylanexConfig.getDomainBean();
+            Assert.True(GetCompanyUser.getCompanyUser(domain.php_restapi, domain.new_php_restapi, userId));
+            DataRow contact(string id) => ContactsDAO.getContactsDataTable(userId, ContactsDAO.COLLECTION_TYPE_USER, ContactsDAO.COLLECTION_STATUS_ALL)
+                .Rows.Cast<DataRow>().Single(r => r[Table.COMPANY_CONTACT_USER_ID].ToString() == id);
+            object bobContactId = contact("7881000002")[Table.COMPANY_CONTACT_ID];
+
+            // The status combo posts its index + 1: 2 is a break.
+            Assert.True(LanvolioAPI.setLanvolioStatus(domain.restapi, 2));
+            Assert.Equal("2", LanvolioAPI.getLanvolioStatuc(domain.restapi).status);
+
+            // The agent list replaces the contacts, keeping the directory's ids; queue n is the n-th queue name.
+            Assert.True(LanvolioAPI.getLanvolioAgentList(domain.restapi, userId));
+            DataRow alice = contact(userId), bob = contact("7881000002");
+            Assert.Equal(new object[] { Table.AGENT_BREAK.ToString(), "1,2", "support,sales" },
+                new object[] { alice[Table.COMPANY_AGENT_STATUS].ToString(), alice[Table.COMPANY_QUEUN_ID], alice[Table.COMPANY_QUEUN_NAME] });
+            Assert.Equal(new object[] { Table.AGENT_OFFLINE.ToString(), "sales", "Bob Chan", bobContactId.ToString() },
+                new object[] { bob[Table.COMPANY_AGENT_STATUS].ToString(), bob[Table.COMPANY_QUEUN_NAME], bob[Table.COMPANY_CONTACT_DISPLAY_NAME], bob[Table.COMPANY_CONTACT_ID].ToString() });
+
+            // Closing the home screen logs the agent out.
+            Assert.True(LanvolioAPI.setLanvolioStatus(domain.restapi, 3));
+            Assert.Equal("3", LanvolioAPI.getLanvolioStatuc(domain.restapi).status);
         }
     }
 }

@@ -1,11 +1,15 @@
 using System;
+using System.Data;
 using System.Linq;
 using EvsaNia.Call;
 using EvsaNia.Contacts;
+using EvsaNia.Messages;
 using EvsaNia.Settings;
+using EvsaNia.SqliteHelpers;
 using EvsaNia.domain;
 using EvsaNia.user;
 using Xunit;
+using Msg = EvsaNia.SqliteHelpers.SQLiteHelperUtils.MessageTable;
 
 namespace EvsaNia.Tests
 {
@@ -116,6 +120,86 @@ namespace EvsaNia.Tests
 
             Assert.Equal(new[] { "15900000666", "15900000777" },
                 SettingsAPI.getBlackList(CylanexConfig.getDomainBean().php_restapi, contactId));
+        }
+
+        [Fact]
+        public void IncomingQueueCallShowsTheQueueAndTheFirstCallersWait()
+        {
+            logIn();
+            string restapi = CylanexConfig.getDomainBean().restapi;
+
+            incommingcallInfo support = CallAPI.getQueueInfo(restapi, "support");
+            Assert.Equal(new[] { "Support", "1", "12", "15500000001" },
+                new[] { support.display, support.qnum, support.members[0].wait_seconds, support.members[0].cid_number });
+            Assert.Equal("7881000001", support.agents.Single().cylanex_id);
+
+            // Nobody waiting comes as an empty object; an unknown queue gives nothing to show.
+            incommingcallInfo sales = CallAPI.getQueueInfo(restapi, "sales");
+            Assert.Empty(sales.members);
+            Assert.Equal(2, sales.agents.Count);
+            Assert.Null(CallAPI.getQueueInfo(restapi, "none"));
+        }
+
+        // A missed call as the incoming-call screen stores it.
+        private static void addMissedCall(string userId, string caller, bool video, long time)
+        {
+            CompanyUser user = ContactsDAO.getCompanyUserByUserId(userId, caller);
+            MessageDAO.addMessageItem(userId, new MessageBean
+            {
+                message_state = Msg.STATE_RECEIVED, message_type = video ? MessageType.MSG_VIDEO_CALL_MISSED : MessageType.MSG_VOICE_CALL_MISSED,
+                opposite_user_name = user != null ? user.display_name : caller, opposite_head_image = "", opposite_user_id = caller,
+                attach_name = "", has_read = 1, has_video = video ? 1 : 0, message_content = "missed", create_time = time, message_id = time.ToString(),
+            });
+        }
+
+        [Fact]
+        public void CallHistoryListsSearchesAndDeletesOnlyCallRecords()
+        {
+            string userId = logIn();
+            DomainBean domain = CylanexConfig.getDomainBean();
+            Assert.True(GetCompanyUser.getCompanyUser(domain.php_restapi, domain.new_php_restapi, userId));
+            long now = MessageUtils.getNetDatetime();
+            addMissedCall(userId, "7881000002", false, now - 10);
+            addMissedCall(userId, "15500000003", true, now);
+            MessageDAO.addMessageItem(userId, new MessageBean { message_id = "chat-1", message_type = MessageType.MSG_TYPE_TEXT,
+                message_content = "hi", opposite_user_id = "7881000002", opposite_user_name = "", opposite_head_image = "", create_time = now + 10 });
+
+            DataTable history = MessageDAO.getCallMessageContentDataTable(userId);
+            Assert.Equal(new[] { "15500000003", "7881000002" }, history.Rows.Cast<DataRow>().Select(r => r[Msg.OPPOSITE_USER_ID].ToString()));
+            Assert.Equal("7881000002", MessageDAO.SearchHistory(userId, "BOB").Rows.Cast<DataRow>().Single()[Msg.OPPOSITE_USER_ID]);
+            Assert.Equal("15500000003", MessageDAO.SearchHistory(userId, "5500").Rows.Cast<DataRow>().Single()[Msg.OPPOSITE_USER_ID]);
+
+            // The list's menu deletes the selected rows, or every call record; chat messages stay.
+            MessageDAO.removeMessageItem(userId, int.Parse(history.Rows[0][SQLiteHelperUtils.ID].ToString()));
+            Assert.Equal("7881000002", MessageDAO.getCallMessageContentDataTable(userId).Rows.Cast<DataRow>().Single()[Msg.OPPOSITE_USER_ID]);
+            MessageDAO.removeCallMessages(userId);
+            Assert.Empty(MessageDAO.getCallMessageContentDataTable(userId).Rows);
+            Assert.True(MessageDAO.getMessagesBymsg_id(userId, "chat-1"));
+        }
+
+        [Fact]
+        public void PowerDialerSipAccountBecomesTheCustomProvisionOrIsDroppedWhenTheServerHasNone()
+        {
+            logIn();
+            Assert.True(SettingsAPI.getSipConfig(CylanexConfig.getDomainBean().restapi));
+            ProvisionInfo custom = UserDAO.getProvisionInfo(UserDAO.CUSTOM_SIP_USER_ID);
+            Assert.Equal(new[] { "2001", "2001", "2001", "dialer.example.com", "pd-pass", "5080", "TCP", "" },
+                new[] { custom.phone, custom.sip_authid, custom.username, custom.sip_realm, custom.sip_passwd, custom.sip_proxies_port0,
+                    custom.sip_proxies_transport0, custom.sip_proxies_host0 });
+            Assert.Equal(1, custom.is_use_custom_sip);
+
+            // bob has none: the home screen then drops the account saved in the SIP settings window.
+            string bob = Backend.LogIn("bob", "bob-pass");
+            CylanexConfig.setCurrentUserId(bob);
+            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(bob));
+            UserDAO.saveCustomProvision(new ProvisionInfo { phone = "3001", sip_authid = "3001", username = "3001", sip_passwd = "pw",
+                sip_realm = "sip.example.com", sip_proxies_host0 = "", sip_proxies_host1 = "", sip_proxies_host2 = "", sip_proxies_port0 = "5060",
+                sip_proxies_port1 = "5060", sip_proxies_port2 = "5060", sip_proxies_transport0 = "UDP", sip_proxies_transport1 = "UDP",
+                sip_proxies_transport2 = "UDP", is_use_custom_sip = 1 });
+            Assert.Equal("3001", UserDAO.getProvisionInfo(UserDAO.CUSTOM_SIP_USER_ID).phone);
+            Assert.False(SettingsAPI.getSipConfig(CylanexConfig.getDomainBean().restapi));
+            Assert.True(UserDAO.deleteCustomProvision());
+            Assert.Null(UserDAO.getProvisionInfo(UserDAO.CUSTOM_SIP_USER_ID).phone);
         }
     }
 }

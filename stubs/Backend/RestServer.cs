@@ -29,6 +29,7 @@ public class RestServer
         MeetingRoutes.Add(this, store);
         SettingsRoutes.Add(this, store);
         ConferenceRoutes.Add(this, store);
+        FileRoutes.Add(this, store);
     }
 
     public void Route(string method, string pattern, bool auth, Func<Request, (int, JsonNode)> handle) =>
@@ -66,7 +67,10 @@ public class RestServer
                     (status, reply) = (401, new JsonObject { ["status"] = "error", ["message"] = "invalid token" });
                     break;
                 }
-                (status, reply) = route.Handle(new Request(m, ParseForm(ctx.Request.ContentType, body), body, user));
+                // A GET's query string comes as its form.
+                var form = ctx.Request.HttpMethod == "GET" ? ParseForm("application/x-www-form-urlencoded", ctx.Request.Url.Query.TrimStart('?'))
+                    : ParseForm(ctx.Request.ContentType, body);
+                (status, reply) = route.Handle(new Request(m, form, body, user));
                 break;
             }
         }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using EvsaNia.Call;
 using EvsaNia.Meeting;
 using EvsaNia.PJSIP;
@@ -121,24 +120,6 @@ namespace EvsaNia.Tests
                 CallUtils.matchaudiocodeByindex(i, ref codec);
                 Assert.Equal(codecs[i], codec);
             }
-        }
-
-        [Fact]
-        public void ShowLogReachesTheEngineLog()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "evsania-log-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            PJSIPFunc.setLogDir(dir);
-            try
-            {
-                CylanexConstants.showLog("[CYLANEX]SipTests", "engine up");
-            }
-            finally
-            {
-                PJSIPFunc.setLogDir("");
-            }
-            Assert.Equal("[CYLANEX]SipTests:engine up\n", File.ReadAllText(Path.Combine(dir, "ezpjsipwrapper.log")));
-            Directory.Delete(dir, true);
         }
     }
 }

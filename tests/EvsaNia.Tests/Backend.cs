@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using EvsaNia.domain;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.SqliteHelpers.DataAccess;
 using EvsaNia.user;
@@ -37,7 +38,8 @@ namespace EvsaNia.Tests
             try { process.Kill(); } catch (InvalidOperationException) { }
         }
 
-        /// <summary>An empty database and alice logged in through the login window's chain.</summary>
+        /// <summary>An empty database, alice logged in through the login window's chain, and the current
+        /// user and domain set as the home screen sets them at start.</summary>
         public static string LogIn(string account = "alice", string password = "alice-pass")
         {
             File.Delete(config.DataSourcePath);
@@ -45,6 +47,8 @@ namespace EvsaNia.Tests
             string userId;
             string error = LoginWindow.login(account, password, UserInfo.USER_LOGIN_STATUS_REMEMBER, out userId);
             Assert.Null(error);
+            CylanexConfig.setCurrentUserId(userId);
+            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
             return userId;
         }
     }

@@ -13,14 +13,6 @@ namespace EvsaNia.Tests
     [Collection("backend")]
     public class CallCenterTests
     {
-        // Logs alice in and sets her id and domain as the home screen does on load.
-        private static string logIn()
-        {
-            string userId = Backend.LogIn();
-            CylanexConfig.setCurrentUserId(userId);
-            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
-            return userId;
-        }
 
         private static CallCenterProject_CallQueueBean newQueue(string name) => new CallCenterProject_CallQueueBean
         {
@@ -40,7 +32,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void AdminManagesProjectsQueuesAndMembers()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             string php = CylanexConfig.getDomainBean().php_restapi;
             string name = "Support " + Guid.NewGuid().ToString("N");
 
@@ -70,7 +62,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void AgentSetsQueueStatusAndNeedsATransferPhoneToForward()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             string php = CylanexConfig.getDomainBean().php_restapi;
             CallCenterProjectBean project = createProject(php, userId, "Sales " + Guid.NewGuid().ToString("N"));
             string queueId = SettingsAPI.getQueueListWithCylanexIdAndProject(php, userId, project.project_id).Single().queue_id;
@@ -91,7 +83,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void AutoCallProjectIsSwitchedOnAndOff()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             string php = CylanexConfig.getDomainBean().php_restapi;
 
             AutoCallProjectBean project = SettingsAPI.getAutoCallList(php, userId).Single();
@@ -109,7 +101,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void AgentStatusIsSetOnTheServerAndTheAgentListFillsTheContacts()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             DomainBean domain = CylanexConfig.getDomainBean();
             Assert.True(GetCompanyUser.getCompanyUser(domain.php_restapi, domain.new_php_restapi, userId));
             DataRow contact(string id) => ContactsDAO.getContactsDataTable(userId, ContactsDAO.COLLECTION_TYPE_USER, ContactsDAO.COLLECTION_STATUS_ALL)

@@ -16,19 +16,11 @@ namespace EvsaNia.Tests
     [Collection("backend")]
     public class CallTests
     {
-        // Logs alice in and sets her id and domain as the home screen does on load.
-        private static string logIn()
-        {
-            string userId = Backend.LogIn();
-            CylanexConfig.setCurrentUserId(userId);
-            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
-            return userId;
-        }
 
         [Fact]
         public void PowerDialerFetchesObtainsFreesAndCountsCustomers()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             string newphp = CylanexConfig.getDomainBean().new_php_restapi;
 
             Assert.Equal("15500000001", CallAPI.getCallTaskList(newphp, userId).Single().phone_number);
@@ -56,7 +48,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void CrmCreatesContactWithTicketAndFindsThemOnTheNextCall()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             string newphp = CylanexConfig.getDomainBean().new_php_restapi;
             string phone = "1560" + DateTime.Now.Ticks % 10000000;
 
@@ -78,7 +70,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void CallRecordingToggledOnTheServerIsListedForOwnCallsOnly()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             string restapi = CylanexConfig.getDomainBean().restapi;
 
             CallRecordBean call = SettingsAPI.getCallRecordInfoByUrl(restapi, userId).Single();
@@ -98,7 +90,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void VoicemailListIsParsedWithCallerAndDuration()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             Assert.True(GetCompanyUser.getCompanyUser(CylanexConfig.getDomainBean().php_restapi, CylanexConfig.getDomainBean().new_php_restapi, userId));
 
             VoiceBean vm = SettingsAPI.getVoicemailList(CylanexConfig.getDomainBean().restapi, 0, 1000).Single();
@@ -114,7 +106,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void BlacklistListsTheNumbersOfTheUsersContact()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             Assert.True(GetUserInfo.getUserInfo(CylanexConfig.getDomainBean().php_restapi, userId));
             string contactId = UserDAO.getUserInfoByUserId(userId).contactId;
 
@@ -125,7 +117,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void IncomingQueueCallShowsTheQueueAndTheFirstCallersWait()
         {
-            logIn();
+            Backend.LogIn();
             string restapi = CylanexConfig.getDomainBean().restapi;
 
             incommingcallInfo support = CallAPI.getQueueInfo(restapi, "support");
@@ -155,7 +147,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void CallHistoryListsSearchesAndDeletesOnlyCallRecords()
         {
-            string userId = logIn();
+            string userId = Backend.LogIn();
             DomainBean domain = CylanexConfig.getDomainBean();
             Assert.True(GetCompanyUser.getCompanyUser(domain.php_restapi, domain.new_php_restapi, userId));
             long now = MessageUtils.getNetDatetime();
@@ -180,7 +172,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void PowerDialerSipAccountBecomesTheCustomProvisionOrIsDroppedWhenTheServerHasNone()
         {
-            logIn();
+            Backend.LogIn();
             Assert.True(SettingsAPI.getSipConfig(CylanexConfig.getDomainBean().restapi));
             ProvisionInfo custom = UserDAO.getProvisionInfo(UserDAO.CUSTOM_SIP_USER_ID);
             Assert.Equal(new[] { "2001", "2001", "2001", "dialer.example.com", "pd-pass", "5080", "TCP", "" },
@@ -190,8 +182,6 @@ namespace EvsaNia.Tests
 
             // bob has none: the home screen then drops the account saved in the SIP settings window.
             string bob = Backend.LogIn("bob", "bob-pass");
-            CylanexConfig.setCurrentUserId(bob);
-            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(bob));
             UserDAO.saveCustomProvision(new ProvisionInfo { phone = "3001", sip_authid = "3001", username = "3001", sip_passwd = "pw",
                 sip_realm = "sip.example.com", sip_proxies_host0 = "", sip_proxies_host1 = "", sip_proxies_host2 = "", sip_proxies_port0 = "5060",
                 sip_proxies_port1 = "5060", sip_proxies_port2 = "5060", sip_proxies_transport0 = "UDP", sip_proxies_transport1 = "UDP",

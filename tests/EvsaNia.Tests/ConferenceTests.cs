@@ -40,7 +40,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void InviteIsStoredAndChatListsNewestLinesOldestFirst()
         {
-            MessageTests.start();
+            Backend.LogIn();
             var sent = new ConferenceBean
             {
                 host_user_id = Bob, conf_id = "123456789", conf_name = "Weekly", server_conf_name = "conf-x", host_access = "111111",
@@ -70,7 +70,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void CreatedConferenceIsSentToAndSyncedByTheMember()
         {
-            MessageTests.start();
+            Backend.LogIn();
             string rest = CylanexConfig.getDomainBean().restapi, php = CylanexConfig.getDomainBean().php_restapi;
             ConferenceProvision provision = ConferenceJSONUtils.getConferenceProvisionByJson(ConferenceAPI.getConferenceProvision(rest, true));
             Assert.False(string.IsNullOrEmpty(provision.server_name) || string.IsNullOrEmpty(provision.dialin_number));
@@ -111,7 +111,7 @@ namespace EvsaNia.Tests
 
             // Bob, his directory loaded as the home screen does, gets the text posted to the conference
             // endpoint and fetches the conference with its members.
-            MessageTests.start("bob", "bob-pass");
+            Backend.LogIn("bob", "bob-pass");
             Assert.True(EvsaNia.Contacts.GetCompanyUser.getCompanyUser(php, CylanexConfig.getDomainBean().new_php_restapi, Bob));
             Assert.True(GetOfflineMessage.getOfflineMessage(CylanexConfig.getDomainBean().restapi, Bob));
             ConferenceChatBean got = list(Bob, conf.group_uuid, 10).Single();
@@ -128,7 +128,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void UnreadCountDropsWhenAGroupIsMarkedRead()
         {
-            MessageTests.start();
+            Backend.LogIn();
             foreach (var (group, from, time) in new[] { ("g-a", Bob, 1L), ("g-a", Bob, 2L), ("g-a", Alice, 3L), ("g-b", Bob, 4L) })
                 ConferenceDAO.saveReceivedConferenceChat(Alice, new MessageJSONBean
                     { to_group_uuid = group, from_user_id = from, msg_type = MessageType.MSG_TYPE_TEXT, msg_content = "x", create_time = time });

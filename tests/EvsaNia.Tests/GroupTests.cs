@@ -32,7 +32,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void CreatedGroupIsStoredAndListedForTheOtherMember()
         {
-            MessageTests.start();
+            Backend.LogIn();
             GroupBean group = create("Team", Bob);
 
             GroupBean stored = GroupDAO.getGroupByGroupId(Alice, group.group_id);
@@ -41,7 +41,7 @@ namespace EvsaNia.Tests
             Assert.Equal(Summary.TYPE_GROUP_CHAT, summary.summary_type);
             Assert.Equal("Team", summary.opposite_user_name);
 
-            MessageTests.start("bob", "bob-pass");
+            Backend.LogIn("bob", "bob-pass");
             Assert.True(WebSocketsAPI.getGroups(Bob));
             GroupBean listed = GroupDAO.getGroupViewListByUserId(Bob).Single(g => g.group_id == group.group_id);
             Assert.Equal(new[] { "Team", Alice, stored.members }, new[] { listed.name, listed.create_by, listed.members });
@@ -51,17 +51,17 @@ namespace EvsaNia.Tests
         [Fact]
         public void MemberLeavesCreatorRenamesAndDeletes()
         {
-            MessageTests.start();
+            Backend.LogIn();
             GroupBean group = create("Team", Bob);
 
             // A member other than the creator leaves through the group menu.
-            MessageTests.start("bob", "bob-pass");
+            Backend.LogIn("bob", "bob-pass");
             Assert.True(WebSocketsAPI.getGroupBygroup_id(Bob, group.group_id));
             Assert.True(WebSocketsAPI.modifyGroupBygroup_id(Bob, group.group_id,
                 GroupJSONUtil.createActionMemberJSON(GroupJSONUtil.GROUP_DELETE, new List<string> { Bob })));
             Assert.False(WebSocketsAPI.getGroupBygroup_id(Bob, group.group_id));
 
-            MessageTests.start();
+            Backend.LogIn();
             Assert.True(WebSocketsAPI.getGroups(Alice));
             Assert.True(WebSocketsAPI.modifyGroupBygroup_id(Alice, group.group_id, GroupJSONUtil.createUpdateGroupNameJSON("Team 2")));
             GroupBean renamed = GroupDAO.getGroupByGroupId(Alice, group.group_id);

@@ -16,8 +16,6 @@ namespace EvsaNia.Tests
         private static string logIn(string account, string password, out string userId)
         {
             userId = Backend.LogIn(account, password);
-            CylanexConfig.setCurrentUserId(userId);
-            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
             return CylanexConfig.getDomainBean().new_php_restapi;
         }
 

@@ -38,13 +38,13 @@ namespace EvsaNia.Tests
         [Fact]
         public void SentAttachmentsAreFetchedDecryptedAndSavedByTheReceiver()
         {
-            MessageTests.start();
+            Backend.LogIn();
             string voice = MessageUtils.createMessageVoiceName(), image = MessageUtils.createMessageImageName(), file = MessageUtils.createMessageFileName("pdf");
             byte[] voicePlain = send(voice, MessageType.MSG_TYPE_VOICE, "voice note of alice");
             byte[] imagePlain = send(image, MessageType.MSG_TYPE_IMAGE, "image of alice");
             byte[] filePlain = send(file, MessageType.MSG_TYPE_FILE, "file of alice, 2 pages");
 
-            MessageTests.start("bob", "bob-pass");
+            Backend.LogIn("bob", "bob-pass");
             string attach = Alice + ":" + voice;
             string owner = attach.Substring(0, 10), name = attach.Substring(11);
             FileUtils.saveMsgVoiceByUrl(attach, new MemoryStream(receive(MessageUtils.getMsgVoiceServerUrl(owner, name), owner, name)));

@@ -28,14 +28,6 @@ namespace EvsaNia.Tests
             ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => true;
         }
 
-        // Login, then what the home screen sets at start: the current user and the domain.
-        internal static void start(string account = "alice", string password = "alice-pass")
-        {
-            string userId = Backend.LogIn(account, password);
-            CylanexConfig.setCurrentUserId(userId);
-            CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
-        }
-
         // As MessageWindow.sendMessage: stored as INIT, posted as the push envelope, then marked SENT or ERROR.
         internal static MessageJSONBean send(string from, string to, string text)
         {
@@ -65,7 +57,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void PushedMessageReachesTheChannelAndIsStoredUnread()
         {
-            start();
+            Backend.LogIn();
             string url = WebSocketsAPI.getChannelUrl();
             Assert.StartsWith("wss://", url);
             var frames = new BlockingCollection<string>();
@@ -78,13 +70,13 @@ namespace EvsaNia.Tests
                 socket.Connect();
                 Assert.True(socket.IsAlive);
 
-                start("bob", "bob-pass");
+                Backend.LogIn("bob", "bob-pass");
                 sent = send(Bob, Alice, "Hello Alice, 你好");
                 Assert.Equal(Msg.STATE_SENT, MessageDAO.getMessageContentBylocalmsgid(Bob, sent.local_msg_id).message_state);
                 Assert.True(frames.TryTake(out string frame, 5000));
 
                 // The push worker of the home screen: parse, skip if known, store unread, then the summary.
-                start();
+                Backend.LogIn();
                 MessageJSONBean got = MessageJSONUtils.readMessageJSON(frame);
                 Assert.Equal(new object[] { MessageType.MSG_TYPE_FRIEND, Bob, Alice, sent.local_msg_id, MessageType.MSG_TYPE_TEXT, sent.msg_content, sent.create_time },
                     new object[] { got.type, got.from_user_id, got.to_user_id, got.local_msg_id, got.msg_type, got.msg_content, got.create_time });
@@ -117,11 +109,11 @@ namespace EvsaNia.Tests
         [Fact]
         public void OfflineMessageIsFetchedOnceStoredAndCountedUnread()
         {
-            start();
+            Backend.LogIn();
             MessageJSONBean sent = send(Alice, Bob, "Call me back");
             Assert.Equal(Msg.STATE_SENT, MessageDAO.getMessageContentBylocalmsgid(Alice, sent.local_msg_id).message_state);
 
-            start("bob", "bob-pass");
+            Backend.LogIn("bob", "bob-pass");
             Assert.True(GetOfflineMessage.getOfflineMessage(CylanexConfig.getDomainBean().restapi, Bob));
             Assert.Equal(1, MessageDAO.getMessageUnreadCount(Bob, Alice));
             Assert.Equal("Call me back", summary(Bob, Alice)[Summary.LAST_CONTENT]);
@@ -134,7 +126,7 @@ namespace EvsaNia.Tests
         [Fact]
         public void WebChatHistoryLoadsVisitorsAndMessagesWithoutDoubling()
         {
-            start();
+            Backend.LogIn();
             for (int i = 0; i < 2; i++)
             {
                 // As the home screen loads it at every start.

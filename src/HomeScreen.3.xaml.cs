@@ -262,75 +262,7 @@ namespace EvsaNia
                                 if ((bean.msg_type == MessageType.MSG_TYPE_TEXT) || (bean.msg_type == MessageType.MSG_TYPE_IMAGE)
                                     || (bean.msg_type == MessageType.MSG_TYPE_VOICE) || (bean.msg_type == MessageType.MSG_TYPE_FILE) || (bean.msg_type == MessageType.MSG_TYPE_VIDEO))
                                 {
-                                    CompanyUser user = ContactsDAO.getCompanyUserByUserId(CylanexConfig.getCurrentUserId(), bean.from_user_id);
-                                    MessageBean msgBean = new MessageBean();
-                                    msgBean.message_id = bean.local_msg_id.ToString();
-                                    msgBean.uuid = bean.uuid;
-                                    msgBean.message_content = bean.msg_content;
-                                    msgBean.message_state = SQLiteHelperUtils.MessageTable.STATE_RECEIVED;
-                                    msgBean.message_type = bean.msg_type;
-                                    msgBean.msg_source = bean.msg_source;
-                                    msgBean.opposite_user_id = bean.from_user_id;
-                                    msgBean.opposite_user_name = "";
-                                    msgBean.opposite_head_image = user != null ? user.head_image : "";
-                                    if (!string.IsNullOrEmpty(bean.file_name))
-                                    {
-                                        msgBean.attach_name = bean.from_user_id + ":" + bean.file_name;
-                                        if (!bean.msg_content.StartsWith("http"))
-                                        {
-                                            msgBean.message_content = MessageFileUtils.formatShareServerFileContent(bean.file_name, "");
-                                        }
-                                        msgBean.local_file_path = bean.file_name;
-                                    }
-                                    if (bean.msg_type == MessageType.MSG_TYPE_IMAGE)
-                                    {
-                                        msgBean.local_file_path = "";
-                                        msgBean.message_content = "";
-                                    }
-                                    msgBean.send_attach_name = "";
-                                    msgBean.create_time = bean.create_time;
-                                    msgBean.has_read = 0;
-                                    CylanexConstants.showLog("pjsip_onMessage 2 enter...");
-                                    MessageDAO.addMessageItem(CylanexConfig.getCurrentUserId(), msgBean);
-                                    CylanexConstants.showLog("pjsip_onMessage 2 exit...");
-                                    WhatsupBean whatsup = new WhatsupBean();
-                                    whatsup.update_time = bean.create_time;
-                                    whatsup.message_source = bean.msg_source;
-                                    whatsup.opposite_head_image = user != null ? user.head_image : "";
-                                    whatsup.opposite_user_id = bean.from_user_id;
-                                    whatsup.uuid = bean.uuid;
-                                    if (bean.msg_source == "web")
-                                    {
-                                        EchatInfo info = EchatDAO.getVistorInfoByCylanexId(bean.from_user_id);
-                                        whatsup.opposite_user_name = info != null ? info.displayname : bean.from_user_id;
-                                    }
-                                    else
-                                    {
-                                        whatsup.opposite_user_name = user != null ? user.display_name : bean.from_user_id;
-                                    }
-                                    whatsup.summary_type = SQLiteHelperUtils.WhatsUpSummaryTable.TYPE_MESSAGE;
-                                    whatsup.message_id = bean.local_msg_id.ToString();
-                                    if (bean.msg_type == MessageType.MSG_TYPE_TEXT)
-                                    {
-                                        whatsup.last_content = bean.msg_content;
-                                    }
-                                    else if (bean.msg_type == MessageType.MSG_TYPE_IMAGE)
-                                    {
-                                        whatsup.last_content = "cylanex_image";
-                                    }
-                                    else if (bean.msg_type == MessageType.MSG_TYPE_VOICE)
-                                    {
-                                        whatsup.last_content = "cylanex_voice";
-                                    }
-                                    else if (bean.msg_type == MessageType.MSG_TYPE_FILE)
-                                    {
-                                        whatsup.last_content = "cylanex_file";
-                                    }
-                                    else if (bean.msg_type == MessageType.MSG_TYPE_VIDEO)
-                                    {
-                                        whatsup.last_content = "cylanex_file";
-                                    }
-                                    
+                                    WhatsupBean whatsup = saveReceivedMessage(bean);
                                     Monitor.Enter(on_message_lock);
                                     webSocketBackgroundWorker.ReportProgress(PROGRESS_RECEIVE_USER_SOCKET_MESSAGE, whatsup);
                                     Monitor.Exit(on_message_lock);
@@ -345,6 +277,80 @@ namespace EvsaNia
                     autoResetEvent.WaitOne();
                 }
             }
+        }
+
+        // Stores a received one-to-one message and returns the whatsup entry that announces it.
+        private WhatsupBean saveReceivedMessage(MessageJSONBean bean)
+        {
+            CompanyUser user = ContactsDAO.getCompanyUserByUserId(CylanexConfig.getCurrentUserId(), bean.from_user_id);
+            MessageBean msgBean = new MessageBean();
+            msgBean.message_id = bean.local_msg_id.ToString();
+            msgBean.uuid = bean.uuid;
+            msgBean.message_content = bean.msg_content;
+            msgBean.message_state = SQLiteHelperUtils.MessageTable.STATE_RECEIVED;
+            msgBean.message_type = bean.msg_type;
+            msgBean.msg_source = bean.msg_source;
+            msgBean.opposite_user_id = bean.from_user_id;
+            msgBean.opposite_user_name = "";
+            msgBean.opposite_head_image = user != null ? user.head_image : "";
+            if (!string.IsNullOrEmpty(bean.file_name))
+            {
+                msgBean.attach_name = bean.from_user_id + ":" + bean.file_name;
+                if (!bean.msg_content.StartsWith("http"))
+                {
+                    msgBean.message_content = MessageFileUtils.formatShareServerFileContent(bean.file_name, "");
+                }
+                msgBean.local_file_path = bean.file_name;
+            }
+            if (bean.msg_type == MessageType.MSG_TYPE_IMAGE)
+            {
+                msgBean.local_file_path = "";
+                msgBean.message_content = "";
+            }
+            msgBean.send_attach_name = "";
+            msgBean.create_time = bean.create_time;
+            msgBean.has_read = 0;
+            CylanexConstants.showLog("pjsip_onMessage 2 enter...");
+            MessageDAO.addMessageItem(CylanexConfig.getCurrentUserId(), msgBean);
+            CylanexConstants.showLog("pjsip_onMessage 2 exit...");
+            WhatsupBean whatsup = new WhatsupBean();
+            whatsup.update_time = bean.create_time;
+            whatsup.message_source = bean.msg_source;
+            whatsup.opposite_head_image = user != null ? user.head_image : "";
+            whatsup.opposite_user_id = bean.from_user_id;
+            whatsup.uuid = bean.uuid;
+            if (bean.msg_source == "web")
+            {
+                EchatInfo info = EchatDAO.getVistorInfoByCylanexId(bean.from_user_id);
+                whatsup.opposite_user_name = info != null ? info.displayname : bean.from_user_id;
+            }
+            else
+            {
+                whatsup.opposite_user_name = user != null ? user.display_name : bean.from_user_id;
+            }
+            whatsup.summary_type = SQLiteHelperUtils.WhatsUpSummaryTable.TYPE_MESSAGE;
+            whatsup.message_id = bean.local_msg_id.ToString();
+            if (bean.msg_type == MessageType.MSG_TYPE_TEXT)
+            {
+                whatsup.last_content = bean.msg_content;
+            }
+            else if (bean.msg_type == MessageType.MSG_TYPE_IMAGE)
+            {
+                whatsup.last_content = "cylanex_image";
+            }
+            else if (bean.msg_type == MessageType.MSG_TYPE_VOICE)
+            {
+                whatsup.last_content = "cylanex_voice";
+            }
+            else if (bean.msg_type == MessageType.MSG_TYPE_FILE)
+            {
+                whatsup.last_content = "cylanex_file";
+            }
+            else if (bean.msg_type == MessageType.MSG_TYPE_VIDEO)
+            {
+                whatsup.last_content = "cylanex_file";
+            }
+            return whatsup;
         }
 
         private void webSocketBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)

@@ -413,50 +413,11 @@ namespace EvsaNia
                 return;
             }
 
-            string lastContent;
-            if (bean.msg_type == MessageType.MSG_TYPE_TEXT) lastContent = bean.msg_content;
-            else if (bean.msg_type == MessageType.MSG_TYPE_IMAGE) lastContent = WhatsupBean.LAST_CONTENT_FOR_IMAGE;
-            else if (bean.msg_type == MessageType.MSG_TYPE_VOICE) lastContent = WhatsupBean.LAST_CONTENT_FOR_VOICE;
-            else if (bean.msg_type == MessageType.MSG_TYPE_FILE || bean.msg_type == MessageType.MSG_TYPE_VIDEO) lastContent = WhatsupBean.LAST_CONTENT_FOR_FILE;
-            else return;
+            if (bean.msg_type != MessageType.MSG_TYPE_TEXT && bean.msg_type != MessageType.MSG_TYPE_IMAGE && bean.msg_type != MessageType.MSG_TYPE_VOICE
+                && bean.msg_type != MessageType.MSG_TYPE_FILE && bean.msg_type != MessageType.MSG_TYPE_VIDEO) return;
             // The same message may also come over the push channel; the first copy wins.
             if (mUserId == bean.from_user_id || MessageDAO.getMessagesBymsg_id(userId, bean.local_msg_id)) return;
-
-            CompanyUser user = ContactsDAO.getCompanyUserByUserId(userId, bean.from_user_id);
-            MessageBean msgBean = new MessageBean();
-            msgBean.message_id = bean.local_msg_id;
-            msgBean.uuid = bean.uuid;
-            msgBean.message_content = bean.msg_type == MessageType.MSG_TYPE_IMAGE ? "" : bean.msg_content;
-            msgBean.message_state = SQLiteHelperUtils.MessageTable.STATE_RECEIVED;
-            msgBean.message_type = bean.msg_type;
-            msgBean.msg_source = bean.msg_source;
-            msgBean.opposite_user_id = bean.from_user_id;
-            msgBean.opposite_user_name = "";
-            msgBean.opposite_head_image = user != null ? user.head_image : "";
-            msgBean.attach_name = "";
-            if (!string.IsNullOrEmpty(bean.file_name))
-            {
-                msgBean.attach_name = bean.from_user_id + ":" + bean.file_name;
-                if (!bean.msg_content.StartsWith("http")) msgBean.message_content = MessageFileUtils.formatShareServerFileContent(bean.file_name, "");
-                msgBean.local_file_path = bean.file_name;
-            }
-            if (bean.msg_type == MessageType.MSG_TYPE_IMAGE) msgBean.local_file_path = "";
-            msgBean.send_attach_name = "";
-            msgBean.create_time = bean.create_time;
-            msgBean.has_read = 0;
-            MessageDAO.addMessageItem(userId, msgBean);
-
-            WhatsupBean whatsup = new WhatsupBean();
-            whatsup.update_time = bean.create_time;
-            whatsup.message_source = bean.msg_source;
-            whatsup.opposite_head_image = msgBean.opposite_head_image;
-            whatsup.opposite_user_id = bean.from_user_id;
-            whatsup.opposite_user_name = user != null ? user.display_name : bean.from_user_id;
-            whatsup.uuid = bean.uuid;
-            whatsup.summary_type = SQLiteHelperUtils.WhatsUpSummaryTable.TYPE_MESSAGE;
-            whatsup.message_id = bean.local_msg_id;
-            whatsup.last_content = lastContent;
-            worker.ReportProgress(PROGRESS_RECEIVE_USER_MESSAGE, whatsup);
+            worker.ReportProgress(PROGRESS_RECEIVE_USER_MESSAGE, saveReceivedMessage(bean));
         }
 
         /// <summary>

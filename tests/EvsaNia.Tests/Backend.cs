@@ -28,6 +28,8 @@ namespace EvsaNia.Tests
                 RedirectStandardOutput = true,
             };
             process = Process.Start(info);
+            // The stand-in makes the push host's certificate at start-up.
+            System.Net.ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => true;
             string line;
             while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("ready")) { }
             new System.Threading.Thread(() => process.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using System.Net;
 using System.Threading;
 using EvsaNia.Conference;
 using EvsaNia.Messages;
@@ -16,12 +15,6 @@ namespace EvsaNia.Tests
     public class ConferenceTests
     {
         private const string Alice = "7881000001", Bob = "7881000002";
-
-        // The push host's certificate is made by the stand-in at start-up.
-        public ConferenceTests()
-        {
-            ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => true;
-        }
 
         private static ConferenceChatBean line(string group, string from, long time) => new ConferenceChatBean
         {

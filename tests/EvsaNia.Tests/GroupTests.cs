@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
 using EvsaNia.Messages;
 using EvsaNia.Sockets;
 using Xunit;
@@ -12,12 +11,6 @@ namespace EvsaNia.Tests
     public class GroupTests
     {
         private const string Alice = "7881000001", Bob = "7881000002";
-
-        // The push host's certificate is made by the stand-in at start-up.
-        public GroupTests()
-        {
-            ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => true;
-        }
 
         // As the group-chat creation screen: create on the server, then keep it with its summary.
         private static GroupBean create(string name, params string[] members)

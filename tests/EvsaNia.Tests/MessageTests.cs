@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using System.Net;
 using System.Security.Authentication;
 using EvsaNia.Contacts;
 using EvsaNia.domain;
@@ -21,12 +20,6 @@ namespace EvsaNia.Tests
     public class MessageTests
     {
         private const string Alice = "7881000001", Bob = "7881000002";
-
-        // The push host's certificate is made by the stand-in at start-up.
-        public MessageTests()
-        {
-            ServicePointManager.ServerCertificateValidationCallback = (s, c, chain, e) => true;
-        }
 
         // As MessageWindow.sendMessage: stored as INIT, posted as the push envelope, then marked SENT or ERROR.
         internal static MessageJSONBean send(string from, string to, string text)

@@ -547,6 +547,7 @@ namespace EvsaNia
 
         private void progress_socket_ConferenceInvite(Object o)
         {
+            progress_ConferenceInvite(o);
         }
 
         private void progress_socket_group_graffiti(Object o)
@@ -766,6 +767,7 @@ namespace EvsaNia
             UserInfo info = UserUtils.getTokenInfo(responseBody);
             if (info == null)
                 return;
+            CylanexConfig.setAccessToken(info.accessToken);
 
             string provisionBody = LoginAPI.getProvisionInfo(CylanexConfig.getDomainBean().restapi);
             ProvisionInfo mProvisionInfo = UserUtils.getProvisionInfo(provisionBody);

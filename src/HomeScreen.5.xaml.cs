@@ -137,9 +137,10 @@ namespace EvsaNia {
         private void startToSearch(string search) {
             CylanexConstants.showLog("[CYLANEX]HomeScreen:startToSearch...");
             mSearchText = search;
-            if (String.IsNullOrEmpty(search))
-                ContactsListBox.DataContext = mContactsData != null ? mContactsData : null;
-            else {
+            if (String.IsNullOrEmpty(search)) {
+                ContactsEmptyTextBlock.Text = TryFindResource("listbox_empty") as string;
+                fillContactList();
+            } else {
                 BackgroundWorker searchWorker = new BackgroundWorker();
                 searchWorker.WorkerReportsProgress = false;
                 searchWorker.WorkerSupportsCancellation = true;

@@ -144,6 +144,7 @@ namespace EvsaNia.Call {
                     bean.record_ms = jsonArray[i]["record_ms"].ToString();
                     bean.uuid = jsonArray[i]["uuid"].ToString();
                     bean.answer_time = jsonArray[i]["answer_time"].ToString();
+                    bean.fileurl = RecordBean.filename(bean.uri);
 
                     recordBeanList.Add(bean);
                 }

@@ -5,9 +5,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Threading;
+using EvsaNia.Contacts;
 using EvsaNia.Meeting;
+using EvsaNia.Messages;
 using EvsaNia.MouseKey;
 using EvsaNia.PJSIP;
+using EvsaNia.SqliteHelpers;
 using EvsaNia.Utils;
 using EvsaNia.Widgets;
 
@@ -99,6 +102,7 @@ namespace EvsaNia.Call
             {
                 CylanexConfig.removeMouseAndKeyboardHook(callId);
                 CylanexConfig.removeCallInfoByCallId(callId);
+                addMessageItem(CylanexConfig.getCurrentUserId(), info);
                 if (info.is_remote_monitor) closeMonitorControlWindow();
                 List<MultiCallInfo> list = CylanexConfig.getMultiCallInfoList();
                 if (list == null || list.Count == 0)
@@ -179,6 +183,28 @@ namespace EvsaNia.Call
             }
         }
 
+        /// <summary>
+        /// The call history row of an ended call: incoming or outgoing, voice or video, with its duration.
+        /// </summary>
+        internal static void addMessageItem(string userId, MultiCallInfo info)
+        {
+            MessageBean messageItem = new MessageBean();
+            messageItem.message_state = info.isIncoming ? SQLiteHelperUtils.MessageTable.STATE_RECEIVED : SQLiteHelperUtils.MessageTable.STATE_SENT;
+            messageItem.message_type = info.isIncoming ? (info.has_video ? MessageType.MSG_VIDEO_CALL_IN : MessageType.MSG_VOICE_CALL_IN)
+                : (info.has_video ? MessageType.MSG_VIDEO_CALL_OUT : MessageType.MSG_VOICE_CALL_OUT);
+            CompanyUser user = ContactsDAO.getCompanyUserByUserId(userId, info.opposite_user_id);
+            messageItem.opposite_user_id = info.opposite_user_id;
+            messageItem.opposite_user_name = user != null ? user.display_name : info.opposite_user_id;
+            messageItem.opposite_head_image = user != null ? user.head_image : "";
+            messageItem.attach_name = "";
+            messageItem.has_read = 1;
+            messageItem.has_video = info.has_video ? 1 : 0;
+            messageItem.create_time = MessageUtils.getNetDatetime();
+            messageItem.message_content = SecondsConvertToString.ConvertToString(info.start_time > 0 ? (messageItem.create_time - info.start_time) / 10000000 : 0);
+            messageItem.message_id = messageItem.create_time.ToString();
+            MessageDAO.addMessageItem(userId, messageItem);
+        }
+
         private void closeMonitorControlWindow()
         {
             if (mMonitorControlWindow == null) return;
@@ -197,6 +223,7 @@ namespace EvsaNia.Call
                 {
                     hangupMuitiCallByCallId(info.call_id);
                     CylanexConfig.removeMouseAndKeyboardHook(info.call_id);
+                    addMessageItem(CylanexConfig.getCurrentUserId(), info);
                 }
             }
             CylanexConfig.clearMultiCallInfo();

@@ -399,7 +399,7 @@ namespace EvsaNia.Contacts
                         if (retString.Equals(ContactsUtils.RET_UPLOAD_HEADIMAGE))
                         {
                             MainHeadPhotoView.DataContext = new HeadImageModel(openfiledialog.FileName);
-                            this.uploadevent(openfiledialog.FileName);
+                            this.uploadevent?.Invoke(openfiledialog.FileName);
                         }
                         else
                         {

@@ -383,7 +383,7 @@ namespace EvsaNia.Contacts
             }
 
 
-            updateUserInfohandler();
+            updateUserInfohandler?.Invoke();
             this.Close();
         }
     }

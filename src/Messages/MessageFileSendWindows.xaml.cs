@@ -283,6 +283,7 @@ namespace EvsaNia.Messages
             jsonBean.is_group_conference = false;
             jsonBean.to_user_id = this.mOppositeUserId;
             jsonBean.file_name = messageFileBean.file_server_name;
+            jsonBean.from_user_id = this.mUserId;
             jsonBean.create_time = messageBean.create_time;
             jsonBean.type = MessageType.MSG_TYPE_FRIEND;
             String jsonContent = String.Empty;

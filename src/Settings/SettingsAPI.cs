@@ -359,16 +359,9 @@ namespace EvsaNia.Settings
                     Encoding encoding = Encoding.GetEncoding("utf-8");
                     HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getVoicemailFileUrl(restapi, Id));
                     Stream streamReceive = response.GetResponseStream();
-                    StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                    string retString = streamReader.ReadToEnd();
-                    if (retString != null)
-                    {
-                        FileStream fs = new FileStream(FileUtils.getVoiceFileUrl(vm_file), FileMode.Create);
-                        StreamWriter sw = new StreamWriter(fs);
-                        sw.Write(retString);
-                        sw.Close();
-                    }
-                    streamReader.Close();
+                    FileStream fs = new FileStream(FileUtils.getVoiceFileUrl(vm_file), FileMode.Create);
+                    streamReceive.CopyTo(fs);
+                    fs.Close();
                     streamReceive.Close();
 
                 }

@@ -322,6 +322,8 @@ namespace EvsaNia.user
 
                         String isCcAgent = dataTable.Rows[0][SQLiteHelperUtils.UserInfoTable.IS_CC_AGENT].ToString();
                         info.is_cc_agent = isCcAgent == "" ? 0 : int.Parse(isCcAgent);
+                        String isCrmMember = dataTable.Rows[0][SQLiteHelperUtils.UserInfoTable.CRM_PROJECT_MEMBER].ToString();
+                        info.is_crm_project_member = isCrmMember == "" ? 0 : int.Parse(isCrmMember);
                             
                     }
                 }

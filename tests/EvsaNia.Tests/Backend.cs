@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using EvsaNia.domain;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.SqliteHelpers.DataAccess;
@@ -52,6 +54,16 @@ namespace EvsaNia.Tests
             CylanexConfig.setCurrentUserId(userId);
             CylanexConfig.setDomainBean(DomainDAO.getDomainBean(userId));
             return userId;
+        }
+
+        /// <summary>Runs a window's own handler without showing the window (WPF can't run here), with the fields
+        /// that its constructor would have set.</summary>
+        public static void RunHandler(Type window, string handler, object[] args, params (string Field, object Value)[] fields)
+        {
+            const BindingFlags own = BindingFlags.NonPublic | BindingFlags.Instance;
+            object target = FormatterServices.GetUninitializedObject(window);
+            foreach (var field in fields) window.GetField(field.Field, own).SetValue(target, field.Value);
+            window.GetMethod(handler, own).Invoke(target, args);
         }
     }
 

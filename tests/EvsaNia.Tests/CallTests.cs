@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using EvsaNia.AudioRecord;
 using EvsaNia.Call;
 using EvsaNia.Contacts;
 using EvsaNia.Messages;
@@ -51,6 +52,9 @@ namespace EvsaNia.Tests
             string userId = Backend.LogIn();
             string newphp = CylanexConfig.getDomainBean().new_php_restapi;
             string phone = "1560" + DateTime.Now.Ticks % 10000000;
+            // The home screen opens the contact and ticket screen on an incoming call for CRM project members only.
+            Assert.True(GetUserInfo.getUserInfo(CylanexConfig.getDomainBean().php_restapi, userId));
+            Assert.Equal(1, UserDAO.getUserInfoByUserId(userId).is_crm_project_member);
 
             hscontact unknown = CallAPI.getContactAndTickets(newphp, phone);
             Assert.True(string.IsNullOrEmpty(unknown.email) && unknown.tickets.Count == 0);
@@ -83,6 +87,8 @@ namespace EvsaNia.Tests
 
             var records = CallControlAPI.getRecordInfo(restapi, "call-a1");
             Assert.EndsWith(records.Last().uuid + ".wav", records.Last().uri);
+            // The list item plays the file under the name it downloads the uri to.
+            Assert.Equal(RecordBean.filename(records.Last().uri), records.Last().fileurl);
             Assert.Equal(records.Count, SettingsAPI.getCallRecordInfoByUrl(restapi, userId).Single().record_count);
             Assert.Null(CallControlAPI.getRecordInfo(restapi, "call-none"));
         }
@@ -153,17 +159,25 @@ namespace EvsaNia.Tests
             long now = MessageUtils.getNetDatetime();
             addMissedCall(userId, "7881000002", false, now - 10);
             addMissedCall(userId, "15500000003", true, now);
+            // Calls ended on the in-call screen: one placed and one answered.
+            MultiCallScreen.addMessageItem(userId, new MultiCallInfo { opposite_user_id = "7881000003", start_time = DateTime.Now.AddSeconds(-75).ToFileTime() });
+            MultiCallScreen.addMessageItem(userId, new MultiCallInfo { opposite_user_id = "7881000004", isIncoming = true, has_video = true });
             MessageDAO.addMessageItem(userId, new MessageBean { message_id = "chat-1", message_type = MessageType.MSG_TYPE_TEXT,
                 message_content = "hi", opposite_user_id = "7881000002", opposite_user_name = "", opposite_head_image = "", create_time = now + 10 });
 
             DataTable history = MessageDAO.getCallMessageContentDataTable(userId);
-            Assert.Equal(new[] { "15500000003", "7881000002" }, history.Rows.Cast<DataRow>().Select(r => r[Msg.OPPOSITE_USER_ID].ToString()));
+            Assert.Equal(new[] { "7881000004", "7881000003", "15500000003", "7881000002" }, history.Rows.Cast<DataRow>().Select(r => r[Msg.OPPOSITE_USER_ID].ToString()));
+            Assert.Equal(new[] { MessageType.MSG_VIDEO_CALL_IN, MessageType.MSG_VOICE_CALL_OUT },
+                history.Rows.Cast<DataRow>().Take(2).Select(r => int.Parse(r[Msg.MESSAGE_TYPE].ToString())));
+            Assert.Equal(new[] { "00:00", "01:15" }, history.Rows.Cast<DataRow>().Take(2).Select(r => r[Msg.MESSAGE_CONTENT].ToString()));
+            Assert.Equal("Carol Wu", history.Rows[1][Msg.OPPOSITE_USER_NAME]);
             Assert.Equal("7881000002", MessageDAO.SearchHistory(userId, "BOB").Rows.Cast<DataRow>().Single()[Msg.OPPOSITE_USER_ID]);
             Assert.Equal("15500000003", MessageDAO.SearchHistory(userId, "5500").Rows.Cast<DataRow>().Single()[Msg.OPPOSITE_USER_ID]);
 
             // The list's menu deletes the selected rows, or every call record; chat messages stay.
             MessageDAO.removeMessageItem(userId, int.Parse(history.Rows[0][SQLiteHelperUtils.ID].ToString()));
-            Assert.Equal("7881000002", MessageDAO.getCallMessageContentDataTable(userId).Rows.Cast<DataRow>().Single()[Msg.OPPOSITE_USER_ID]);
+            Assert.Equal(new[] { "7881000003", "15500000003", "7881000002" },
+                MessageDAO.getCallMessageContentDataTable(userId).Rows.Cast<DataRow>().Select(r => r[Msg.OPPOSITE_USER_ID].ToString()));
             MessageDAO.removeCallMessages(userId);
             Assert.Empty(MessageDAO.getCallMessageContentDataTable(userId).Rows);
             Assert.True(MessageDAO.getMessagesBymsg_id(userId, "chat-1"));

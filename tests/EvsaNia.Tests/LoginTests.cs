@@ -97,22 +97,18 @@ namespace EvsaNia.Tests
         }
 
         [Fact]
-        public void ReloginRefreshesTokenAndProvisioningFromTheStoredPassword()
+        public void ReloginTakesTheNewTokenForTheRequestsThatFollow()
         {
             string alice = Backend.LogIn();
-            string restapi = DomainDAO.getDomainBean(alice).restapi;
-            string oldToken = UserDAO.getUserInfoByUserId(alice).accessToken;
+            string oldToken = CylanexConfig.getAccessToken();
 
-            // The home screen's re-login: stored id and password, new token, new provisioning.
-            UserInfo token = UserUtils.getTokenInfo(LoginAPI.login(alice, UserDAO.getUserInfoByUserId(alice).userPassword, restapi));
-            Assert.NotNull(token);
-            ProvisionInfo provision = UserUtils.getProvisionInfo(LoginAPI.getProvisionInfo(restapi));
-            provision.sip_proxies_host0 = "10.0.0.2"; // as when the account has moved to another proxy
-            Assert.True(UserDAO.updateUserToken(alice, token.accessToken, token.refreshToken));
-            UserDAO.saveProvision(provision);
+            // The home screen's re-login (network state clicked): stored id and password, new token, new provisioning.
+            Backend.RunHandler(typeof(HomeScreen), "mReloginBackgroundWorker_DoWork", new object[] { null, null });
 
-            Assert.NotEqual(oldToken, UserDAO.getUserInfoByUserId(alice).accessToken);
-            Assert.Equal("10.0.0.2", UserDAO.getProvisionInfo(alice).sip_proxies_host0);
+            string newToken = UserDAO.getUserInfoByUserId(alice).accessToken;
+            Assert.NotEqual(oldToken, newToken);
+            Assert.Equal(newToken, CylanexConfig.getAccessToken());
+            Assert.Equal("sip-alice", UserUtils.getProvisionInfo(LoginAPI.getProvisionInfo(DomainDAO.getDomainBean(alice).restapi)).sip_passwd);
         }
 
         [Fact]

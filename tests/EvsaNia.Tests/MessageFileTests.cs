@@ -1,9 +1,12 @@
+using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using EvsaNia.http;
 using EvsaNia.Messages;
 using EvsaNia.Utils;
+using EvsaNia.user;
 using Xunit;
 
 namespace EvsaNia.Tests
@@ -54,6 +57,27 @@ namespace EvsaNia.Tests
 
             WebException noToken = Assert.Throws<WebException>(() => new WebClient().DownloadData(MessageUtils.getMsgFileServerUrl(Alice, file)));
             Assert.Equal(HttpStatusCode.Forbidden, ((HttpWebResponse)noToken.Response).StatusCode);
+        }
+
+        // The file send window once its upload is done: the chat row, then the envelope, kept for bob while he is away.
+        [Fact]
+        public void FileSentInAChatReachesTheReceiverFromItsSender()
+        {
+            Backend.LogIn();
+            string file = MessageUtils.createMessageFileName("pdf");
+            send(file, MessageType.MSG_TYPE_FILE, "minutes");
+            Backend.RunHandler(typeof(MessageFileSendWindow), "progress_Send_Completed",
+                new object[] { new MessageFileBean { file_name = "minutes.pdf", file_size = "7", file_server_name = file, file_path = "minutes.pdf" } },
+                ("mUserId", Alice), ("mOppositeUserId", "7881000002"), ("mProvisionInfo", UserDAO.getProvisionInfo(Alice)));
+
+            Backend.LogIn("bob", "bob-pass");
+            Assert.True(GetOfflineMessage.getOfflineMessage(CylanexConfig.getDomainBean().restapi, "7881000002"));
+            var chat = new ObservableCollection<MessageBean>();
+            MessageDAO.getMessageContentDataTable(ref chat, "7881000002", "", Alice, 50);
+            MessageBean got = chat.Single();
+            Assert.Equal(MessageType.MSG_TYPE_FILE, got.message_type);
+            Assert.Equal(MessageFileUtils.formatShareServerFileContent("minutes.pdf", "7"), got.message_content);
+            Assert.Equal(Alice + ":" + file, got.attach_name);
         }
     }
 }

@@ -4,4 +4,7 @@ namespace System.Windows
     public static Application Current { get { return null; } }
     public object TryFindResource(object resourceKey) { return null; }
   }
+  public partial class Window {
+    public void Close() { }
+  }
 }

@@ -57,7 +57,7 @@ public static class MeetingRoutes
                 var k = new JsonObject
                 {
                     ["id"] = id, ["user_id"] = Store.Str(a, "id", (store.Accounts.IndexOf(a) + 1).ToString()), ["org_id"] = Store.Str(a, "org_id", "1"),
-                    ["cylanex_id"] = r.User, ["meeting_key"] = (80000000 + id).ToString(), ["desc"] = r.Form["desc"],
+                    ["cylanex_id"] = r.User, ["meeting_key"] = (800000000 + id).ToString(), ["desc"] = r.Form["desc"],
                     ["priority"] = r.Form.GetValueOrDefault("priority", "5"), ["create_time"] = Now(),
                     ["started"] = false, ["participants"] = new JsonArray(),
                 };

@@ -30,7 +30,7 @@ public static class CallRoutes
     {
         ["id"] = list.IndexOf(c) + 1,
         ["org_id"] = int.Parse(Store.Str(account, "org_id", "1")),
-        ["group_id"] = int.Parse(Store.Str(account, "group_id", "0")),
+        ["group_id"] = int.Parse(store.GroupId(account)),
         ["user_id"] = int.Parse(store.ContactId(account)),
         ["company_name"] = Store.Str(c, "company_name"),
         ["name"] = Store.Str(c, "name"),

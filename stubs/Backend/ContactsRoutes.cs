@@ -33,7 +33,7 @@ public static class ContactsRoutes
                     ["department"] = Store.Str(a, "department"),
                     ["headimage"] = Store.Str(a, "headimage"),
                     ["title"] = Store.Str(a, "title"),
-                    ["group_id"] = Store.Str(a, "group_id", "0"),
+                    ["group_id"] = store.GroupId(a),
                     ["contactinfo"] = new JsonObject
                     {
                         ["Email"] = new JsonArray(new JsonObject { ["emailLabel"] = "email", ["emailAddress"] = Store.Str(a, "email") }),

@@ -85,7 +85,7 @@ public static class LoginRoutes
                 ["displayname"] = Store.Str(a, "displayname"),
                 ["org_id"] = Store.Str(a, "org_id", "1"),
                 ["userid"] = id,
-                ["group_id"] = Store.Str(a, "group_id", "0"),
+                ["group_id"] = store.GroupId(a),
                 ["is_cc_agent"] = Store.Str(a, "is_cc_agent", "0"),
                 ["headimage"] = Store.Str(a, "headimage"),
                 ["acfp_flag"] = Store.Str(a, "acfp_flag", "0"),

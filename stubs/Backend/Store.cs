@@ -50,6 +50,10 @@ public class Store
     public IEnumerable<JsonObject> Colleagues(JsonObject account) =>
         Accounts.Where(a => Str(a, "org_id", "1") == Str(account, "org_id", "1"));
 
+    /// <summary>The account's company group: its "group_id", else the group listing it as a member, else -1 (in no group).</summary>
+    public string GroupId(JsonObject account) => Str(account, "group_id", Groups
+        .FirstOrDefault(g => g["members"]?.AsArray().Any(m => m!.ToString() == Str(account, "cylanex_id")) == true) is JsonObject g ? Str(g, "id") : "-1");
+
     public JsonObject Developer(string key) => Developers.FirstOrDefault(d => Str(d, "developer_key") == key);
 
     /// <summary>Adds an account with the next free id and a random password.</summary>

@@ -2,9 +2,9 @@
  * Stand-in for ezpjsipwrapper, the native SIP/media engine that the client drives through
  * PJSIPFunc. The real engine is a device library that can't be had here, so this file only
  * exports every function PJSIPFunc imports, with the same C signature, and does no SIP or media
- * work: set-up and control calls succeed (0), call attempts fail (-1, no call), device counts are
- * 0, names are empty and the notify callback is kept but never called, as nothing happens on the
- * network. printLog is real: it appends each line to the file named by EZPJSIPWRAPPER_LOG, else
+ * work: set-up and control calls succeed (0), a call attempt to a number gets a new call id as the
+ * engine's would (-1 without a number), device counts are 0, names are empty and the notify
+ * callback is kept but never called, as nothing happens on the network. printLog is real: it appends each line to the file named by EZPJSIPWRAPPER_LOG, else
  * to ezpjsipwrapper.log in the folder given to setLogDir, else in the current folder.
  *
  * Build: gcc -shared -fPIC -o libezpjsipwrapper.so ezpjsipwrapper.c
@@ -26,11 +26,15 @@ typedef void (*sip_sdl_callback)(int type, int data1, int data2);
 static sip_stack_callback notify_callback;
 static sip_sdl_callback sdl_callback;
 static char log_dir[1024];
+static int next_call_id;
 
 /* Returned strings are freed by the caller's marshaller, so each one is a fresh heap copy. */
 static char *empty_string(void) { return strdup(""); }
 
 static void clear_buf(char *buf) { if (buf) buf[0] = '\0'; }
+
+/* The id of a new outgoing call; the app places calls from one worker thread. */
+static int new_call(const char *callnumber) { return callnumber && *callnumber ? next_call_id++ : -1; }
 
 static const char *log_path(char *buf, size_t size)
 {
@@ -67,11 +71,11 @@ EXPORT int setuaversion(const char *version_string) { return 0; }
 EXPORT int resetcodec(void) { return 0; }
 EXPORT int setcodec(const char *codec, int priority) { return 0; }
 EXPORT int teardownuac(void) { return 0; }
-EXPORT int makecall(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo) { return -1; }
-EXPORT int makecall2(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, int natType) { return -1; }
-EXPORT int makecall3(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, int natType, const char *conf_number) { return -1; }
-EXPORT int makecallwithheader(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, const char *headername, const char *headervalue) { return -1; }
-EXPORT int makecallwithheader2(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, const char *headername, const char *headervalue, int remotenattype) { return -1; }
+EXPORT int makecall(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo) { return new_call(callnumber); }
+EXPORT int makecall2(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, int natType) { return new_call(callnumber); }
+EXPORT int makecall3(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, int natType, const char *conf_number) { return new_call(callnumber); }
+EXPORT int makecallwithheader(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, const char *headername, const char *headervalue) { return new_call(callnumber); }
+EXPORT int makecallwithheader2(const char *callnumber, const char *loaclnumber, const char *domain, int hasvideo, const char *headername, const char *headervalue, int remotenattype) { return new_call(callnumber); }
 EXPORT int transfercall(int callid, const char *callnumber, const char *domain) { return 0; }
 EXPORT int hangcall(int callId, int hasvideo) { return 0; }
 EXPORT int dialdtmf(int callId, const char *sdtmfstr) { return 0; }
@@ -170,8 +174,8 @@ EXPORT void set_audio_only_meeting(int audio_only) { }
 EXPORT int show_preview_window(void) { return 0; }
 EXPORT int hide_preview_window(void) { return 0; }
 EXPORT void set_sdl_parent_window(int hwnd) { }
-EXPORT int makecall4(const char *callnumber, const char *localnumber, const char *domain, int hasvideo, int remoteNatType, const char *conf_number, int account_id) { return -1; }
-EXPORT int makecallwithheader4(const char *callnumber, const char *localnumber, const char *domain, int hasvideo, const char *headerName, const char *headerValue, int remoteNatType, const char *conf_number, int account_id) { return -1; }
+EXPORT int makecall4(const char *callnumber, const char *localnumber, const char *domain, int hasvideo, int remoteNatType, const char *conf_number, int account_id) { return new_call(callnumber); }
+EXPORT int makecallwithheader4(const char *callnumber, const char *localnumber, const char *domain, int hasvideo, const char *headerName, const char *headerValue, int remoteNatType, const char *conf_number, int account_id) { return new_call(callnumber); }
 EXPORT int clear_snd_acc_info(void) { return 0; }
 EXPORT int set_second_acc_info(int accountid, const char *username, const char *password, const char *domain, const char *proxy, int useproxy, const char *sipauthid, const char *transport, const char *port, const char *instanceid, int disabled) { return 0; }
 EXPORT int add_secondary_acc(void) { return 0; }

@@ -53,6 +53,7 @@ public static class FileRoutes
         }
         Console.WriteLine($"{ctx.Request.HttpMethod} {path} -> {status}");
         ctx.Response.StatusCode = status;
+        ctx.Response.ContentLength64 = data?.Length ?? 0;
         if (data != null) ctx.Response.OutputStream.Write(data);
         ctx.Response.Close();
     }

@@ -314,6 +314,7 @@ public static class MeetingRoutes
                 }
                 Console.WriteLine($"GET {path} -> {status}");
                 ctx.Response.StatusCode = status;
+                ctx.Response.ContentLength64 = data?.Length ?? 0;
                 if (data != null) ctx.Response.OutputStream.Write(data);
                 ctx.Response.Close();
             }

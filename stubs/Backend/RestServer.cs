@@ -6,8 +6,11 @@ using System.Web;
 
 namespace Backend;
 
-/// <summary>What a handler gets: the path match, the form or JSON body, and the account whose token came along.</summary>
-public record Request(Match Path, Dictionary<string, string> Form, string Body, string User);
+/// <summary>What a handler gets: the path match, the form or JSON body (and its raw bytes), and the account whose token came along.</summary>
+public record Request(Match Path, Dictionary<string, string> Form, string Body, string User, byte[] Data);
+
+/// <summary>A reply that is a file, not JSON: its bytes and content type.</summary>
+public record FileReply(byte[] Data, string Type = "application/octet-stream");
 
 /// <summary>The REST endpoints, one route each: method, path pattern, whether a token is needed, handler.</summary>
 public class RestServer
@@ -15,7 +18,7 @@ public class RestServer
     private readonly Store store;
     private readonly PushServer push;
     private readonly HttpListener listener = new();
-    private readonly List<(string Method, Regex Path, bool Auth, Func<Request, (int, JsonNode)> Handle)> routes = new();
+    private readonly List<(string Method, Regex Path, bool Auth, Func<Request, (int, object)> Handle)> routes = new();
 
     public RestServer(Store store, PushServer push, int port)
     {
@@ -33,7 +36,35 @@ public class RestServer
     }
 
     public void Route(string method, string pattern, bool auth, Func<Request, (int, JsonNode)> handle) =>
-        routes.Add((method, new Regex("^" + pattern + "$"), auth, handle));
+        routes.Add((method, new Regex("^" + pattern + "$"), auth, r => handle(r)));
+
+    /// <summary>A route that answers with a file, or with the status alone and a JSON error when there is none.</summary>
+    public void File(string method, string pattern, bool auth, Func<Request, (int, FileReply)> handle) =>
+        routes.Add((method, new Regex("^" + pattern + "$"), auth, r =>
+        {
+            var (status, file) = handle(r);
+            return file != null ? (status, file) : (status, new JsonObject { ["status"] = "error", ["message"] = "no such file" });
+        }));
+
+    /// <summary>The parts of a multipart body by name: the file name (null for a plain field) and the bytes.</summary>
+    public static Dictionary<string, (string File, byte[] Data)> Parts(byte[] body)
+    {
+        // Latin-1 maps each byte to one char, so a part comes back byte for byte.
+        string text = Encoding.Latin1.GetString(body);
+        var parts = new Dictionary<string, (string, byte[])>();
+        int eol = text.IndexOf("\r\n");
+        if (eol <= 0) return parts;
+        foreach (string part in text.Split(text.Substring(0, eol)))
+        {
+            int split = part.IndexOf("\r\n\r\n");
+            if (split < 0 || part.Length < split + 6) continue;
+            var name = Regex.Match(part.Substring(0, split), "; name=\"([^\"]*)\"(?:; filename=\"([^\"]*)\")?");
+            if (name.Success)
+                parts[name.Groups[1].Value] = (name.Groups[2].Success ? name.Groups[2].Value : null,
+                    Encoding.Latin1.GetBytes(part.Substring(split + 4, part.Length - split - 6)));
+        }
+        return parts;
+    }
 
     public void Start()
     {
@@ -51,11 +82,13 @@ public class RestServer
     private void Serve(HttpListenerContext ctx)
     {
         int status = 404;
-        JsonNode reply = new JsonObject { ["status"] = "error", ["message"] = "no such endpoint" };
+        object reply = new JsonObject { ["status"] = "error", ["message"] = "no such endpoint" };
         try
         {
             string path = ctx.Request.Url!.AbsolutePath.TrimStart('/');
-            string body = new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd();
+            var data = new MemoryStream();
+            ctx.Request.InputStream.CopyTo(data);
+            string body = Encoding.UTF8.GetString(data.ToArray());
             foreach (var route in routes)
             {
                 var m = route.Path.Match(path);
@@ -70,7 +103,7 @@ public class RestServer
                 // A GET's query string comes as its form.
                 var form = ctx.Request.HttpMethod == "GET" ? ParseForm("application/x-www-form-urlencoded", ctx.Request.Url.Query.TrimStart('?'))
                     : ParseForm(ctx.Request.ContentType, body);
-                (status, reply) = route.Handle(new Request(m, form, body, user));
+                (status, reply) = route.Handle(new Request(m, form, body, user, data.ToArray()));
                 break;
             }
         }
@@ -79,9 +112,10 @@ public class RestServer
             (status, reply) = (500, new JsonObject { ["status"] = "error", ["message"] = e.Message });
         }
         Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url!.AbsolutePath} -> {status}");
-        byte[] bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
+        var file = reply as FileReply;
+        byte[] bytes = file?.Data ?? Encoding.UTF8.GetBytes(((JsonNode)reply).ToJsonString());
         ctx.Response.StatusCode = status;
-        ctx.Response.ContentType = "application/json; charset=utf-8";
+        ctx.Response.ContentType = file?.Type ?? "application/json; charset=utf-8";
         ctx.Response.ContentLength64 = bytes.Length;
         ctx.Response.OutputStream.Write(bytes);
         ctx.Response.Close();

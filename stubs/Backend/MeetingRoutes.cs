@@ -7,7 +7,7 @@ namespace Backend;
 
 /// <summary>
 /// Meeting keys and meetings, temporary meeting users, alarm videos and their object store, monitor boxes,
-/// remote-control devices, documents, the client release and the footer ("client_releases", "app_footer" in the accounts file). Raw files (documents, alarm video
+/// remote-control devices, documents, the client release with its installer and the footer ("client_releases", "app_footer" in the accounts file). Raw files (documents, alarm video
 /// objects) are served by a listener of its own on longer prefixes of the same port.
 /// </summary>
 public static class MeetingRoutes
@@ -267,12 +267,21 @@ public static class MeetingRoutes
             return Ok(new JsonObject { ["code"] = 1 });
         });
 
-        // The releases listed under "client_releases" in the accounts file, by os type.
+        // The releases listed under "client_releases" in the accounts file, by os type, without the installer's content.
         rest.Route("GET", "api/GetAppVersion2/(\\d+)/0", false, r =>
         {
-            var release = File("client_releases")[r.Path.Groups[1].Value];
+            var release = File("client_releases")[r.Path.Groups[1].Value]?.DeepClone().AsObject();
+            release?.Remove("installer");
             return (200, new JsonObject { ["response"] = release == null ? new JsonObject { ["status"] = "error" }
-                : new JsonObject { ["status"] = "ok", ["clients"] = release.DeepClone() } });
+                : new JsonObject { ["status"] = "ok", ["clients"] = release } });
+        });
+
+        // The installer ("installer", its content) of the release whose download_url or backup_download_url names the file.
+        rest.File("GET", "download/([^/]+)", false, r =>
+        {
+            var release = File("client_releases").Select(c => c.Value as JsonObject).FirstOrDefault(c => c?["installer"] != null
+                && new[] { "download_url", "backup_download_url" }.Any(u => Store.Str(c, u).EndsWith("/download/" + r.Path.Groups[1].Value)));
+            return release == null ? (404, null) : (200, new FileReply(Encoding.UTF8.GetBytes(Store.Str(release, "installer"))));
         });
 
         rest.Route("POST", "newphp/rest/app/basic/client/getAppFooterInfo", false, r => Ok(new JsonObject { ["results"] = File("app_footer").DeepClone() }));

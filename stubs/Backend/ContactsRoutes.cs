@@ -1,13 +1,16 @@
 using System.Collections.Concurrent;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace Backend;
 
-/// <summary>The company directory, phone presence, self-edited profile and secondary SIP accounts.</summary>
+/// <summary>The company directory, phone presence, self-edited profile and photo, and secondary SIP accounts.</summary>
 public static class ContactsRoutes
 {
     private static readonly ConcurrentDictionary<string, List<JsonObject>> secondary = new();
-    private static int nextAccountId;
+    // Uploaded photos by their path under the web root, which becomes the account's "headimage".
+    private static readonly ConcurrentDictionary<string, byte[]> photos = new();
+    private static int nextAccountId, nextPhoto;
 
     private static JsonObject Ok(JsonObject o = null) { o ??= new JsonObject(); o["status"] = "ok"; return o; }
     private static (int, JsonNode) Error(string message) => (200, new JsonObject { ["status"] = "error", ["message"] = message });
@@ -91,6 +94,25 @@ public static class ContactsRoutes
                 if (r.Form.TryGetValue(field, out var value)) a[key] = value;
             return (200, Ok());
         });
+
+        // Multipart without a token: "cylanex_id" and the image in "myfile"; the app compares the reply text.
+        rest.Raw("POST", "php/UpdateHeadImage", false, r =>
+        {
+            var parts = RestServer.Parts(r.Data);
+            var a = parts.TryGetValue("cylanex_id", out var id) ? store.ById(Encoding.UTF8.GetString(id.Data)) : null;
+            var file = parts.GetValueOrDefault("myfile");
+            bool ok = a != null && file.File != null && file.Data.Length > 0;
+            if (ok)
+            {
+                string path = "headimages/" + Store.Str(a, "cylanex_id") + "/" + Interlocked.Increment(ref nextPhoto) + Path.GetExtension(file.File);
+                photos[path] = file.Data;
+                a["headimage"] = path;
+            }
+            return (200, new RawReply(Encoding.UTF8.GetBytes(ok ? "\nfile upload successful\uFF01" : "\nfile upload failed"), "text/plain; charset=utf-8"));
+        });
+
+        rest.Raw("GET", @"headimages/\w+/\w+(\.\w+)?", false, r =>
+            photos.TryGetValue(r.Path.Value, out var data) ? (200, new RawReply(data)) : (404, null));
 
         rest.Route("POST", "newphp/rest/app/token/user/addUserSecondary", true, r =>
         {

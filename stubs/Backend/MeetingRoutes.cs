@@ -277,11 +277,11 @@ public static class MeetingRoutes
         });
 
         // The installer ("installer", its content) of the release whose download_url or backup_download_url names the file.
-        rest.File("GET", "download/([^/]+)", false, r =>
+        rest.Raw("GET", "download/([^/]+)", false, r =>
         {
             var release = File("client_releases").Select(c => c.Value as JsonObject).FirstOrDefault(c => c?["installer"] != null
                 && new[] { "download_url", "backup_download_url" }.Any(u => Store.Str(c, u).EndsWith("/download/" + r.Path.Groups[1].Value)));
-            return release == null ? (404, null) : (200, new FileReply(Encoding.UTF8.GetBytes(Store.Str(release, "installer"))));
+            return release == null ? (404, null) : (200, new RawReply(Encoding.UTF8.GetBytes(Store.Str(release, "installer"))));
         });
 
         rest.Route("POST", "newphp/rest/app/basic/client/getAppFooterInfo", false, r => Ok(new JsonObject { ["results"] = File("app_footer").DeepClone() }));

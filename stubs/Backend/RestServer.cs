@@ -9,8 +9,8 @@ namespace Backend;
 /// <summary>What a handler gets: the path match, the form or JSON body (and its raw bytes), and the account whose token came along.</summary>
 public record Request(Match Path, Dictionary<string, string> Form, string Body, string User, byte[] Data);
 
-/// <summary>A reply that is a file, not JSON: its bytes and content type.</summary>
-public record FileReply(byte[] Data, string Type = "application/octet-stream");
+/// <summary>A reply that is not JSON (a file, a page, a line of text): its bytes and content type.</summary>
+public record RawReply(byte[] Data, string Type = "application/octet-stream");
 
 /// <summary>The REST endpoints, one route each: method, path pattern, whether a token is needed, handler.</summary>
 public class RestServer
@@ -38,12 +38,12 @@ public class RestServer
     public void Route(string method, string pattern, bool auth, Func<Request, (int, JsonNode)> handle) =>
         routes.Add((method, new Regex("^" + pattern + "$"), auth, r => handle(r)));
 
-    /// <summary>A route that answers with a file, or with the status alone and a JSON error when there is none.</summary>
-    public void File(string method, string pattern, bool auth, Func<Request, (int, FileReply)> handle) =>
+    /// <summary>A route that answers with raw bytes, or with the status and a JSON error when there are none.</summary>
+    public void Raw(string method, string pattern, bool auth, Func<Request, (int, RawReply)> handle) =>
         routes.Add((method, new Regex("^" + pattern + "$"), auth, r =>
         {
             var (status, file) = handle(r);
-            return file != null ? (status, file) : (status, new JsonObject { ["status"] = "error", ["message"] = "no such file" });
+            return file != null ? (status, file) : (status, new JsonObject { ["status"] = "error", ["message"] = "not found" });
         }));
 
     /// <summary>The parts of a multipart body by name: the file name (null for a plain field) and the bytes.</summary>
@@ -112,10 +112,10 @@ public class RestServer
             (status, reply) = (500, new JsonObject { ["status"] = "error", ["message"] = e.Message });
         }
         Console.WriteLine($"{ctx.Request.HttpMethod} {ctx.Request.Url!.AbsolutePath} -> {status}");
-        var file = reply as FileReply;
-        byte[] bytes = file?.Data ?? Encoding.UTF8.GetBytes(((JsonNode)reply).ToJsonString());
+        var raw = reply as RawReply;
+        byte[] bytes = raw?.Data ?? Encoding.UTF8.GetBytes(((JsonNode)reply).ToJsonString());
         ctx.Response.StatusCode = status;
-        ctx.Response.ContentType = file?.Type ?? "application/json; charset=utf-8";
+        ctx.Response.ContentType = raw?.Type ?? "application/json; charset=utf-8";
         ctx.Response.ContentLength64 = bytes.Length;
         ctx.Response.OutputStream.Write(bytes);
         ctx.Response.Close();

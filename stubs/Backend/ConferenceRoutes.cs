@@ -26,6 +26,14 @@ public static class ConferenceRoutes
     private static bool IsMember(JsonObject conf, string user) =>
         conf["members"]!.AsArray().Any(m => Store.Str(m!.AsObject(), "cylanex_id") == user);
 
+    /// <summary>The ids of a conference's members, or null when there is no such conference.</summary>
+    public static List<string> Members(string groupUuid)
+    {
+        lock (conferences)
+            return conferences.TryGetValue(groupUuid, out var conf)
+                ? conf["members"]!.AsArray().Select(m => Store.Str(m!.AsObject(), "cylanex_id")).ToList() : null;
+    }
+
     public static void Add(RestServer rest, Store store)
     {
         // A new bridge room; video=1 asks for a video room.

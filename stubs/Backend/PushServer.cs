@@ -12,10 +12,12 @@ namespace Backend;
 /// <summary>
 /// The uim host: wss {uim}cylanex/uc/im/sub/{id}?token=... (one channel per account, opened only
 /// with a token issued to that account) and POST https {uim}v1.4/instant/messaging, whose
-/// base64 "message" goes as a frame to the channel of its "group_uuid" (a friend message), or is
-/// kept as an offline message when that account has no channel open. The IM groups live here too:
+/// base64 "message" goes as a frame to the channel of its "group_uuid": that account (type
+/// "friend"), or every other member of that IM group or conference (type "group", from a member);
+/// a recipient with no channel open gets it as an offline message. The IM groups live here too:
 /// {uim}v1.4/instant/messaging/group/0 (GET the caller's groups), group/add (POST), group/{uuid}
-/// (GET, POST "todo"/"name", DELETE by the creator).
+/// (GET, POST "todo"/"name", DELETE by the creator); a change or the deletion is announced to the
+/// open channels of the members before and after it (msg_type 100 group update, 101 group deleted).
 /// TLS because the client names these addresses wss/https; the certificate is made at start.
 /// </summary>
 public class PushServer
@@ -86,13 +88,24 @@ public class PushServer
         var envelope = JsonNode.Parse(body)!.AsObject();
         if (Store.Str(envelope, "cylanex_id") != user)
             return (403, new JsonObject { ["status"] = "error", ["message"] = "sender is not the token's account" });
-        string to = Store.Str(envelope, "group_uuid");
+        string to = Store.Str(envelope, "group_uuid"), type = Store.Str(envelope, "type");
         string frame = Encoding.UTF8.GetString(Convert.FromBase64String(envelope["message"]!.ToString()));
-        int delivered = 0;
-        if (Store.Str(envelope, "type") == "friend" && store.ById(to) != null)
+        var recipients = new List<string>();
+        if (type == "group")
         {
-            delivered = Deliver(to, frame);
-            if (delivered == 0) MessageRoutes.Keep(to, user, frame);
+            var members = groups.TryGetValue(to, out var g) ? Members(g) : ConferenceRoutes.Members(to);
+            if (members == null || !members.Contains(user))
+                return (403, new JsonObject { ["status"] = "error", ["message"] = "not a member of the group" });
+            recipients = members.Where(id => id != user).ToList();
+        }
+        else if (type == "friend" && store.ById(to) != null)
+            recipients.Add(to);
+        int delivered = 0;
+        foreach (string id in recipients)
+        {
+            int count = Deliver(id, frame);
+            if (count == 0) MessageRoutes.Keep(id, user, frame);
+            delivered += count;
         }
         return (200, new JsonObject { ["status"] = "ok", ["delivered"] = delivered });
     }
@@ -128,19 +141,52 @@ public class PushServer
         {
             if (Store.Str(g, "create_by") != user) return (403, new JsonObject { ["result"] = "FORBIDDEN" });
             groups.Remove(m.Groups[1].Value);
+            Announce(Members(g), Notice(101, g, user));
             return (200, new JsonObject { ["result"] = "DONE" });
         }
         if (method != "POST") return notFound;
         var change = JsonNode.Parse(body)!.AsObject();
+        var before = Members(g);
+        string name = Store.Str(g, "name");
         if (change["name"] != null) g["name"] = Store.Str(change, "name");
         Apply(g, change["todo"] as JsonArray);
         g["modify_by"] = user;
         g["modify_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        List<string> after = Members(g), added = after.Except(before).ToList(), removed = before.Except(after).ToList();
+        if (added.Count > 0 || removed.Count > 0 || Store.Str(g, "name") != name)
+        {
+            static JsonArray Ids(List<string> ids) => new(ids.Select(id => (JsonNode)id).ToArray());
+            var notice = Notice(100, g, user);
+            notice["members"] = Ids(after);
+            if (added.Count > 0) notice["add_members"] = Ids(added);
+            if (removed.Count > 0) notice["del_members"] = Ids(removed);
+            if (Store.Str(g, "name") != name) notice["group_name"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(Store.Str(g, "name")));
+            Announce(before.Union(after), notice);
+        }
         return (200, Done(g, "update"));
     }
 
     private static bool IsMember(JsonObject group, string user) =>
         group["members"]!.AsArray().Any(n => n!.ToString() == user);
+
+    private static List<string> Members(JsonObject group) => group["members"]!.AsArray().Select(n => n!.ToString()).ToList();
+
+    /// <summary>The body of a group update (100) or group deleted (101) frame; "system" keeps it apart from group chat.</summary>
+    private static JsonObject Notice(int msgType, JsonObject group, string user) => new()
+    {
+        ["type"] = "system",
+        ["msg_type"] = msgType.ToString(),
+        ["group_id"] = group["uuid"]!.ToString(),
+        ["fromuserid"] = user,
+        ["create_time"] = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
+    };
+
+    /// <summary>Sends the notice to the open channels of the given members (it is not kept for those offline).</summary>
+    private void Announce(IEnumerable<string> members, JsonObject notice)
+    {
+        string frame = new JsonObject { ["message"] = notice }.ToJsonString();
+        foreach (string id in members) Deliver(id, frame);
+    }
 
     /// <summary>"+id" adds a member, "-id" removes one.</summary>
     private void Apply(JsonObject group, JsonArray todo)

@@ -5,9 +5,11 @@ using System.Text.Json.Nodes;
 namespace Backend;
 
 /// <summary>
-/// The dial-in conference rooms: provisioning a bridge room (rest/conference/), the conference
-/// records with their members (php/Conference, php/ConferenceMember) and messages to a conference
-/// or to one account (php/ConferenceMessage), kept as offline messages for each recipient.
+/// The dial-in conference rooms: provisioning a bridge room (rest/conference/) and who is in it
+/// (rest/conference/{name}/: nobody, as no call reaches the stand-in), the conference records with
+/// their members (php/Conference, php/ConferenceMember), their host's changes (php/UpdateConference,
+/// php/DeleteConferenceMember, php/DeleteConference) and messages to a conference or to one account
+/// (php/ConferenceMessage), kept as offline messages for each recipient.
 /// </summary>
 public static class ConferenceRoutes
 {
@@ -25,6 +27,16 @@ public static class ConferenceRoutes
 
     private static bool IsMember(JsonObject conf, string user) =>
         conf["members"]!.AsArray().Any(m => Store.Str(m!.AsObject(), "cylanex_id") == user);
+
+    // The host keeps the conference even while the edit screen removes and re-adds every member.
+    private static bool IsHost(Store store, JsonObject conf, string user) => Store.Str(conf, "user_id") == store.ContactId(store.ById(user));
+
+    private static readonly string[] Settings = { "conf_id", "conf_name", "server_conf_name", "host_access", "guest_access", "dialin_number",
+        "type", "password", "recurring", "is_group_chat", "has_video" };
+
+    /// <summary>The conference named by the form's group_uuid if the caller is its host, else null.</summary>
+    private static JsonObject Hosted(Store store, Request r) =>
+        conferences.TryGetValue(r.Form.GetValueOrDefault("group_uuid", ""), out var conf) && IsHost(store, conf, r.User) ? conf : null;
 
     /// <summary>The ids of a conference's members, or null when there is no such conference.</summary>
     public static List<string> Members(string groupUuid)
@@ -63,8 +75,7 @@ public static class ConferenceRoutes
                 if (uuid == "" || conferences.ContainsKey(uuid)) return Error("group_uuid missing or taken");
                 var host = store.ById(r.User)!;
                 var conf = new JsonObject { ["user_id"] = store.ContactId(host) };
-                foreach (string key in new[] { "conf_id", "conf_name", "server_conf_name", "host_access", "guest_access", "dialin_number",
-                    "group_uuid", "type", "password", "recurring", "is_group_chat", "has_video" })
+                foreach (string key in Settings.Append("group_uuid"))
                     conf[key] = f.GetValueOrDefault(key, "");
                 conf["members"] = new JsonArray(Member(r.User, (Store.Str(host, "firstname") + " " + Store.Str(host, "lastname")).Trim(),
                     Store.Str(host, "phone"), Store.Str(host, "email")));
@@ -78,7 +89,7 @@ public static class ConferenceRoutes
         {
             lock (conferences)
             {
-                if (!conferences.TryGetValue(r.Form.GetValueOrDefault("group_uuid", ""), out var conf) || !IsMember(conf, r.User))
+                if (!conferences.TryGetValue(r.Form.GetValueOrDefault("group_uuid", ""), out var conf) || !IsMember(conf, r.User) && !IsHost(store, conf, r.User))
                     return (404, new JsonObject { ["status"] = "error", ["message"] = "no such conference" });
                 return (200, new JsonObject { ["status"] = "ok", ["conference"] = conf.DeepClone() });
             }
@@ -90,12 +101,56 @@ public static class ConferenceRoutes
             var f = r.Form;
             lock (conferences)
             {
-                if (!conferences.TryGetValue(f.GetValueOrDefault("group_uuid", ""), out var conf) || !IsMember(conf, r.User))
+                if (!conferences.TryGetValue(f.GetValueOrDefault("group_uuid", ""), out var conf) || !IsMember(conf, r.User) && !IsHost(store, conf, r.User))
                     return Error("no such conference");
                 string id = f.GetValueOrDefault("cylanex_id", "");
                 if (store.ById(id) == null) return Error("no such account");
                 if (!IsMember(conf, id))
                     conf["members"]!.AsArray().Add(Member(id, f.GetValueOrDefault("display_name", ""), f.GetValueOrDefault("phone_number", ""), f.GetValueOrDefault("email", "")));
+                return Ok();
+            }
+        });
+
+        // Who is in a provisioned room now.
+        rest.Route("GET", @"rest/conference/([\w-]+)/", true, r =>
+        {
+            string name = r.Path.Groups[1].Value;
+            lock (rooms)
+                if (!rooms.ContainsKey(name)) return (404, new JsonObject { ["errno"] = 1, ["error"] = "no such room" });
+            return (200, new JsonObject { ["errno"] = 0, ["conference"] = new JsonArray(new JsonObject { ["name"] = name, ["members"] = new JsonArray() }) });
+        });
+
+        // The host changes the settings, moving the conference to a newly provisioned room.
+        rest.Route("POST", "php/UpdateConference", true, r =>
+        {
+            lock (conferences)
+            {
+                var conf = Hosted(store, r);
+                if (conf == null) return Error("not the host of such a conference");
+                if (!rooms.ContainsKey(r.Form.GetValueOrDefault("server_conf_name", ""))) return Error("room not provisioned");
+                foreach (string key in Settings) conf[key] = r.Form.GetValueOrDefault(key, "");
+                return Ok();
+            }
+        });
+
+        rest.Route("POST", "php/DeleteConferenceMember", true, r =>
+        {
+            lock (conferences)
+            {
+                var conf = Hosted(store, r);
+                var member = conf?["members"]!.AsArray().FirstOrDefault(m => Store.Str(m!.AsObject(), "cylanex_id") == r.Form.GetValueOrDefault("cylanex_id"));
+                if (member == null) return Error("no such member");
+                conf["members"]!.AsArray().Remove(member);
+                return Ok();
+            }
+        });
+
+        rest.Route("POST", "php/DeleteConference", true, r =>
+        {
+            lock (conferences)
+            {
+                if (Hosted(store, r) == null) return Error("not the host of such a conference");
+                conferences.Remove(r.Form["group_uuid"]);
                 return Ok();
             }
         });

@@ -37,7 +37,7 @@ namespace EvsaNia.Contacts
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
 
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse("https://uim.pbx-service.example/v1.5/org/" + org_id + "/webplugins", null, null, true);
+                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(FixedHost.map("https://uim.pbx-service.example/v1.5/org/") + org_id + "/webplugins", null, null, true);
 
                 System.IO.Stream responseStream = response.GetResponseStream();
                 System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8"));

@@ -14,12 +14,15 @@ public class Store
     public readonly List<JsonObject> Groups = new();
     /// <summary>Developer keys (optional "developers" in the file): developer_key, org_id, org_name.</summary>
     public readonly List<JsonObject> Developers = new();
+    /// <summary>The file's other top-level sections, such as "echat".</summary>
+    public readonly JsonObject File;
     private readonly ConcurrentDictionary<string, string> tokens = new();
 
     public Store(string accountsJson, string baseUrl, string uimBase)
     {
         BaseUrl = baseUrl;
         UimBase = uimBase;
+        File = JsonNode.Parse(accountsJson)!.AsObject();
         foreach (var node in JsonNode.Parse(accountsJson)!["accounts"]!.AsArray())
             Accounts.Add(node!.AsObject());
         foreach (var node in JsonNode.Parse(accountsJson)!["groups"]?.AsArray() ?? new JsonArray())

@@ -1,10 +1,14 @@
 using System.Collections.Concurrent;
+using System.Net;
+using System.Text;
 using System.Text.Json.Nodes;
 
 namespace Backend;
 
 /// <summary>Power dialer customers and CDRs, the CRM's contacts and tickets, server call recordings, voicemail,
-/// call-centre agents ("agent_queues": queue numbers, "cc_queues": the org's queue names) and queues ("cc_queue_info").</summary>
+/// call-centre agents ("agent_queues": queue numbers, "cc_queues": the org's queue names) and queues ("cc_queue_info"),
+/// the NAT type of a callee's client ("nat_type") and the incoming-call page ("bomb_screen_baseurl").
+/// As no call reaches the stand-in, a recording or voicemail file is silence of its length.</summary>
 public static class CallRoutes
 {
     private const string Dialer = "newphp/rest/app/token/powerDialer/";
@@ -41,6 +45,17 @@ public static class CallRoutes
     };
 
     private static JsonObject Json(Request r) => JsonNode.Parse(r.Body)!.AsObject();
+
+    /// <summary>A WAV file (8 kHz, 16-bit mono PCM) of silence lasting the given milliseconds.</summary>
+    private static RawReply Wav(long ms)
+    {
+        int size = (int)(ms * 16);
+        var wav = new MemoryStream();
+        var w = new BinaryWriter(wav);
+        w.Write("RIFF"u8); w.Write(36 + size); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+        w.Write(8000); w.Write(16000); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(size); w.Write(new byte[size]);
+        return new RawReply(wav.ToArray(), "audio/wav");
+    }
 
     /// <summary>The account's own calls and those placed to it, each with its caller as from_user.</summary>
     private static IEnumerable<(string From, JsonObject Call)> Calls(Store store, string user) =>
@@ -226,6 +241,45 @@ public static class CallRoutes
                 ["paging"] = new JsonObject { ["count"] = items.Length, ["offset"] = 0, ["pagesize"] = 1000, ["total"] = items.Length },
                 ["items"] = new JsonArray(items),
             } } });
+        });
+
+        // A recording's uri, fetched without a token.
+        rest.Raw("GET", @"recordings/([\w-]+)\.wav", false, r =>
+        {
+            var done = recordings.Values.SelectMany(list => { lock (list) return list.ToList(); })
+                .FirstOrDefault(x => Store.Str(x, "uuid") == r.Path.Groups[1].Value && x["record_ms"] != null);
+            return done == null ? (404, null) : (200, Wav((long)done["record_ms"]!));
+        });
+
+        rest.Raw("GET", @"rest/voicemail/(\d+)/", true, r =>
+        {
+            var vm = (store.ById(r.User)["voicemails"]?.AsArray() ?? new JsonArray()).FirstOrDefault(v => Store.Str(v!.AsObject(), "id") == r.Path.Groups[1].Value);
+            return vm == null ? (404, null) : (200, Wav(long.Parse(Store.Str(vm.AsObject(), "duration", "0")) * 1000));
+        });
+
+        rest.Route("GET", @"rest/useragent/([^/]+)/nat/", true, r =>
+        {
+            var callee = store.ByAnyIdentifier(r.Path.Groups[1].Value);
+            return callee?["nat_type"] == null ? (404, new JsonObject { ["status"] = "error", ["message"] = "no NAT type known" })
+                : (200, new JsonObject { ["nat_type"] = int.Parse(Store.Str(callee, "nat_type")) });
+        });
+
+        // The incoming-call page: "url" is base64 of the account's bomb_screen_baseurl and the caller's number; the token
+        // comes in the query, as a browser opens it. Shows the caller from the directory or the CRM.
+        rest.Raw("GET", "newphp/+site/loginForApp", false, r =>
+        {
+            var account = store.ById(store.Check(r.Form.GetValueOrDefault("token")) ?? "");
+            string url = Encoding.UTF8.GetString(Convert.FromBase64String(r.Form.GetValueOrDefault("url", "").Replace(' ', '+')));
+            string baseUrl = account == null ? "" : Store.Str(account, "bomb_screen_baseurl");
+            if (baseUrl == "" || !url.StartsWith(baseUrl)) return (403, null);
+            string number = url.Substring(baseUrl.Length);
+            var colleague = store.Colleagues(account).FirstOrDefault(a => new[] { "cylanex_id", "phone", "ext" }.Any(k => Store.Str(a, k) == number));
+            var crm = crmContacts.GetValueOrDefault(number);
+            string name = colleague != null ? (Store.Str(colleague, "firstname") + " " + Store.Str(colleague, "lastname")).Trim()
+                : crm != null ? (Store.Str(crm, "firstname") + " " + Store.Str(crm, "lastname")).Trim() : "";
+            string company = colleague != null ? Store.Str(colleague, "org_name") : crm != null ? Store.Str(crm, "company") : "";
+            string page = $"<html><body><h1>{WebUtility.HtmlEncode(number)}</h1><p>{WebUtility.HtmlEncode(name)}</p><p>{WebUtility.HtmlEncode(company)}</p></body></html>";
+            return (200, new RawReply(Encoding.UTF8.GetBytes(page), "text/html; charset=utf-8"));
         });
 
         rest.Route("GET", "rest/weeecc/", true, r =>

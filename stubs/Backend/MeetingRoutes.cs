@@ -204,6 +204,16 @@ public static class MeetingRoutes
         rest.Route("GET", Monitor + "getRemoteControlAccount", true, r =>
             Ok(new JsonObject { ["results"] = new JsonObject { ["cylanex_ids"] = store.ById(r.User)["remote_control_ids"]?.DeepClone() ?? new JsonArray() } }));
 
+        // Asks one of the account's remote-control devices to restart its app or system (no device is reached here).
+        rest.Route("POST", Monitor + "remoteControlWatchPlus", true, r =>
+        {
+            string id = r.Form.GetValueOrDefault("cylanex_id", ""), type = r.Form.GetValueOrDefault("type", "");
+            if (store.ById(r.User)["remote_control_ids"]?.AsArray().Any(n => n!.ToString() == id) != true)
+                return (403, new JsonObject { ["status"] = "error", ["message"] = "not a device of this account" });
+            if (type != "restart_app" && type != "restart_system") return Error(2);
+            return Ok(new JsonObject { ["code"] = 1 });
+        });
+
         rest.Route("GET", "php/GetAllDocuments/(\\w+)/0", true, r =>
         {
             var a = store.ById(r.Path.Groups[1].Value);

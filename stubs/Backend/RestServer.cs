@@ -43,7 +43,7 @@ public class RestServer
         routes.Add((method, new Regex("^" + pattern + "$"), auth, r =>
         {
             var (status, file) = handle(r);
-            return file != null ? (status, file) : (status, new JsonObject { ["status"] = "error", ["message"] = "not found" });
+            return file != null ? (status, file) : (status, new JsonObject { ["status"] = "error", ["message"] = status == 403 ? "forbidden" : "not found" });
         }));
 
     /// <summary>The parts of a multipart body by name: the file name (null for a plain field) and the bytes.</summary>

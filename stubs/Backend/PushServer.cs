@@ -13,8 +13,8 @@ namespace Backend;
 /// The uim host: wss {uim}cylanex/uc/im/sub/{id}?token=... (one channel per account, opened only
 /// with a token issued to that account) and POST https {uim}v1.4/instant/messaging, whose
 /// base64 "message" goes as a frame to the channel of its "group_uuid": that account (type
-/// "friend"), or every other member of that IM group or conference (type "group", from a member);
-/// a recipient with no channel open gets it as an offline message. The IM groups live here too:
+/// "friend"; kept as an offline message while it has no channel open), or the open channels of every
+/// other member of that IM group or conference (type "group", from a member). The IM groups live here too:
 /// {uim}v1.4/instant/messaging/group/0 (GET the caller's groups), group/add (POST), group/{uuid}
 /// (GET, POST "todo"/"name", DELETE by the creator); a change or the deletion is announced to the
 /// open channels of the members before and after it (msg_type 100 group update, 101 group deleted).
@@ -104,7 +104,7 @@ public class PushServer
         foreach (string id in recipients)
         {
             int count = Deliver(id, frame);
-            if (count == 0) MessageRoutes.Keep(id, user, frame);
+            if (count == 0 && type == "friend") MessageRoutes.Keep(id, user, frame);
             delivered += count;
         }
         return (200, new JsonObject { ["status"] = "ok", ["delivered"] = delivered });

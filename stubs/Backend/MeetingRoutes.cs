@@ -7,7 +7,7 @@ namespace Backend;
 
 /// <summary>
 /// Meeting keys and meetings, temporary meeting users, alarm videos and their object store, monitor boxes,
-/// remote-control devices, documents, the client release and the footer ("client_releases", "app_footer" in the accounts file). Raw files (documents, alarm video
+/// remote-control devices, documents, the client release with its installer and the footer ("client_releases", "app_footer" in the accounts file). Raw files (documents, alarm video
 /// objects) are served by a listener of its own on longer prefixes of the same port.
 /// </summary>
 public static class MeetingRoutes
@@ -57,7 +57,7 @@ public static class MeetingRoutes
                 var k = new JsonObject
                 {
                     ["id"] = id, ["user_id"] = Store.Str(a, "id", (store.Accounts.IndexOf(a) + 1).ToString()), ["org_id"] = Store.Str(a, "org_id", "1"),
-                    ["cylanex_id"] = r.User, ["meeting_key"] = (80000000 + id).ToString(), ["desc"] = r.Form["desc"],
+                    ["cylanex_id"] = r.User, ["meeting_key"] = (800000000 + id).ToString(), ["desc"] = r.Form["desc"],
                     ["priority"] = r.Form.GetValueOrDefault("priority", "5"), ["create_time"] = Now(),
                     ["started"] = false, ["participants"] = new JsonArray(),
                 };
@@ -204,6 +204,16 @@ public static class MeetingRoutes
         rest.Route("GET", Monitor + "getRemoteControlAccount", true, r =>
             Ok(new JsonObject { ["results"] = new JsonObject { ["cylanex_ids"] = store.ById(r.User)["remote_control_ids"]?.DeepClone() ?? new JsonArray() } }));
 
+        // Asks one of the account's remote-control devices to restart its app or system (no device is reached here).
+        rest.Route("POST", Monitor + "remoteControlWatchPlus", true, r =>
+        {
+            string id = r.Form.GetValueOrDefault("cylanex_id", ""), type = r.Form.GetValueOrDefault("type", "");
+            if (store.ById(r.User)["remote_control_ids"]?.AsArray().Any(n => n!.ToString() == id) != true)
+                return (403, new JsonObject { ["status"] = "error", ["message"] = "not a device of this account" });
+            if (type != "restart_app" && type != "restart_system") return Error(2);
+            return Ok(new JsonObject { ["code"] = 1 });
+        });
+
         rest.Route("GET", "php/GetAllDocuments/(\\w+)/0", true, r =>
         {
             var a = store.ById(r.Path.Groups[1].Value);
@@ -267,12 +277,21 @@ public static class MeetingRoutes
             return Ok(new JsonObject { ["code"] = 1 });
         });
 
-        // The releases listed under "client_releases" in the accounts file, by os type.
+        // The releases listed under "client_releases" in the accounts file, by os type, without the installer's content.
         rest.Route("GET", "api/GetAppVersion2/(\\d+)/0", false, r =>
         {
-            var release = File("client_releases")[r.Path.Groups[1].Value];
+            var release = File("client_releases")[r.Path.Groups[1].Value]?.DeepClone().AsObject();
+            release?.Remove("installer");
             return (200, new JsonObject { ["response"] = release == null ? new JsonObject { ["status"] = "error" }
-                : new JsonObject { ["status"] = "ok", ["clients"] = release.DeepClone() } });
+                : new JsonObject { ["status"] = "ok", ["clients"] = release } });
+        });
+
+        // The installer ("installer", its content) of the release whose download_url or backup_download_url names the file.
+        rest.Raw("GET", "download/([^/]+)", false, r =>
+        {
+            var release = File("client_releases").Select(c => c.Value as JsonObject).FirstOrDefault(c => c?["installer"] != null
+                && new[] { "download_url", "backup_download_url" }.Any(u => Store.Str(c, u).EndsWith("/download/" + r.Path.Groups[1].Value)));
+            return release == null ? (404, null) : (200, new RawReply(Encoding.UTF8.GetBytes(Store.Str(release, "installer"))));
         });
 
         rest.Route("POST", "newphp/rest/app/basic/client/getAppFooterInfo", false, r => Ok(new JsonObject { ["results"] = File("app_footer").DeepClone() }));
@@ -314,6 +333,7 @@ public static class MeetingRoutes
                 }
                 Console.WriteLine($"GET {path} -> {status}");
                 ctx.Response.StatusCode = status;
+                ctx.Response.ContentLength64 = data?.Length ?? 0;
                 if (data != null) ctx.Response.OutputStream.Write(data);
                 ctx.Response.Close();
             }

@@ -14,12 +14,15 @@ public class Store
     public readonly List<JsonObject> Groups = new();
     /// <summary>Developer keys (optional "developers" in the file): developer_key, org_id, org_name.</summary>
     public readonly List<JsonObject> Developers = new();
+    /// <summary>The file's other top-level sections, such as "echat".</summary>
+    public readonly JsonObject File;
     private readonly ConcurrentDictionary<string, string> tokens = new();
 
     public Store(string accountsJson, string baseUrl, string uimBase)
     {
         BaseUrl = baseUrl;
         UimBase = uimBase;
+        File = JsonNode.Parse(accountsJson)!.AsObject();
         foreach (var node in JsonNode.Parse(accountsJson)!["accounts"]!.AsArray())
             Accounts.Add(node!.AsObject());
         foreach (var node in JsonNode.Parse(accountsJson)!["groups"]?.AsArray() ?? new JsonArray())
@@ -49,6 +52,10 @@ public class Store
     /// <summary>The accounts of the same organisation as the given one.</summary>
     public IEnumerable<JsonObject> Colleagues(JsonObject account) =>
         Accounts.Where(a => Str(a, "org_id", "1") == Str(account, "org_id", "1"));
+
+    /// <summary>The account's company group: its "group_id", else the group listing it as a member, else -1 (in no group).</summary>
+    public string GroupId(JsonObject account) => Str(account, "group_id", Groups
+        .FirstOrDefault(g => g["members"]?.AsArray().Any(m => m!.ToString() == Str(account, "cylanex_id")) == true) is JsonObject g ? Str(g, "id") : "-1");
 
     public JsonObject Developer(string key) => Developers.FirstOrDefault(d => Str(d, "developer_key") == key);
 

@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
 using System.Data;
 using System.Linq;
 using EvsaNia.AudioRecord;
@@ -8,6 +12,9 @@ using EvsaNia.Messages;
 using EvsaNia.Settings;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.domain;
+using EvsaNia.http;
+using EvsaNia.PJSIP;
+using EvsaNia.Utils;
 using EvsaNia.user;
 using Xunit;
 using Msg = EvsaNia.SqliteHelpers.SQLiteHelperUtils.MessageTable;
@@ -87,8 +94,10 @@ namespace EvsaNia.Tests
 
             var records = CallControlAPI.getRecordInfo(restapi, "call-a1");
             Assert.EndsWith(records.Last().uuid + ".wav", records.Last().uri);
-            // The list item plays the file under the name it downloads the uri to.
-            Assert.Equal(RecordBean.filename(records.Last().uri), records.Last().fileurl);
+            // The record list item downloads the uri, then plays the file under the name it has in the list.
+            File.Delete(FileUtils.getRecordfileUrl(records.Last().fileurl));
+            Backend.RunHandler(typeof(RecordListItem), "mDownloadBackgroudWorker_DoWork", new object[] { null, null }, ("uri", records.Last().uri));
+            Assert.True(FileUtils.IsRecordfileExistByUrl(records.Last().fileurl));
             Assert.Equal(records.Count, SettingsAPI.getCallRecordInfoByUrl(restapi, userId).Single().record_count);
             Assert.Null(CallControlAPI.getRecordInfo(restapi, "call-none"));
         }
@@ -107,6 +116,35 @@ namespace EvsaNia.Tests
             Assert.Equal("vm-31.wav", vm.vm_file);
             Assert.False(vm.mark_read);
             Assert.Equal(userId, vm.cylanex_id);
+
+            // The voicemail window's download keeps the served WAV byte for byte.
+            File.Delete(FileUtils.getVoiceFileUrl(vm.vm_file));
+            SettingsAPI.getVoicemailFile(CylanexConfig.getDomainBean().restapi, vm.id, vm.vm_file);
+            using (var client = new WebClient())
+            {
+                client.Headers[HttpWebResponseUtility.AUTHORIZATION] = HttpWebResponseUtility.AUTHORIZATION_STR;
+                Assert.Equal(client.DownloadData(HttpConstants.getVoicemailFileUrl(CylanexConfig.getDomainBean().restapi, vm.id)),
+                    File.ReadAllBytes(FileUtils.getVoiceFileUrl(vm.vm_file)));
+            }
+        }
+
+        [Fact]
+        public void PlacedCallGetsACallIdThatOpensTheCallScreen()
+        {
+            Backend.LogIn();
+            Assert.Equal(2, CallControlAPI.getNatType("7881000002"));
+            var reports = new BlockingCollection<ProgressChangedEventArgs>();
+            var worker = new BackgroundWorker { WorkerReportsProgress = true };
+            worker.ProgressChanged += (s, e) => reports.Add(e);
+
+            // The SIP worker loop places a queued call; its first report makes the home screen open the in-call screen.
+            Backend.RunHandler(typeof(HomeScreen), "runPJSIPMsg", new object[] { worker,
+                new PJSIPMsg(PJSIPMsg.TYPE_MAKE_CALL) { call_number = "7881000002", user_id = "7881000001", has_video = true } });
+            var progress = Enumerable.Range(0, 2).Select(i => reports.TryTake(out var e, 5000) ? e : null).ToList();
+            Status status = (Status)progress.Single(p => p != null && p.ProgressPercentage == 5).UserState;
+            Assert.True(status.id >= 0);
+            Assert.Equal("7881000002", status.str);
+            Assert.True(status.hasvideo);
         }
 
         [Fact]

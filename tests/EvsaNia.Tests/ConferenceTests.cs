@@ -1,9 +1,14 @@
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using EvsaNia.Conference;
+using EvsaNia.Http;
+using EvsaNia.http;
 using EvsaNia.Messages;
+using Selected = EvsaNia.Conference.CreateNewConfOrGroupChatScreen.SelectedContacts;
 using Xunit;
 using Chat = EvsaNia.SqliteHelpers.SQLiteHelperUtils.ConferenceChatTable;
 using MemberTab = EvsaNia.SqliteHelpers.SQLiteHelperUtils.ConferenceMemberTable;
@@ -116,6 +121,48 @@ namespace EvsaNia.Tests
             Assert.Equal(new[] { Alice + ":0", Bob + ":1" },
                 members.Rows.Cast<DataRow>().Select(r => r[MemberTab.CYLANEX_ID] + ":" + r[MemberTab.USER_TYPE]));
         }
+
+        // The create/edit screen's save worker for alice's conference, with the contacts chosen there.
+        private static void save(string worker, string group, string name, bool video, params string[] members) =>
+            Backend.RunHandler(typeof(CreateNewConfOrGroupChatScreen), worker, new object[] { null, new DoWorkEventArgs(null) },
+                ("mUserId", Alice), ("mGroupUUID", group), ("mDomainBean", CylanexConfig.getDomainBean()), ("mConfOrGroupName", name), ("mHasVideo", video),
+                ("mSelectedContactsList", new ObservableCollection<Selected>(members.Select(id => new Selected { selected_contact_user_id = id, selected_contact_display_name = id }))));
+
+        // As the conference window (it syncs the conference and who is in its room) and then the edit screen opened from it:
+        // renamed, video off, Bob swapped for Carol. The edit moves the conference to a new room and replaces its members.
+        [Fact]
+        public void HostEditMovesTheConferenceAndSwapsItsMembers()
+        {
+            Backend.LogIn();
+            string rest = CylanexConfig.getDomainBean().restapi, php = CylanexConfig.getDomainBean().php_restapi;
+            bool socket = CylanexConstants.OPEN_WEBSOCKET_LISTENER;
+            CylanexConstants.OPEN_WEBSOCKET_LISTENER = false;
+            try
+            {
+                save("savingWorker_DoWork", null, "Plan", true, Bob);
+            }
+            finally
+            {
+                CylanexConstants.OPEN_WEBSOCKET_LISTENER = socket;
+            }
+            string group = MessageDAO.getWhatsUpDataTable(Alice).Rows.Cast<DataRow>().Single()[Summary.OPPOSITE_USER_ID].ToString();
+            ConferenceAPI.syncConferenceGroupInfo(php, rest, CylanexConfig.getAccessToken(), Alice, group, false);
+            string room = ConferenceDAO.getConferenceByGroupUUID(Alice, group).server_conf_name;
+            // Nobody is in the room (an empty list, not a failed lookup): no call reaches the server.
+            var inRoom = new StreamReader(HttpWebResponseUtility.getHttpResponse(HttpConferenceConstants.getServerConferenceUrl(rest, room)).GetResponseStream());
+            Assert.Empty(ConferenceJSONUtils.getOnlineMemberListByJson(room, inRoom.ReadToEnd()));
+            Assert.Equal(new[] { Alice, Bob }, members(Alice, group));
+
+            save("savingEditWorker_DoWork", group, "Plan 2", false, Alice, "7881000003");
+            ConferenceAPI.syncConferenceGroupInfo(php, rest, CylanexConfig.getAccessToken(), Alice, group, false);
+            ConferenceBean edited = ConferenceDAO.getConferenceByGroupUUID(Alice, group);
+            Assert.Equal("Plan 2", edited.conf_name);
+            Assert.False(edited.has_video || edited.server_conf_name == room);
+            Assert.Equal(new[] { Alice, "7881000003" }, members(Alice, group));
+        }
+
+        private static string[] members(string user, string group) =>
+            ConferenceDAO.getConferenceMemberTable(user, group).Rows.Cast<DataRow>().Select(r => r[MemberTab.CYLANEX_ID].ToString()).ToArray();
 
         // Lines from others count as unread until their group is opened; own lines and other users' never do.
         [Fact]

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Net;
 using EvsaNia.Contacts;
 using EvsaNia.domain;
 using EvsaNia.SqliteHelpers;
@@ -36,6 +38,9 @@ namespace EvsaNia.Tests
             Assert.Equal("Sales", groups.Rows[0][Table.COMPANY_CONTACT_DISPLAY_NAME].ToString());
             Assert.True(ContactsDAO.hasCompanyGroup(alice));
             Assert.Equal(new[] { "7881000001", "7881000002" }, ContactsDAO.getCompanyGroupUserList(alice, 10).Select(u => u.contact_user_id));
+            // The contacts tab's "not in a group" bucket.
+            Assert.Equal(new[] { "7881000003", "7881000004" }, ContactsDAO.getContactslistDataTable(alice, ContactsDAO.COLLECTION_TYPE_USER,
+                ContactsDAO.COLLECTION_STATUS_ALL, -1).Select(c => c.Company_Contact_User_ID).OrderBy(id => id));
 
             CompanyUser bob = ContactsDAO.getCompanyUserByUserId(alice, "1002");
             Assert.Equal("7881000002", bob.contact_user_id);
@@ -78,9 +83,18 @@ namespace EvsaNia.Tests
             Assert.Equal("Daniel Ho", ContactsDAO.getCompanyUserByContactId(dan, contactId).display_name);
             Assert.Equal("Daniel Ho", ContactsDAO.getCompanyUserByPhone(dan, "13900000004").display_name);
 
-            // The server kept the change: the next profile fetch brings it back.
+            // The contact window's photo upload, as its click handler sends it.
+            string photo = Path.GetTempFileName();
+            File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0, 0xFF });
+            Assert.Equal(ContactsUtils.RET_UPLOAD_HEADIMAGE, ContactsAPI.uploadheadImageToSever(domain.php_restapi, dan, "0", "me.png", photo));
+
+            // The server kept the changes: the next profile fetch brings them back, and the login list shows the photo from the web host.
             Assert.True(GetUserInfo.getUserInfo(domain.php_restapi, dan));
-            Assert.Equal("daniel@example.com", UserDAO.getUserInfoByUserId(dan).email);
+            info = UserDAO.getUserInfoByUserId(dan);
+            Assert.Equal("daniel@example.com", info.email);
+            Assert.Matches("^headimages/" + dan + "/\\d+\\.png$", info.userPhoto);
+            string url = UserDAO.getLoginUserList().Single(u => u.userId == dan).userPhoto;
+            Assert.Equal(File.ReadAllBytes(photo), new WebClient().DownloadData(url));
         }
 
         [Fact]

@@ -6,9 +6,11 @@ using System.Linq;
 using System.Security.Authentication;
 using EvsaNia.Contacts;
 using EvsaNia.domain;
+using EvsaNia.Echat;
 using EvsaNia.Messages;
 using EvsaNia.Sockets;
 using EvsaNia.SqliteHelpers;
+using EvsaNia.user;
 using WebSocketSharp;
 using Xunit;
 using Msg = EvsaNia.SqliteHelpers.SQLiteHelperUtils.MessageTable;
@@ -135,6 +137,31 @@ namespace EvsaNia.Tests
             Assert.Equal(new[] { "Is it in stock?", "Yes" }, history.Select(m => m.message_content));
             Assert.Equal(new[] { Msg.STATE_RECEIVED, Msg.STATE_SENT }, history.Select(m => m.message_state));
             Assert.All(history, m => Assert.Equal("web", m.msg_source));
+
+            // Then, with the profile the home screen fetches at start, its timer marks the visitors now on the sites online, with their agent.
+            Assert.True(GetUserInfo.getUserInfo(CylanexConfig.getDomainBean().php_restapi, Alice));
+            EchatApi.getEchatOnLineData(Alice, UserDAO.getUserInfoByUserId(Alice).org_id);
+            EchatInfo online = EchatDAO.getVistorInfoByCylanexId("7990000101");
+            Assert.Equal(new object[] { SQLiteHelperUtils.CompanyUserTable.VISITOR_STATUS_ONLINE, Alice }, new object[] { online.status, online.agent });
+            // A visitor not stored yet is named after where it comes from, looked up by its uuid.
+            EchatDAO.clearEchat(Alice);
+            EchatApi.getEchatOnLineData(Alice, "1");
+            online = EchatDAO.getVistorInfoByCylanexId("7990000101");
+            Assert.Equal(new object[] { "US Austin Texas", SQLiteHelperUtils.CompanyUserTable.VISITOR_STATUS_ONLINE }, new object[] { online.displayname, online.status });
+        }
+
+        // The web-chat window's FAQ, canned answers and company files, which a double click puts into the text box.
+        [Fact]
+        public void WebChatWindowLoadsSharedAnswersAndFiles()
+        {
+            Backend.LogIn();
+            CommonContentDAO.clearCommonContent(Alice);
+
+            Assert.True(EchatApi.geteChatCommonContent(Alice));
+            Assert.Equal("Yes, to most countries.", CommonContentDAO.getFQAListTable(Alice).Rows[0][SQLiteHelperUtils.FQATable.Answer]);
+            Assert.Equal(new[] { "Thanks for your message.", "I will check and call you back." },
+                CommonContentDAO.getAnswerListTable(Alice).Rows.Cast<DataRow>().Select(r => r[SQLiteHelperUtils.AnswerTable.Answer].ToString()));
+            Assert.Equal("https://shop.example/files/prices.pdf", CommonContentDAO.getCompanyFilesListTable(Alice).Rows[0][SQLiteHelperUtils.CompanyFilesTable.Fileurl]);
         }
     }
 }

@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Aliyun.OSS;
 using Aliyun.OSS.Common;
 using EvsaNia.domain;
@@ -45,7 +48,10 @@ namespace EvsaNia.Tests
             Assert.Equal(long.Parse(alice), plan.user_id);
             Assert.Equal("rules.txt", SettingsAPI.orgDocumentList.Single().file_name);
             Assert.Equal(new[] { "team.txt", "Sales" }, SettingsAPI.groupsDocumentList.Select(d => new[] { d.file_name, d.group_name }).Single());
+            var progress = new List<string>();
+            plan.PropertyChanged += (s, e) => progress.Add(plan.downloadprecent);
             Assert.True(SettingsAPI.DownloadDocument(2, 0, domain.new_php_restapi, plan.file_path, plan.file_name));
+            Assert.Equal(new[] { "100%" }, progress);
             Assert.Equal("the plan", File.ReadAllText(FileUtils.getDocumentUrl(plan.file_name)));
             Assert.False(SettingsAPI.DownloadDocument(2, 0, domain.new_php_restapi, plan.file_path, "../plan.txt"));
         }
@@ -58,6 +64,17 @@ namespace EvsaNia.Tests
 
             Assert.Equal("9.1.0", release.app_version);
             Assert.EndsWith("/download/setup-9.1.0.exe", release.download_url);
+
+            // The update window's download worker fetches the installer and reports it finished, ready to be moved and started.
+            var worker = new BackgroundWorker { WorkerReportsProgress = true };
+            var finished = new TaskCompletionSource<ReplacePath>();
+            worker.ProgressChanged += (s, e) => { if (e.ProgressPercentage == 3) finished.TrySetResult((ReplacePath)e.UserState); };
+            File.Delete(FileUtils.getVersionFilePath("setup-9.1.0.exe"));
+            Backend.RunHandler(typeof(VersionUpdateWindow), "MDownloadBackgroundWorker_DoWork", new object[] { null, null },
+                ("mAppVersionBean", release), ("mDownloadBackgroundWorker", worker));
+            Assert.True(finished.Task.Wait(5000));
+            Assert.Equal(FileUtils.getVersionFilePath("setup-9.1.0.exe"), finished.Task.Result.destPath);
+            Assert.Equal("EvsaNia 9.1.0 installer", File.ReadAllText(finished.Task.Result.sourcePath));
         }
 
         // The alarm video window: list, mark handled, fetch the clip from the object store with the issued keys.

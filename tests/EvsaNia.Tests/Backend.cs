@@ -1,12 +1,18 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Security.Authentication;
 using EvsaNia.domain;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.SqliteHelpers.DataAccess;
+using EvsaNia.Sockets;
 using EvsaNia.user;
+using WebSocketSharp;
 using Xunit;
 
 namespace EvsaNia.Tests
@@ -64,6 +70,38 @@ namespace EvsaNia.Tests
             object target = FormatterServices.GetUninitializedObject(window);
             foreach (var field in fields) window.GetField(field.Field, own).SetValue(target, field.Value);
             window.GetMethod(handler, own).Invoke(target, args);
+        }
+
+        /// <summary>The logged-in account's push channel, opened as the home screen opens it (TLS 1.2).</summary>
+        public static WebSocket Channel(BlockingCollection<string> frames)
+        {
+            var socket = new WebSocket(WebSocketsAPI.getChannelUrl());
+            socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
+            socket.OnMessage += (s, e) => frames.Add(e.Data);
+            socket.Connect();
+            Assert.True(socket.IsAlive);
+            return socket;
+        }
+
+        /// <summary>The channel's next frames, each within 5 s.</summary>
+        public static string[] Frames(BlockingCollection<string> frames, int count)
+        {
+            var taken = new string[count];
+            for (int i = 0; i < count; i++) Assert.True(frames.TryTake(out taken[i], 5000));
+            return taken;
+        }
+
+        /// <summary>The home screen's push worker on these frames, for the logged-in account. Once its queue is empty
+        /// it waits on its wake-up event; with none set, that wait ends it.</summary>
+        public static void PushWorker(params string[] frames)
+        {
+            var queue = new Queue<string>(frames);
+            typeof(HomeScreen).GetField("autoResetEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            var end = Assert.Throws<TargetInvocationException>(() => RunHandler(typeof(HomeScreen), "webSocketBackgroundWorker_DoWork",
+                new object[] { null, null }, ("messageQueue", queue), ("webSocketBackgroundWorker", new BackgroundWorker { WorkerReportsProgress = true }),
+                ("mUserId", CylanexConfig.getCurrentUserId())));
+            Assert.IsType<NullReferenceException>(end.InnerException);
+            Assert.Empty(queue);
         }
     }
 

@@ -1,16 +1,11 @@
-using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
-using System.Security.Authentication;
 using System.Threading;
 using EvsaNia.Conference;
 using EvsaNia.Messages;
 using EvsaNia.Sockets;
-using WebSocketSharp;
 using Xunit;
 using Chat = EvsaNia.SqliteHelpers.SQLiteHelperUtils.ConferenceChatTable;
 using Summary = EvsaNia.SqliteHelpers.SQLiteHelperUtils.WhatsUpSummaryTable;
@@ -30,35 +25,6 @@ namespace EvsaNia.Tests
             group.head_image = "";
             Assert.True(GroupDAO.saveGroupBean(CylanexConfig.getCurrentUserId(), group));
             return group;
-        }
-
-        // The logged-in account's push channel, opened as the home screen opens it (TLS 1.2).
-        private static WebSocket channel(BlockingCollection<string> frames)
-        {
-            var socket = new WebSocket(WebSocketsAPI.getChannelUrl());
-            socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
-            socket.OnMessage += (s, e) => frames.Add(e.Data);
-            socket.Connect();
-            Assert.True(socket.IsAlive);
-            return socket;
-        }
-
-        // The home screen's push worker on the channel's next frames, for the logged-in account. Once its queue
-        // is empty it waits on its wake-up event; with none set, that wait ends it.
-        private static void pushWorker(BlockingCollection<string> frames, int count)
-        {
-            var queue = new Queue<string>();
-            for (int i = 0; i < count; i++)
-            {
-                Assert.True(frames.TryTake(out string frame, 5000));
-                queue.Enqueue(frame);
-            }
-            typeof(HomeScreen).GetField("autoResetEvent", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            var end = Assert.Throws<TargetInvocationException>(() => Backend.RunHandler(typeof(HomeScreen), "webSocketBackgroundWorker_DoWork",
-                new object[] { null, null }, ("messageQueue", queue), ("webSocketBackgroundWorker", new BackgroundWorker { WorkerReportsProgress = true }),
-                ("mUserId", CylanexConfig.getCurrentUserId())));
-            Assert.IsType<NullReferenceException>(end.InnerException);
-            Assert.Empty(queue);
         }
 
         private static ObservableCollection<ConferenceChatBean> chats(string user, string group)
@@ -95,7 +61,7 @@ namespace EvsaNia.Tests
             Backend.LogIn("bob", "bob-pass");
             var frames = new BlockingCollection<string>();
             GroupBean group;
-            using (channel(frames))
+            using (Backend.Channel(frames))
             {
                 Backend.LogIn();
                 group = create("Team", Bob);
@@ -109,7 +75,7 @@ namespace EvsaNia.Tests
                 Assert.Equal(new[] { Chat.STATE_SENT, Chat.STATE_FAILED }, new[] { group.group_id, "g-none" }.Select(g => chats(Alice, g).Single().chat_state));
 
                 Backend.LogIn("bob", "bob-pass");
-                pushWorker(frames, 1);
+                Backend.PushWorker(Backend.Frames(frames, 1));
             }
             ConferenceChatBean got = chats(Bob, group.group_id).Single();
             Assert.Equal(new object[] { "Hi team", Alice, Chat.UNREAD }, new object[] { got.chat_content, got.from_user_id, got.has_read });
@@ -126,20 +92,20 @@ namespace EvsaNia.Tests
         {
             Backend.LogIn();
             var frames = new BlockingCollection<string>();
-            using (channel(frames))
+            using (Backend.Channel(frames))
             {
                 GroupBean group = create("Team", Bob);
 
                 // A member other than the creator leaves through the group menu.
                 Backend.LogIn("bob", "bob-pass");
                 var bobFrames = new BlockingCollection<string>();
-                using (channel(bobFrames))
+                using (Backend.Channel(bobFrames))
                 {
                     Assert.True(WebSocketsAPI.getGroupBygroup_id(Bob, group.group_id));
                     Assert.True(WebSocketsAPI.modifyGroupBygroup_id(Bob, group.group_id,
                         GroupJSONUtil.createActionMemberJSON(GroupJSONUtil.GROUP_DELETE, new List<string> { Bob })));
                     Assert.False(WebSocketsAPI.getGroupBygroup_id(Bob, group.group_id));
-                    pushWorker(bobFrames, 1);
+                    Backend.PushWorker(Backend.Frames(bobFrames, 1));
                     Assert.Null(GroupDAO.getGroupByGroupId(Bob, group.group_id));
                 }
 
@@ -148,14 +114,14 @@ namespace EvsaNia.Tests
                 Assert.True(WebSocketsAPI.modifyGroupBygroup_id(Alice, group.group_id, GroupJSONUtil.createUpdateGroupNameJSON("Team 2")));
                 GroupBean renamed = GroupDAO.getGroupByGroupId(Alice, group.group_id);
                 Assert.Equal(new[] { "Team 2", Alice + "," }, new[] { renamed.name, renamed.members });
-                pushWorker(frames, 2);
+                Backend.PushWorker(Backend.Frames(frames, 2));
                 var notices = chats(Alice, group.group_id);
                 Assert.Equal(new[] { Chat.NOTIFY_TYPE_EXIT, Chat.NOTIFY_TYPE_GROUP_NAME }, notices.Select(c => c.notify_type));
                 Assert.Equal(new[] { Bob + ",", "Team 2" }, new[] { notices[0].from_user_id, notices[1].display_name });
 
                 Assert.True(WebSocketsAPI.DeleteGroupByGroup_id(group.group_id));
                 Assert.False(WebSocketsAPI.getGroupBygroup_id(Alice, group.group_id));
-                pushWorker(frames, 1);
+                Backend.PushWorker(Backend.Frames(frames, 1));
                 Assert.Null(GroupDAO.getGroupByGroupId(Alice, group.group_id));
                 Assert.Empty(chats(Alice, group.group_id));
             }

@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Linq;
-using System.Security.Authentication;
 using EvsaNia.Contacts;
 using EvsaNia.domain;
 using EvsaNia.Echat;
@@ -11,7 +10,6 @@ using EvsaNia.Messages;
 using EvsaNia.Sockets;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.user;
-using WebSocketSharp;
 using Xunit;
 using Msg = EvsaNia.SqliteHelpers.SQLiteHelperUtils.MessageTable;
 using Summary = EvsaNia.SqliteHelpers.SQLiteHelperUtils.WhatsUpSummaryTable;
@@ -57,18 +55,12 @@ namespace EvsaNia.Tests
             Assert.StartsWith("wss://", url);
             var frames = new BlockingCollection<string>();
             MessageJSONBean sent;
-            using (var socket = new WebSocket(url))
+            using (Backend.Channel(frames))
             {
-                // The client library offers only SSL 3 / TLS 1.0 unless told otherwise; the push host wants TLS 1.2.
-                socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls12;
-                socket.OnMessage += (s, e) => frames.Add(e.Data);
-                socket.Connect();
-                Assert.True(socket.IsAlive);
-
                 Backend.LogIn("bob", "bob-pass");
                 sent = send(Bob, Alice, "Hello Alice, 你好");
                 Assert.Equal(Msg.STATE_SENT, MessageDAO.getMessageContentBylocalmsgid(Bob, sent.local_msg_id).message_state);
-                Assert.True(frames.TryTake(out string frame, 5000));
+                string frame = Backend.Frames(frames, 1)[0];
 
                 // The push worker of the home screen: parse, skip if known, store unread, then the summary.
                 Backend.LogIn();
@@ -76,17 +68,7 @@ namespace EvsaNia.Tests
                 Assert.Equal(new object[] { MessageType.MSG_TYPE_FRIEND, Bob, Alice, sent.local_msg_id, MessageType.MSG_TYPE_TEXT, sent.msg_content, sent.create_time },
                     new object[] { got.type, got.from_user_id, got.to_user_id, got.local_msg_id, got.msg_type, got.msg_content, got.create_time });
                 Assert.False(MessageDAO.getMessagesBymsg_id(Alice, got.local_msg_id));
-                MessageDAO.addMessageItem(Alice, new MessageBean
-                {
-                    message_id = got.local_msg_id, uuid = got.uuid, message_content = got.msg_content, message_state = Msg.STATE_RECEIVED,
-                    message_type = got.msg_type, msg_source = got.msg_source, opposite_user_id = got.from_user_id, opposite_user_name = "",
-                    opposite_head_image = "", send_attach_name = "", create_time = got.create_time, has_read = 0,
-                });
-                MessageDAO.addWhatsupBean(Alice, new WhatsupBean
-                {
-                    update_time = got.create_time, message_source = got.msg_source, opposite_user_id = got.from_user_id, uuid = got.uuid,
-                    opposite_user_name = got.from_user_id, summary_type = Summary.TYPE_MESSAGE, message_id = got.local_msg_id, last_content = got.msg_content,
-                });
+                Backend.PushWorker(frame);
             }
 
             Assert.True(MessageDAO.getMessagesBymsg_id(Alice, sent.local_msg_id));

@@ -457,7 +457,7 @@ namespace EvsaNia
                         cdr.call_status = 1;
                         cdr.note = "";
                         cdr.cdr_tag = "";
-                        cdr.duration = DateTime.Now.ToFileTime() - callInfo.start_time;
+                        cdr.duration = (DateTime.Now.ToFileTime() - callInfo.start_time) / 10000000;
                         cdr.direction = "outbound";
                         postCdr(cdr);
                     }

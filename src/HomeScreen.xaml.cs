@@ -342,7 +342,7 @@ namespace EvsaNia
 
                 String str3 = FindResource("head_cylanex_phone") as string;
 
-                String strHeadImage = string.IsNullOrEmpty(info.userPhoto) ? "" : FileHttpConstants.getCompanyUserHeadImage(CylanexConfig.getDomainBean().new_php_restapi,info.userPhoto);
+                String strHeadImage = string.IsNullOrEmpty(info.userPhoto) ? "" : FileHttpConstants.getCompanyUserHeadImage(CylanexConfig.getDomainBean().web,info.userPhoto);
                 MainHeadPhotoView.DataContext = new HeadImageModel(strHeadImage);
             }
 

@@ -333,7 +333,7 @@ namespace EvsaNia.Conference
 
         /// <summary>
         /// The keys mirror getConferenceBeanByJSON, so the text parses back into a ConferenceBean;
-        /// has_video is not written, so the reader keeps its default. Serialization uses
+        /// is_group_chat and has_video are written as 1/0, as the reader takes them. Serialization uses
         /// JavaScriptSerializer, and null is returned if it throws.
         /// </summary>
         public static string createInviteJsonStr(ConferenceBean bean)
@@ -354,7 +354,8 @@ namespace EvsaNia.Conference
                 dic.Add("type", bean.type);
                 dic.Add("password", bean.password);
                 dic.Add("recurring", bean.recurring);
-                dic.Add("is_group_chat", bean.is_group_chat);
+                dic.Add("is_group_chat", bean.is_group_chat ? 1 : 0);
+                dic.Add("has_video", bean.has_video ? 1 : 0);
 
                 return jss.Serialize(dic);
 

@@ -181,9 +181,8 @@ namespace EvsaNia.Contacts
                     Messages.FQAinfo fqainfo = new Messages.FQAinfo();
                     fqainfo.id = int.Parse(((JValue)fqa[i]["id"]).ToString());
                     fqainfo.org_id = int.Parse(((JValue)fqa[i]["org_id"]).ToString());
-                    // Each single quote is doubled, so "it's" is stored as "it''s".
-                    fqainfo.question = ((JValue)fqa[i]["question"]).ToString().Replace("'", "''");
-                    fqainfo.answer = ((JValue)fqa[i]["answer"]).ToString().Replace("'", "''");
+                    fqainfo.question = ((JValue)fqa[i]["question"]).ToString();
+                    fqainfo.answer = ((JValue)fqa[i]["answer"]).ToString();
                     fqainfo.create_time = ((JValue)fqa[i]["create_time"]).ToString();
                     fqainfo.update_time = ((JValue)fqa[i]["update_time"]).ToString();
                     fqainfolist.Add(fqainfo);

@@ -295,6 +295,7 @@ namespace EvsaNia.Settings
 
                 audio_p2p_enable = mCallSettingBean == null ? 0 : mCallSettingBean.audio_p2p;
                 mp2p_support = mCallSettingBean == null ? 0 : mCallSettingBean.p2p;
+                use_ip_phpne = mCallSettingBean == null ? 0 : mCallSettingBean.use_ip_phone;
 
                 //是否开启视频
                 if (CylanexConstants.VIDEO_OPEN)

@@ -34,7 +34,7 @@ namespace EvsaNia.Tests
             return chats;
         }
 
-        // As the conference-invite push: the invite text is parsed and stored with its conversation entry.
+        // As the conference-invite push: the invite text of a video conference is parsed and stored with its conversation entry.
         [Fact]
         public void InviteIsStoredAndChatListsNewestLinesOldestFirst()
         {
@@ -43,6 +43,7 @@ namespace EvsaNia.Tests
             {
                 host_user_id = Bob, conf_id = "123456789", conf_name = "Weekly", server_conf_name = "conf-x", host_access = "111111",
                 guest_access = "222222", dialin_number = "+15550100", group_uuid = "g-invite", type = "one_time", password = "secret", recurring = 0,
+                has_video = true,
             };
             ConferenceDAO.saveConferenceBean(Alice, ConferenceJSONUtils.getConferenceBeanByJSON(ConferenceJSONUtils.createInviteJsonStr(sent)));
 
@@ -51,10 +52,10 @@ namespace EvsaNia.Tests
             Assert.Equal(new[] { Bob, "123456789", "Weekly", "conf-x", "111111", "222222", "+15550100", "one_time", "secret" },
                 new[] { stored.host_user_id, stored.conf_id, stored.conf_name, stored.server_conf_name, stored.host_access,
                     stored.guest_access, stored.dialin_number, stored.type, stored.password });
-            Assert.False(stored.is_group_chat || stored.has_video);
+            Assert.Equal(new[] { false, true }, new[] { stored.is_group_chat, stored.has_video });
             WhatsupBean summary = MessageDAO.getWhatsupBeanByOppositeUserId(Alice, "g-invite");
             Assert.Equal(Summary.TYPE_CONFERENCE, summary.summary_type);
-            Assert.Equal(WhatsupBean.LAST_CONTENT_FOR_VOICE_CONFERENCE, summary.last_content);
+            Assert.Equal(WhatsupBean.LAST_CONTENT_FOR_VIDEO_CONFERENCE, summary.last_content);
 
             foreach (long time in new long[] { 30, 10, 20 })
                 ConferenceDAO.saveConferenceChat(Alice, line("g-invite", Bob, time));

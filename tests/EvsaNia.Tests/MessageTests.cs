@@ -140,7 +140,9 @@ namespace EvsaNia.Tests
             CommonContentDAO.clearCommonContent(Alice);
 
             Assert.True(EchatApi.geteChatCommonContent(Alice));
-            Assert.Equal("Yes, to most countries.", CommonContentDAO.getFQAListTable(Alice).Rows[0][SQLiteHelperUtils.FQATable.Answer]);
+            DataRow faq = CommonContentDAO.getFQAListTable(Alice).Rows[0];
+            Assert.Equal(new object[] { "What's the cut-off for abroad?", "Yes, to most countries." },
+                new[] { faq[SQLiteHelperUtils.FQATable.Question], faq[SQLiteHelperUtils.FQATable.Answer] });
             Assert.Equal(new[] { "Thanks for your message.", "I will check and call you back." },
                 CommonContentDAO.getAnswerListTable(Alice).Rows.Cast<DataRow>().Select(r => r[SQLiteHelperUtils.AnswerTable.Answer].ToString()));
             Assert.Equal("https://shop.example/files/prices.pdf", CommonContentDAO.getCompanyFilesListTable(Alice).Rows[0][SQLiteHelperUtils.CompanyFilesTable.Fileurl]);

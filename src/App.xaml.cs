@@ -81,10 +81,14 @@ namespace EvsaNia
                     {
                         // Takes the nine characters right after the first "cid=", so
                         // "cylanex:cid=123456789" gives the key "123456789". If "cid=" is absent,
-                        // IndexOf returns -1 and the substring starts at index 3. A tail shorter
+                        // no key is stored. A tail shorter
                         // than nine characters throws ArgumentOutOfRangeException, which the catch
                         // below shows.
-                        CylanexConfig.setTemporaryMeetingkey(en.Substring(en.IndexOf("cid=") + 4, 9));
+                        int cidIndex = en.IndexOf("cid=");
+                        if (cidIndex >= 0)
+                        {
+                            CylanexConfig.setTemporaryMeetingkey(en.Substring(cidIndex + 4, 9));
+                        }
                     }
                 }
             }

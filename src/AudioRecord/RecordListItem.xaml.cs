@@ -57,7 +57,7 @@ namespace EvsaNia.AudioRecord
 						CylanexConstants.showLog ("Recordfile Exist");
 						lengthTextblock.Text = (this.FindResource ("Record_Playing") as String);
 						StarttoPlay ();
-					} else  if ("http".Equals(uriResult.Scheme , StringComparison.CurrentCultureIgnoreCase)) {
+					} else  if ("http".Equals(uriResult.Scheme , StringComparison.CurrentCultureIgnoreCase) || "https".Equals(uriResult.Scheme , StringComparison.CurrentCultureIgnoreCase)) {
 						CylanexConstants.showLog ("DownLoad Recordfile http uri:" + uri);
 						lengthTextblock.Text = (this.FindResource ("Record_Downloading") as String);
 						StarttoDownLoad ();
@@ -85,11 +85,10 @@ namespace EvsaNia.AudioRecord
 			try
 			{
 				HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(uri);
-				HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse();
-
-				Stream stream = webResponse.GetResponseStream();
-				
-				String name = RecordBean.filename(uri);
+				using (HttpWebResponse webResponse = (HttpWebResponse)webRequest.GetResponse())
+				using (Stream stream = webResponse.GetResponseStream())
+				{
+				String name = filename;
 				String recordfileurl = FileUtils.getRecordfileUrl(name);
 				
 				using (Stream docStream = new FileStream(recordfileurl, FileMode.Create))
@@ -102,6 +101,7 @@ namespace EvsaNia.AudioRecord
 					}
 				}
 				stream.Close();
+				}
 
 			}
 			catch (Exception ex)
@@ -112,12 +112,13 @@ namespace EvsaNia.AudioRecord
 					PlayOrStop.IsChecked = false;
 					lengthTextblock.Text =  (this.FindResource ("Record_DownLoad_Failed") as String);
 				}));
-				String name = RecordBean.filename(uri);
+				String name = filename;
 				String recordfileurl = FileUtils.getRecordfileUrl(name);
 				if (FileUtils.IsRecordfileExistByUrl(name))
 				{
 					File.Delete(recordfileurl);
 				}
+				throw;
 			}
 		}
 

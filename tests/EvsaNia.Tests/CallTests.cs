@@ -96,7 +96,7 @@ namespace EvsaNia.Tests
             Assert.EndsWith(records.Last().uuid + ".wav", records.Last().uri);
             // The record list item downloads the uri, then plays the file under the name it has in the list.
             File.Delete(FileUtils.getRecordfileUrl(records.Last().fileurl));
-            Backend.RunHandler(typeof(RecordListItem), "mDownloadBackgroudWorker_DoWork", new object[] { null, null }, ("uri", records.Last().uri));
+            Backend.RunHandler(typeof(RecordListItem), "mDownloadBackgroudWorker_DoWork", new object[] { null, null }, ("uri", records.Last().uri), ("filename", records.Last().fileurl));
             Assert.True(FileUtils.IsRecordfileExistByUrl(records.Last().fileurl));
             Assert.Equal(records.Count, SettingsAPI.getCallRecordInfoByUrl(restapi, userId).Single().record_count);
             Assert.Null(CallControlAPI.getRecordInfo(restapi, "call-none"));

@@ -64,12 +64,15 @@ namespace EvsaNia.Call {
                 IDictionary<String, String> parameters = new Dictionary<String, String>();
                 parameters.Add("callid", sipCallId);
                 parameters.Add("action", action);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding, true);
-                Stream stream2 = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
-                String responseContent = reader.ReadToEnd();
-                reader.Close();
-                stream2.Close();
+                String responseContent;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding, true))
+                using (Stream stream2 = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8")))
+                {
+                    responseContent = reader.ReadToEnd();
+                    reader.Close();
+                    stream2.Close();
+                }
                 CylanexConstants.showLog(TAG, "callToggle, retString = " + responseContent);
                 // Success means only that a response arrived and was read; the body is logged but
                 // not inspected, so a refusal sent back by the server still yields true.
@@ -88,12 +91,15 @@ namespace EvsaNia.Call {
             {
                 String url = HttpConstants.getNatUrl(callCylanexId );
                 CylanexConstants.showLog(TAG, "getNatType, url = " + url + ", callCylanexId = " + callCylanexId);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url, 2000, null, true);
-                Stream stream2 = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
-                String responseContent = reader.ReadToEnd();
-                reader.Close();
-                stream2.Close();
+                String responseContent;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url, 2000, null, true))
+                using (Stream stream2 = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8")))
+                {
+                    responseContent = reader.ReadToEnd();
+                    reader.Close();
+                    stream2.Close();
+                }
                 CylanexConstants.showLog(TAG, "getNatType, retString = " + responseContent);
                 // Expects a JSON object such as {"nat_type": 2}, which yields 2. A non-object body
                 // makes json null, and a missing key makes the indexer return null; both throw
@@ -116,12 +122,15 @@ namespace EvsaNia.Call {
             try
             {
                  Encoding encoding = Encoding.GetEncoding("utf-8");
-                 HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getRecordUrl(restapi, callId), null, null, true);
-                 Stream stream2 = response.GetResponseStream();
-                 StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
-                 String responseContent = reader.ReadToEnd();
-                 reader.Close();
-                 stream2.Close();
+                 String responseContent;
+                 using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getRecordUrl(restapi, callId), null, null, true))
+                 using (Stream stream2 = response.GetResponseStream())
+                 using (StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8")))
+                 {
+                     responseContent = reader.ReadToEnd();
+                     reader.Close();
+                     stream2.Close();
+                 }
                  CylanexConstants.showLog("getRecordInfo retString : " + responseContent);
                 // An empty body returns null before parsing, the same value returned on errors; an
                 // empty JSON array instead returns an empty list.

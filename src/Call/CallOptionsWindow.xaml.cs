@@ -72,7 +72,10 @@ namespace EvsaNia.Call
         private void MakeCall_Click(object sender, RoutedEventArgs e)
         {
             if (CylanexConfig.hasSameCallInfo(mOppositeUserId))
+            {
                 this.Close();
+                return;
+            }
             Button button_sender = sender as Button;
             string tag = button_sender.Name.ToString();
 

@@ -33,11 +33,15 @@ namespace EvsaNia.Call
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 string url = HttpConstants.GetCallScriptUrl(server);
                 HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding, true);
-                Stream stream2 = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
-                string responseContent = reader.ReadToEnd();
-                reader.Close();
-                stream2.Close();
+                string responseContent;
+                using (response)
+                using (Stream stream2 = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8")))
+                {
+                    responseContent = reader.ReadToEnd();
+                    reader.Close();
+                    stream2.Close();
+                }
                 JObject json = JsonConvert.DeserializeObject(responseContent) as JObject;
                 JArray results = json["results"] as JArray;
                 // Each element needs all seven keys; a missing one throws out of the method, so a
@@ -89,13 +93,15 @@ namespace EvsaNia.Call
                 parameters.Add("duration", bean.duration.ToString());
                 parameters.Add("note", bean.note);
                 string url = HttpConstants.UploadCallCdr(server);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding, true);
-                Stream stream2 = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
-                string responseContent = reader.ReadToEnd();
-                reader.Close();
-                stream2.Close();
-                return responseContent;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding, true))
+                using (Stream stream2 = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8")))
+                {
+                    string responseContent = reader.ReadToEnd();
+                    reader.Close();
+                    stream2.Close();
+                    return responseContent;
+                }
             }
             catch (System.Exception ex)
             {

@@ -2,8 +2,8 @@
  * Stores outbound call tasks per user in a local SQLite table through SQLiteHelperUtils. Each SQL
  * statement is built as text, with the user id and phone number quoted as literals. Tasks are
  * saved as a list, counted up with updateCallTime, and removed singly by phone or all at once.
- * They are read back either as a raw DataTable or as callTask objects. Every write method returns
- * true whatever executeSql reports, so callers get no failure signal from them.
+ * They are read back either as a raw DataTable or as callTask objects. deleteByPhone and
+ * updateCallTime return true whatever executeSql reports, so callers get no failure signal from them.
  */
 using EvsaNia.SqliteHelpers;
 using System;
@@ -30,7 +30,7 @@ namespace EvsaNia.Call
             string sql3 = "DELETE FROM " + SQLiteHelperUtils.CallTaskTable.TABLE_NAME
                 + " WHERE " + SQLiteHelperUtils.USER_ID + " = " + "'" + escape(userId) + "'";
             bool successBoolean = SQLiteHelperUtils.executeSql(sql3);
-            return true;
+            return successBoolean;
         }
 
         /** 删除某一任务*/
@@ -61,6 +61,7 @@ namespace EvsaNia.Call
         public static bool saveCallTaskList(string userId, List<callTask> dataList)
         {
             List<String> sqlStringList = new List<String>();
+            bool allSaved = true;
             // Null entries are skipped. Each bean becomes its own INSERT, passed to executeSql
             // straight away. Nothing checks for rows already present, so saving the same list
             // twice issues the same inserts twice.
@@ -98,9 +99,11 @@ namespace EvsaNia.Call
                         + "','" + bean.already_call_times 
                         + "') ";
                     bool successBoolean = SQLiteHelperUtils.executeSql(sql3);
+                    if (!successBoolean)
+                        allSaved = false;
                 }
           
-            return true;
+            return allSaved;
         }
 
 

@@ -71,13 +71,14 @@ public static class CrmAPI
                 paramList.Add ("agent_no",crm.agent_no);
             }
 
-			HttpWebResponse response = HttpWebResponseUtility.postHttpResponse (HttpConferenceConstants.crmCallRecordings (CylanexConfig.getDomainBean ().php_restapi), paramList, null, null, encoding, true);
-			Stream stream = response.GetResponseStream ();
-			StreamReader streamReader = new StreamReader (stream, System.Text.Encoding.GetEncoding ("utf-8"));
-			String responseBody = streamReader.ReadToEnd ();
-			streamReader.Close ();
-			stream.Close ();
-			return responseBody;
+			using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse (HttpConferenceConstants.crmCallRecordings (CylanexConfig.getDomainBean ().php_restapi), paramList, null, null, encoding, true))
+			using (Stream stream = response.GetResponseStream ())
+			using (StreamReader streamReader = new StreamReader (stream, System.Text.Encoding.GetEncoding ("utf-8"))) {
+				String responseBody = streamReader.ReadToEnd ();
+				streamReader.Close ();
+				stream.Close ();
+				return responseBody;
+			}
 		} catch (Exception e) {
 			CylanexConstants.showLog ("Crm call recordings failed, e : " + e.Message.ToString ());
 			return "";

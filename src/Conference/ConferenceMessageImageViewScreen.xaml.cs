@@ -99,6 +99,8 @@ namespace EvsaNia.Conference
             catch (Exception ex)
             {
                 CylanexConstants.showLog("showImage failed, ex : " + ex.Message.ToString());
+                ShowImage.Source = null;
+                mAngel = 0;
             }
         }
 
@@ -109,13 +111,21 @@ namespace EvsaNia.Conference
             string attachName = mImageList[mCurrentIndex];
             BitmapImage bit = null;
 
-            using (FileStream fs = new FileStream(FileUtils.getMsgImageFilePathByUrl(attachName), FileMode.Open))
+            try
             {
-                bit = new BitmapImage();
-                bit.BeginInit();
-                bit.CacheOption = BitmapCacheOption.OnLoad;
-                bit.StreamSource = fs;
-                bit.EndInit();
+                using (FileStream fs = new FileStream(FileUtils.getMsgImageFilePathByUrl(attachName), FileMode.Open))
+                {
+                    bit = new BitmapImage();
+                    bit.BeginInit();
+                    bit.CacheOption = BitmapCacheOption.OnLoad;
+                    bit.StreamSource = fs;
+                    bit.EndInit();
+                }
+            }
+            catch (Exception ex)
+            {
+                CylanexConstants.showLog("rotate message image failed, ex : " + ex.Message.ToString());
+                return;
             }
 
             bitmap.BeginInit();
@@ -155,7 +165,18 @@ namespace EvsaNia.Conference
             if (saveFileDialog.ShowDialog() == true) 
             {
                 string attachName = mImageList[mCurrentIndex];
-                using (FileStream fs = new FileStream(FileUtils.getMsgImageFilePathByUrl(attachName), FileMode.Open))
+                FileStream fs;
+                try
+                {
+                    fs = new FileStream(FileUtils.getMsgImageFilePathByUrl(attachName), FileMode.Open);
+                }
+                catch (Exception ex)
+                {
+                    CylanexConstants.showLog("save message image failed, ex : " + ex.Message.ToString());
+                    MessageBox.Show(this, ex.Message, this.FindResource("title_save_image") as string, MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                using (fs)
                 {
                     FileStream fileStream = new FileStream(saveFileDialog.FileName, FileMode.Create, FileAccess.ReadWrite);
                     try
@@ -166,6 +187,7 @@ namespace EvsaNia.Conference
                     catch (Exception ex)
                     {
                         CylanexConstants.showLog("save message image failed, ex : " + ex.Message.ToString());
+                        MessageBox.Show(this, ex.Message, this.FindResource("title_save_image") as string, MessageBoxButton.OK, MessageBoxImage.Error);
                     }
                     finally
                     {

@@ -238,17 +238,22 @@ namespace EvsaNia.Conference
                 searchWorker.WorkerSupportsCancellation = true;
                 searchWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(searchWorker_RunWorkerCompleted);
                 searchWorker.DoWork += new DoWorkEventHandler(searchWorker_DoWork);
-                searchWorker.RunWorkerAsync();
+                searchWorker.RunWorkerAsync(search);
             }
         }
 
         private void searchWorker_DoWork(object sender, DoWorkEventArgs e)
         {
-            mSearchDataTable = ContactsDAO.searchContactsOnlyUser(mUserId, mSearchText);
+            string search = e.Argument as string;
+            e.Result = Tuple.Create(search, ContactsDAO.searchContactsOnlyUser(mUserId, search));
         }
 
         private void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null) return;
+            Tuple<string, DataTable> result = e.Result as Tuple<string, DataTable>;
+            if (result == null || result.Item1 != mSearchText) return;
+            mSearchDataTable = result.Item2;
             ContactsListBox.DataContext = mSearchDataTable != null ? mSearchDataTable.DefaultView : null;
         }
 
@@ -283,6 +288,8 @@ namespace EvsaNia.Conference
                 {
                     SelectedContacts selectedBean = new SelectedContacts();
                     CompanyUser contactBean = ContactsDAO.getCompanyUserByUserId(mUserId, groupMemberList[i]);
+                    selectedBean.selected_contact_user_id = groupMemberList[i];
+                    selectedBean.selected_contact_display_name = groupMemberList[i];
                     if (contactBean != null)
                     {
                         selectedBean.selected_contact_head_image = contactBean.head_image;
@@ -499,7 +506,7 @@ namespace EvsaNia.Conference
             }
             else
             {
-                if (mSavingBackgroundWorker != null && mSavingBackgroundWorker.IsBusy)
+                if ((mSavingBackgroundWorker != null && mSavingBackgroundWorker.IsBusy) || (mSavingEditBackgroundWorker != null && mSavingEditBackgroundWorker.IsBusy))
                 {
                     return;
                 }
@@ -564,6 +571,10 @@ namespace EvsaNia.Conference
 
             string updateResponse = ConferenceAPI.updateConference(mDomainBean.php_restapi, conferenceBean);
             CylanexConstants.showLog("savingEditWorker_DoWork update response  = " + updateResponse);
+            if (!ConferenceJSONUtils.isResponseSuccess(updateResponse))
+            {
+                throw new InvalidOperationException("Update conference failed: " + updateResponse);
+            }
             ConferenceDAO.saveConferenceBean(mUserId, conferenceBean);
 
             DataTable conferenceMmeberDataTable = ConferenceDAO.getConferenceMemberTable(mUserId, mGroupUUID);
@@ -600,6 +611,7 @@ namespace EvsaNia.Conference
 
                 this.Close();
             }else if(e.Error != null){
+                SavingTipsView.Visibility = Visibility.Collapsed;
                 MessageBox.Show(e.Error.ToString());
             }
         }
@@ -633,7 +645,7 @@ namespace EvsaNia.Conference
                 if (groupBean == null)
                 {
                     LogUtils.error(TAG, "savingWorker_DoWork GroupBean is null.");
-                    return;
+                    throw new InvalidOperationException("Create group failed.");
                 }
                 StringBuilder headImageSB = new StringBuilder();
                 for (int i = 0; i < mSelectedContactsList.Count; i++)
@@ -655,7 +667,7 @@ namespace EvsaNia.Conference
                 {
                     LogUtils.error(TAG, "savingWorker_DoWork provision is null.");
                     e.Result = provisionResponse;
-                    return;
+                    throw new InvalidOperationException("Conference provision failed: " + provisionResponse);
                 }
 
                 ConferenceBean conferenceBean = new ConferenceBean();
@@ -682,7 +694,7 @@ namespace EvsaNia.Conference
                 if (!ConferenceJSONUtils.isResponseSuccess(createResponse))
                 {
                     e.Result = createResponse;
-                    return;
+                    throw new InvalidOperationException("Create conference failed: " + createResponse);
                 }
 
                 ConferenceDAO.saveConferenceBean(mUserId, conferenceBean);
@@ -707,6 +719,7 @@ namespace EvsaNia.Conference
                 Close();
             }else if(e.Error != null)
             {
+                SavingTipsView.Visibility = Visibility.Collapsed;
                 MessageBoxUI.Show(e.Error.ToString());
             }
         }

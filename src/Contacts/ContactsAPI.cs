@@ -34,11 +34,15 @@ namespace EvsaNia.Contacts
                 String UpdateUserInfoUrl = HttpConstants.UpdateUserInfoUrl(php_restapi);
 
                 HttpWebResponse response1 = HttpWebResponseUtility.postHttpResponse(UpdateUserInfoUrl, parameters, null, null, responseEncoding, true);
-                Stream responseStream1 = response1.GetResponseStream();
-                StreamReader sReader1 = new StreamReader(responseStream1, Encoding.GetEncoding("utf-8"));
-                String retString = sReader1.ReadToEnd();
-                sReader1.Close();
-                responseStream1.Close();
+                String retString;
+                using (response1)
+                using (Stream responseStream1 = response1.GetResponseStream())
+                using (StreamReader sReader1 = new StreamReader(responseStream1, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = sReader1.ReadToEnd();
+                    sReader1.Close();
+                    responseStream1.Close();
+                }
 
                 CylanexConstants.showLog("UpdateUserInfoUrl retString = " + retString);
                 JObject json = (JObject)JsonConvert.DeserializeObject(retString);
@@ -77,11 +81,15 @@ namespace EvsaNia.Contacts
                 String addUserSecUrl = HttpConstants.addUserSecondaryUrl(server);
 
                 HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(addUserSecUrl, parameters, null, null, responseEncoding, true);
-                Stream ResponseStream = response.GetResponseStream();
-                StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8"));
-                String retString = sReader.ReadToEnd();
-                sReader.Close();
-                ResponseStream.Close();
+                String retString;
+                using (response)
+                using (Stream ResponseStream = response.GetResponseStream())
+                using (StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = sReader.ReadToEnd();
+                    sReader.Close();
+                    ResponseStream.Close();
+                }
 
                 JObject json = (JObject)JsonConvert.DeserializeObject(retString);
                 String status = json["status"].ToString();
@@ -111,11 +119,15 @@ namespace EvsaNia.Contacts
                 String delUserSecUrl = HttpConstants.deleteUserSecondaryUrl(server);
 
                 HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(delUserSecUrl, parameters, null, null, responseEncoding, true);
-                Stream ResponseStream = response.GetResponseStream();
-                StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8"));
-                String retString = sReader.ReadToEnd();
-                sReader.Close();
-                ResponseStream.Close();
+                String retString;
+                using (response)
+                using (Stream ResponseStream = response.GetResponseStream())
+                using (StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = sReader.ReadToEnd();
+                    sReader.Close();
+                    ResponseStream.Close();
+                }
 
                 JObject json = (JObject)JsonConvert.DeserializeObject(retString);
                 String status = json["status"].ToString();
@@ -152,11 +164,15 @@ namespace EvsaNia.Contacts
                 String SecAccinfoUrl = HttpConstants.updateUserSecondaryUrl(server);
 
                 HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(SecAccinfoUrl, parameters, null, null, responseEncoding, true);
-                Stream ResponseStream = response.GetResponseStream();
-                StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8"));
-                String retString = sReader.ReadToEnd();
-                sReader.Close();
-                ResponseStream.Close();
+                String retString;
+                using (response)
+                using (Stream ResponseStream = response.GetResponseStream())
+                using (StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = sReader.ReadToEnd();
+                    sReader.Close();
+                    ResponseStream.Close();
+                }
 
                 JObject json = (JObject)JsonConvert.DeserializeObject(retString);
                 String status = json["status"].ToString();
@@ -164,7 +180,7 @@ namespace EvsaNia.Contacts
                 if (status == "ok")
                 {
                     bool ret = UserDAO.updateSecondaryAcc(bean);
-                    return true;
+                    return ret;
                 }
             }
             catch (WebException e)
@@ -185,11 +201,15 @@ namespace EvsaNia.Contacts
                 String accListUrl = HttpConstants.getUserSecondaryListUrl(server);
 
                 HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(accListUrl, parameters, null, null, responseEncoding, true);
-                Stream ResponseStream = response.GetResponseStream();
-                StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8"));
-                String retString = sReader.ReadToEnd();
-                sReader.Close();
-                ResponseStream.Close();
+                String retString;
+                using (response)
+                using (Stream ResponseStream = response.GetResponseStream())
+                using (StreamReader sReader = new StreamReader(ResponseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = sReader.ReadToEnd();
+                    sReader.Close();
+                    ResponseStream.Close();
+                }
 
                 JObject json = (JObject)JsonConvert.DeserializeObject(retString);
                 String status = json["status"].ToString();
@@ -215,8 +235,8 @@ namespace EvsaNia.Contacts
                         item.update_time = results[i]["update_time"].ToString();
                         list.Add(item);
                     }
-                    bret = UserDAO.saveSecondaryAccList(list, primiary_cylanex_id);
-                    return true;
+                    bret = list.Count == 0 ? UserDAO.clearSecondary(primiary_cylanex_id) : UserDAO.saveSecondaryAccList(list, primiary_cylanex_id);
+                    return bret;
 
                 }
 

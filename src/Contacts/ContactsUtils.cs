@@ -88,34 +88,51 @@ namespace EvsaNia.Contacts
                                     {
                                         for (int j = 0; j < emails.Count; j++)
                                         {
-                                            CompanyUserInfo info = new CompanyUserInfo();
-                                            info.contact_type = SQLiteHelperUtils.CompanyUserInfoTable.TYPE_EMAIL;
-                                            info.contact_id = user.contact_id;
-                                            info.label = ((JValue)emails[j]["emailLabel"]).ToString();
-                                            info.content = ((JValue)emails[j]["emailAddress"]).ToString();
-                                            contact_info_list.Add(info);
+                                            try
+                                            {
+                                                CompanyUserInfo info = new CompanyUserInfo();
+                                                info.contact_type = SQLiteHelperUtils.CompanyUserInfoTable.TYPE_EMAIL;
+                                                info.contact_id = user.contact_id;
+                                                info.label = ((JValue)emails[j]["emailLabel"]).ToString();
+                                                info.content = ((JValue)emails[j]["emailAddress"]).ToString();
+                                                contact_info_list.Add(info);
+                                            }
+                                            catch (Exception e)
+                                            {
+                                                CylanexConstants.showLog("parseCompanyUserAndSaveToDB email failed j = " + j + ", e : " + e.Message.ToString());
+                                            }
                                         }
                                     }
                                     if (phones != null && phones.Count > 0)
                                     {
                                         for (int j = 0; j < phones.Count; j++)
                                         {
-                                            CompanyUserInfo info = new CompanyUserInfo();
-                                            info.contact_type = SQLiteHelperUtils.CompanyUserInfoTable.TYPE_PHONE;
-                                            info.contact_id = user.contact_id;
-                                            info.label = ((JValue)phones[j]["phoneLabel"]).ToString();
-                                            info.content = ((JValue)phones[j]["phoneNumber"]).ToString();
-                                            contact_info_list.Add(info);
-                                            if (info.label.Equals("ext"))
+                                            try
                                             {
-                                                user.ext = info.content;
+                                                CompanyUserInfo info = new CompanyUserInfo();
+                                                info.contact_type = SQLiteHelperUtils.CompanyUserInfoTable.TYPE_PHONE;
+                                                info.contact_id = user.contact_id;
+                                                info.label = ((JValue)phones[j]["phoneLabel"]).ToString();
+                                                info.content = ((JValue)phones[j]["phoneNumber"]).ToString();
+                                                contact_info_list.Add(info);
+                                                if (info.label.Equals("ext"))
+                                                {
+                                                    user.ext = info.content;
+                                                }
+                                            }
+                                            catch (Exception e)
+                                            {
+                                                CylanexConstants.showLog("parseCompanyUserAndSaveToDB phone failed j = " + j + ", e : " + e.Message.ToString());
                                             }
                                         }
                                     }
                                     user.contact_info_list = contact_info_list;
                                 }
                             }
-                            catch (Exception) { }
+                            catch (Exception e)
+                            {
+                                CylanexConstants.showLog("parseCompanyUserAndSaveToDB contactinfo failed i = " + i + ", e : " + e.Message.ToString());
+                            }
                             companyUserList.Add(user);
                         }
                     }
@@ -127,19 +144,26 @@ namespace EvsaNia.Contacts
                         {
                             for (int i = 0; i < groups.Count; i++)
                             {
-                                JObject group = (JObject)groups[i];
-                                CompanyUser user = new CompanyUser();
-                                user.contact_type = SQLiteHelperUtils.CompanyUserTable.TYPE_GROUP;
-                                user.contact_id = Int32.Parse(((JValue)group["id"]).ToString());
-                                user.parent_id = Int32.Parse(((JValue)group["parent_group_id"]).ToString());
-                                user.display_name = ((JValue)group["name"]).ToString();
-                                user.description = ((JValue)group["description"]).ToString();
-                                user.group_ext = ((JValue)group["ext"]).ToString();
-                                user.group_phone = ((JValue)group["phone"]).ToString();
-                                user.head_image = ((JValue)group["head_image"]).ToString();
-                                user.admin_id = Int32.Parse(((JValue)group["admin_id"]).ToString());
-                                user.status = -1;
-                                companyUserList.Add(user);
+                                try
+                                {
+                                    JObject group = (JObject)groups[i];
+                                    CompanyUser user = new CompanyUser();
+                                    user.contact_type = SQLiteHelperUtils.CompanyUserTable.TYPE_GROUP;
+                                    user.contact_id = Int32.Parse(((JValue)group["id"]).ToString());
+                                    user.parent_id = Int32.Parse(((JValue)group["parent_group_id"]).ToString());
+                                    user.display_name = ((JValue)group["name"]).ToString();
+                                    user.description = ((JValue)group["description"]).ToString();
+                                    user.group_ext = ((JValue)group["ext"]).ToString();
+                                    user.group_phone = ((JValue)group["phone"]).ToString();
+                                    user.head_image = ((JValue)group["head_image"]).ToString();
+                                    user.admin_id = Int32.Parse(((JValue)group["admin_id"]).ToString());
+                                    user.status = -1;
+                                    companyUserList.Add(user);
+                                }
+                                catch (Exception e)
+                                {
+                                    CylanexConstants.showLog("parseCompanyUserAndSaveToDB group failed i = " + i + ", e : " + e.Message.ToString());
+                                }
                             }
                         }
                     }
@@ -154,16 +178,23 @@ namespace EvsaNia.Contacts
 
                             for (int i = 0; i < devices.Count; i++)
                             {
-                                JObject device = (JObject)devices[i];
-                                CompanyUser user = new CompanyUser();
-                                user.contact_type = SQLiteHelperUtils.CompanyUserTable.TYPE_DEVICE;
-                                user.contact_id = Int32.Parse(((JValue)device["id"]).ToString());
-                                user.contact_user_id = ((JValue)device["cylanex_id"]).ToString();
-                                user.display_name = ((JValue)device["name"]).ToString();
-                                user.head_image = ((JValue)device["picture"]).ToString();
-                                user.device_name = ((JValue)device["device_name"]).ToString();
+                                try
+                                {
+                                    JObject device = (JObject)devices[i];
+                                    CompanyUser user = new CompanyUser();
+                                    user.contact_type = SQLiteHelperUtils.CompanyUserTable.TYPE_DEVICE;
+                                    user.contact_id = Int32.Parse(((JValue)device["id"]).ToString());
+                                    user.contact_user_id = ((JValue)device["cylanex_id"]).ToString();
+                                    user.display_name = ((JValue)device["name"]).ToString();
+                                    user.head_image = ((JValue)device["picture"]).ToString();
+                                    user.device_name = ((JValue)device["device_name"]).ToString();
 
-                                companyUserList.Add(user);
+                                    companyUserList.Add(user);
+                                }
+                                catch (Exception e)
+                                {
+                                    CylanexConstants.showLog("parseCompanyUserAndSaveToDB device failed i = " + i + ", e : " + e.Message.ToString());
+                                }
                             }
                         }
                     }
@@ -177,10 +208,17 @@ namespace EvsaNia.Contacts
                         {
                             for (int i = 0; i < user_groups.Count; i++)
                             {
-                                CompanyConnection companyConnection = new CompanyConnection();
-                                companyConnection.contact_id = Int32.Parse(((JValue)user_groups[i]["user_id"]).ToString());
-                                companyConnection.group_id = Int32.Parse(((JValue)user_groups[i]["group_id"]).ToString());
-                                companyConnectionList.Add(companyConnection);
+                                try
+                                {
+                                    CompanyConnection companyConnection = new CompanyConnection();
+                                    companyConnection.contact_id = Int32.Parse(((JValue)user_groups[i]["user_id"]).ToString());
+                                    companyConnection.group_id = Int32.Parse(((JValue)user_groups[i]["group_id"]).ToString());
+                                    companyConnectionList.Add(companyConnection);
+                                }
+                                catch (Exception e)
+                                {
+                                    CylanexConstants.showLog("parseCompanyUserAndSaveToDB usergroup failed i = " + i + ", e : " + e.Message.ToString());
+                                }
                             }
                         }
                     }

@@ -649,6 +649,10 @@ namespace EvsaNia
             CylanexConstants.showLog("[CYLANEX]CylanexConfigcloseMouseAndKeyboardHook...");
             if (mMouseAndKeyboardHookList != null)
             {
+                foreach (MouseAndKeyboardHook Hook in mMouseAndKeyboardHookList)
+                {
+                    if (Hook != null) Hook.Stop();
+                }
                 mMouseAndKeyboardHookList.Clear();
                 mMouseAndKeyboardHookList = null;
             }

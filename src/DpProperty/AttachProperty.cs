@@ -115,7 +115,8 @@ namespace EvsaNia.DpProperty
             Controls.FButton fb = element as Controls.FButton;
             if (e.OldValue != e.NewValue && fb != null)
             {
-               fb.CommandBindings.Add(ClearItemCommandBinding);
+               if ((bool)e.NewValue) fb.CommandBindings.Add(ClearItemCommandBinding);
+               else fb.CommandBindings.Remove(ClearItemCommandBinding);
             }
         }
 

@@ -30,6 +30,7 @@ namespace EvsaNia.Echat
 
         public static bool saveFQAList(string userId, List<FQAinfo> dataList)
         {
+            bool allSaved = true;
             foreach (FQAinfo data in dataList)
             {
                 if (data == null)
@@ -53,9 +54,11 @@ namespace EvsaNia.Echat
                     escape(data.update_time) + "') ";
 
                 bool ret =  SQLiteHelperUtils.executeSql(sql);
+                if (!ret)
+                    allSaved = false;
             }
 
-            return true;
+            return allSaved;
         }
 
         public static DataTable getFQAListTable(string userId)
@@ -70,6 +73,7 @@ namespace EvsaNia.Echat
 
         public static bool saveAnswerList(string userId, List<CommentInfo> dataList)
         {
+            bool allSaved = true;
             foreach (CommentInfo data in dataList)
             {
                 if (data == null)
@@ -92,10 +96,11 @@ namespace EvsaNia.Echat
                     escape(data.create_time) + "','" +
                     escape(data.update_time) + "') ";
 
-                SQLiteHelperUtils.executeSql(sql);
+                if (!SQLiteHelperUtils.executeSql(sql))
+                    allSaved = false;
             }
 
-            return true;
+            return allSaved;
         }
 
         public static DataTable getAnswerListTable(string userId)
@@ -110,6 +115,7 @@ namespace EvsaNia.Echat
 
         public static bool saveCompanyFilesList(string userId, List<CompanyFileInfo> dataList)
         {
+            bool allSaved = true;
             foreach (CompanyFileInfo data in dataList)
             {
                 if (data == null)
@@ -138,10 +144,11 @@ namespace EvsaNia.Echat
                     escape(data.create_time) + "','" +
                     escape(data.update_time) + "') ";
 
-                SQLiteHelperUtils.executeSql(sql);
+                if (!SQLiteHelperUtils.executeSql(sql))
+                    allSaved = false;
             }
 
-            return true;
+            return allSaved;
         }
 
         public static DataTable getCompanyFilesListTable(string userId)

@@ -143,20 +143,16 @@ namespace EvsaNia
                 try
                 {
                     WhatsupBean summaryBean = o as WhatsupBean;
+                    MessageDAO.addWhatsupBean(mUserId, summaryBean);
                     if (CylanexConfig.getMessageWindowList() != null && CylanexConfig.getMessageWindowList().Count > 0)
                     {
                         for (int i = 0; i < CylanexConfig.getMessageWindowList().Count; i++)
                         {
                             if (CylanexConfig.getMessageWindowList()[i].getOppositeUserId().Equals(summaryBean.opposite_user_id))
                             {
-                                MessageDAO.addWhatsupBean(mUserId, summaryBean);
                                 CylanexConfig.getMessageWindowList()[i].receiveNewMessage(summaryBean.message_id);
                             }
                         }
-                    }
-                    else
-                    {
-                        MessageDAO.addWhatsupBean(mUserId, summaryBean);
                     }
                     this.updateUnreadMessageView();
                     this.updateWhatsUp();

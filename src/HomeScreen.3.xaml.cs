@@ -147,9 +147,7 @@ namespace EvsaNia
                                                 webSocketBackgroundWorker.ReportProgress(PROGRESS_SOCKET_GROUP_CHAT_UPDATE, status);
                                                 Monitor.Exit(on_message_lock);
                                                 ConferenceDAO.deleteAllGroupChat(CylanexConfig.getCurrentUserId(), bean.group_id);
-                                                continue;
                                             }
-                                            continue;
                                         }
                                         // update Whatsup and group members.
                                         List<string> memberList = bean.members.Split(',').ToList();
@@ -716,11 +714,8 @@ namespace EvsaNia
                             }
                         }
                     }
-                    else
-                    {
-                        updateWhatsUp();
-                        updateGroups();
-                    }
+                    updateWhatsUp();
+                    updateGroups();
                 }));
             }
             catch (Exception ex)
@@ -761,18 +756,18 @@ namespace EvsaNia
         {
             UserInfo dbInfo = UserDAO.getUserInfoByUserId(CylanexConfig.getCurrentUserId());
             if (dbInfo == null)
-                return;
+                throw new InvalidOperationException("Stored user info not found.");
 
             string responseBody = LoginAPI.login(CylanexConfig.getCurrentUserId(), dbInfo.userPassword, CylanexConfig.getDomainBean().restapi);
             UserInfo info = UserUtils.getTokenInfo(responseBody);
             if (info == null)
-                return;
+                throw new InvalidOperationException("Login token could not be obtained.");
             CylanexConfig.setAccessToken(info.accessToken);
 
             string provisionBody = LoginAPI.getProvisionInfo(CylanexConfig.getDomainBean().restapi);
             ProvisionInfo mProvisionInfo = UserUtils.getProvisionInfo(provisionBody);
             if (mProvisionInfo == null)
-                return;
+                throw new InvalidOperationException("Provision info could not be obtained.");
 
             UserDAO.updateUserToken(CylanexConfig.getCurrentUserId(), info.accessToken, info.refreshToken);
             UserDAO.saveProvision(mProvisionInfo);

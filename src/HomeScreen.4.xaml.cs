@@ -279,7 +279,7 @@ namespace EvsaNia
 
                     contentGrid.Children.Clear();
                     DataTable contactsdatatable1 = ContactsDAO.getContactsDataTable(CylanexConfig.getCurrentUserId(), ContactsDAO.COLLECTION_TYPE_GROUP, ContactsDAO.COLLECTION_STATUS_ALL);
-                    List<companygroup> companygrouptable1 = new List<companygroup>();
+                    List<companygroup> companygrouptable1 = ContactsDAO.dataTableTolist(contactsdatatable1);
                     if (dataList != null && dataList.Count > 0)
                     {
                         companygroupCollection = new ObservableCollection<companygroup>();

@@ -322,6 +322,10 @@ namespace EvsaNia
                         {
                             isReSelect = true;
                             comboBox.SelectedIndex = oriSelectIndex;
+                            int oriIndex = oriSelectIndex + 1;
+                            agentStatues = oriIndex == 2 ? 3 : (oriIndex == 3 ? 4 : oriIndex);
+                            ContactsDAO.updateAgentStatus(mUserId, mUserId, agentStatues);
+                            fillContactList();
                         }
                     }), index1);
                 };

@@ -460,6 +460,8 @@ namespace EvsaNia
                 GetAppVersionBeanHandler handler = new GetAppVersionBeanHandler(SettingsAPI.getAppVersion);
                 Action<IAsyncResult> resultFunction = delegate (IAsyncResult asyncresult)
                 {
+                    try
+                    {
                     #region 新版本检查
                     AppVersionBean abean = handler.EndInvoke(asyncresult);
                     if (abean != null)
@@ -487,6 +489,11 @@ namespace EvsaNia
                         }
                     }
                     #endregion
+                    }
+                    catch (Exception ex)
+                    {
+                        CylanexConstants.showLog(TAG + "getVersionInfo is failed.ex : + " + ex.Message.ToString());
+                    }
                 };
 
                 // NOTE: BeginInvoke with callback!!!.

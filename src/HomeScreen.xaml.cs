@@ -154,10 +154,12 @@ namespace EvsaNia
         }
         private void NotifyIconTimer_Tick(Object sender, EventArgs e)
         {
+            System.Drawing.Icon oldIcon = mNotifyIcon.Icon;
             if (icon_switch_count++ % 2 == 0)
                 mNotifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/EvsaNia;component/Resources/images/notify_icon_trans.ico", UriKind.Absolute)).Stream);
             else
                 mNotifyIcon.Icon = new System.Drawing.Icon(System.Windows.Application.GetResourceStream(new Uri("pack://application:,,,/EvsaNia;component/notify_icon.ico", UriKind.Absolute)).Stream);
+            if (oldIcon != null) oldIcon.Dispose();
         }
         private void notifyIcon_MouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {

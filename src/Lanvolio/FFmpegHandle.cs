@@ -88,7 +88,7 @@ namespace EvsaNia.Lanvolio
             
         }
         /// <summary>
-        /// Returns true once the converter process has started and exited. Every exception is
+        /// Returns true once the converter process has started and exited with code 0. Every exception is
         /// logged with the step it came from and turned into false.
         /// </summary>
         private bool HandleVideo()
@@ -125,8 +125,8 @@ namespace EvsaNia.Lanvolio
                         }
 
                         // Reached whatever exit code ffmpeg returned, so true means the process
-                        // ran to its end, not that the WAV was written.
-                        result = true;
+                        // ran to its end and reported success with exit code 0.
+                        result = p.ExitCode == 0;
                     }
                     catch (Exception e)
                     {

@@ -77,9 +77,13 @@ namespace EvsaNia.Lanvolio
         {
             // Does nothing unless a previous index was saved. The field goes back to -1 after
             // restoring, so a second reset has no effect.
-            if (mWindow != null && mLanvolioSelectIndex != -1)
+            if (mWindow != null)
             {
                 mWindow.Dispatcher.BeginInvoke(new Action(() => {
+                    if (mLanvolioSelectIndex == -1)
+                    {
+                        return;
+                    }
                     HomeScreen wm = (HomeScreen)mWindow;
                     wm.StatusComboBox.SelectedIndex = mLanvolioSelectIndex;
                     mLanvolioSelectIndex = -1;
@@ -168,6 +172,8 @@ namespace EvsaNia.Lanvolio
                 Stream sResponseStream = webRespone.GetResponseStream();
                 StreamReader srResponseRead = new StreamReader(sResponseStream, System.Text.Encoding.GetEncoding("utf-8"));
                 string responeResult = srResponseRead.ReadToEnd();
+                srResponseRead.Close();
+                sResponseStream.Close();
                 List<AgentStatusBean> mList = new List<AgentStatusBean>();
                 JObject responeResultObject = (JObject)JsonConvert.DeserializeObject(responeResult);
                 JArray arrayResult = (JArray)responeResultObject["agents"];
@@ -229,8 +235,6 @@ namespace EvsaNia.Lanvolio
                 // Saves the whole list for mUserId. The boolean it returns is not used, so the
                 // result below depends only on how many agents were parsed.
                 bool ret = ContactsUtils.parseCompanyUserAndSaveToDB(mUserId, mList, "https://pbx.example/");
-                srResponseRead.Close();
-                sResponseStream.Close();
                 // True when at least one agent came back, even if the save failed.
                 return mList.Count > 0;
             }

@@ -93,29 +93,38 @@ namespace EvsaNia.Media
                 {
                     byte[] buf = new byte[1024 * 1024];
                     int len = 0;
-                    var fs = System.IO.File.Open(path, System.IO.FileMode.Create);
-                    while ((len = stream.Read(buf, 0, buf.Length)) > 0)
+                    using (var fs = System.IO.File.Open(path, System.IO.FileMode.Create))
                     {
-                        fs.Write(buf, 0, len);
+                        while ((len = stream.Read(buf, 0, buf.Length)) > 0)
+                        {
+                            fs.Write(buf, 0, len);
+                        }
                     }
-                    fs.Close();
                 }
             }
             catch (Aliyun.OSS.Common.OssException ex)
             {
                 CylanexConstants.showLog(TAG + "startTodownload is failed." + "ex : " + ex.Message);
+                throw;
             }
         }
 
         private void MdownloadBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            mdownloadBackgroundWorker.Dispose();
+            var worker = (BackgroundWorker)sender;
+            worker.Dispose();
+            if (mdownloadBackgroundWorker != worker)
+                return;
             mdownloadBackgroundWorker = null;
             if (e.Error != null) 
             {
                 CylanexConstants.showLog(TAG + "MdownloadBackgroundWorker_RunWorkerCompleted error, e : " + e.Error.ToString());
+                loadingTextBlock.Text = e.Error.Message;
                 return;
             }
+            LoadingView.Visibility = Visibility.Hidden;
+            mediaElement.Visibility = Visibility.Visible;
+            media_play();
         }
 
         private void streamProgressCallback(object sender, StreamTransferProgressArgs args)
@@ -125,12 +134,6 @@ namespace EvsaNia.Media
                 (
                     new Action(() => {
                         loadingTextBlock.Text = download_process.ToString();
-                        if(download_process >= 100)
-                        {
-                            LoadingView.Visibility = Visibility.Hidden;
-                            mediaElement.Visibility = Visibility.Visible;
-                            media_play();
-                        }
                     }));
         }
 

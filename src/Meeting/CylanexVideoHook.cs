@@ -32,8 +32,8 @@ namespace EvsaNia.Meeting
                     {
                         case WM_MOVE:
                             {
-                                Point pt = (Point)Marshal.PtrToStructure(m.lParam, typeof(Point));
-                                MoveEventHandler(pt.x, pt.y);
+                                long lp = ((IntPtr)m.lParam).ToInt64();
+                                MoveEventHandler(unchecked((short)(lp & 0xFFFF)), unchecked((short)((lp >> 16) & 0xFFFF)));
                             }
                             break;
                         case WM_SIZE:
@@ -41,8 +41,8 @@ namespace EvsaNia.Meeting
                                 int type = ((IntPtr)m.wParam).ToInt32();
                                 if (type == SIZE_RESTORED)
                                 {
-                                    Size pt = (Size)Marshal.PtrToStructure(m.lParam, typeof(Size));
-                                    SizeEventHandler(pt.w, pt.h);
+                                    long lp = ((IntPtr)m.lParam).ToInt64();
+                                    SizeEventHandler(unchecked((short)(lp & 0xFFFF)), unchecked((short)((lp >> 16) & 0xFFFF)));
                                 }
                                 else if (type == SIZE_MINIMIZED)
                                 {

@@ -2,7 +2,7 @@
  * Lays a transparent whiteboard over the video window and keeps it aligned with that window,
  * applying move, size, minimize, maximize, restore and close events that arrive through the
  * registered SDL callback. Local drawing is built by hand from mouse input: MouseDown picks the
- * command from the checked tool and seeds PtsList, MouseMove replaces the last stroke with a
+ * command from the checked tool and seeds PtsList, MouseMove replaces the gesture's stroke with a
  * redrawn one or erases under the pointer, and MouseUp sends the command and its points to the
  * group. updateDrawWindow replays other participants' commands onto the same StrokeCollection.
  * Every stroke is tagged with its author's id under attachGuid. Undo and clear use that tag to
@@ -149,6 +149,7 @@ namespace EvsaNia.Meeting {
             Graphics gWin = Graphics.FromHwnd(IntPtr.Zero);
             float factorx = gWin.DpiX / 96;
             float factory = gWin.DpiY / 96;
+            gWin.Dispose();
             IntPtr sipWin = PJSIPFunc.get_video_windows_hwnd();
             // When there is no video window handle, the position and size stay as they are.
             if (sipWin != IntPtr.Zero) {
@@ -170,6 +171,7 @@ namespace EvsaNia.Meeting {
             Graphics gWin = Graphics.FromHwnd(IntPtr.Zero);
             float factorx = gWin.DpiX / 96;
             float factory = gWin.DpiY / 96;
+            gWin.Dispose();
             this.Dispatcher.BeginInvoke(new Action(() => {
                 Left = x / factorx;
                 Top = y / factory;
@@ -185,6 +187,7 @@ namespace EvsaNia.Meeting {
             Graphics gWin = Graphics.FromHwnd(IntPtr.Zero);
             float factorx = gWin.DpiX / 96;
             float factory = gWin.DpiY / 96;
+            gWin.Dispose();
             this.Dispatcher.BeginInvoke(new Action(() => {
                 Width = w / factorx;
                 Height = h / factory;
@@ -374,6 +377,7 @@ namespace EvsaNia.Meeting {
                     Stroke newlines = new Stroke(spts) { DrawingAttributes = this.drawInkCanvas.DefaultDrawingAttributes };
                     newlines.AddPropertyData(attachGuid, mUserId);
                     drawViewModel.InkStrokes.Add(newlines);
+                    currentStroke = newlines;
                 }
             }
         }
@@ -451,6 +455,7 @@ namespace EvsaNia.Meeting {
         /// the eraser.
         /// </summary>
         Point inkSPt;
+        Stroke currentStroke;
         /// <summary>
         /// While the left button is held, redraws the current shape from the latest position and
         /// appends that position to PtsList. The eraser instead removes ink under the pointer and
@@ -469,12 +474,13 @@ namespace EvsaNia.Meeting {
                     Stroke newlines = new Stroke(spts) { DrawingAttributes = drawInkCanvas.DefaultDrawingAttributes.Clone() };
                     newlines.AddPropertyData(attachGuid, mUserId);
 
-                    // MouseDown left one point in PtsList and a placeholder stroke at the end, so
-                    // the count is at least 2 here and the last stroke is replaced rather than
+                    // MouseDown left one point in PtsList and a placeholder stroke, so
+                    // the count is at least 2 here and that placeholder is replaced rather than
                     // stacked. If the press began elsewhere, PtsList starts empty and the first
                     // move only adds a stroke.
-                    if (PtsList.Count > 1) drawViewModel.InkStrokes.RemoveAt(drawViewModel.InkStrokes.Count - 1);
+                    if (PtsList.Count > 1 && drawViewModel.InkStrokes.Contains(currentStroke)) drawViewModel.InkStrokes.Remove(currentStroke);
                     drawViewModel.InkStrokes.Add(newlines);
+                    currentStroke = newlines;
                 }
                 else if (SquareRadioButton.IsChecked == true)
                 {
@@ -496,8 +502,9 @@ namespace EvsaNia.Meeting {
                     Stroke newlines = new Stroke(spts) { DrawingAttributes = drawInkCanvas.DefaultDrawingAttributes.Clone() };
                     newlines.AddPropertyData(attachGuid, mUserId);
 
-                    if (PtsList.Count > 1) drawViewModel.InkStrokes.RemoveAt(drawViewModel.InkStrokes.Count - 1);
+                    if (PtsList.Count > 1 && drawViewModel.InkStrokes.Contains(currentStroke)) drawViewModel.InkStrokes.Remove(currentStroke);
                     drawViewModel.InkStrokes.Add(newlines);
+                    currentStroke = newlines;
                 }
                 else if (CircleRadioButton.IsChecked == true)
                 {
@@ -511,8 +518,9 @@ namespace EvsaNia.Meeting {
                     Stroke newlines = new Stroke(spts) { DrawingAttributes = drawInkCanvas.DefaultDrawingAttributes.Clone() };
                     newlines.AddPropertyData(attachGuid, mUserId);
 
-                    if (PtsList.Count > 1) drawViewModel.InkStrokes.RemoveAt(drawViewModel.InkStrokes.Count - 1);
+                    if (PtsList.Count > 1 && drawViewModel.InkStrokes.Contains(currentStroke)) drawViewModel.InkStrokes.Remove(currentStroke);
                     drawViewModel.InkStrokes.Add(newlines);
+                    currentStroke = newlines;
                 }
                 else if (EarserRadioButton.IsChecked == true)
                 {
@@ -639,6 +647,7 @@ namespace EvsaNia.Meeting {
 
 
         private void Window_Closed(object sender, EventArgs e) {
+            PJSIPFunc.set_sdl_win_event_callback(null);
         }
     }
 

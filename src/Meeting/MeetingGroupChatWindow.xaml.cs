@@ -474,7 +474,7 @@ namespace EvsaNia.Meeting
             if (e.Key == Key.Return && (Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift)
             {
                 SendMessageTextBox.SelectedText = Environment.NewLine;
-                SendMessageTextBox.Select(SendMessageTextBox.SelectionStart + 1, 0);
+                SendMessageTextBox.Select(SendMessageTextBox.SelectionStart + Environment.NewLine.Length, 0);
                 e.Handled = true;
             }
         }

@@ -171,6 +171,7 @@ namespace EvsaNia.Meeting
             catch (Exception ex)
             {
                 CylanexConstants.showLog("[CYLANEX]MeetingUI:TryStartMeeting failed,ex:" + ex.Message.ToString());
+                showTimerTips(this.FindResource("Create_Failed") as string, hasvideo);
             }
           }
 

@@ -86,6 +86,7 @@ namespace EvsaNia.Meeting
             catch (Exception ex)
             {
                 CylanexConstants.showLog("Temp meeting call failed,ex : " + ex.Message.ToString());
+                return JOIN_FAILED;
             }
             return JOIN_SUCCESS;
         }

@@ -17,8 +17,7 @@ namespace EvsaNia.Messages
 
         public static bool clearEchat(String userId)
         {
-            SQLiteHelperUtils.executeSql("DELETE FROM " + EChatTable.TABLE_NAME + " WHERE " + USER_ID + " = '" + escapeSql(userId) + "'");
-            return true;
+            return SQLiteHelperUtils.executeSql("DELETE FROM " + EChatTable.TABLE_NAME + " WHERE " + USER_ID + " = '" + escapeSql(userId) + "'");
         }
 
         public static DataTable getEchatUserListTable(String userId)
@@ -57,6 +56,7 @@ namespace EvsaNia.Messages
                 }
             }
 
+            bool saved = true;
             foreach (EchatInfo user in userList)
             {
                 if (user == null)
@@ -100,9 +100,13 @@ namespace EvsaNia.Messages
                        + escapeSql(user.displayname) + "','"
                        + escapeSql(user.duration) + "') "
                     ;
-                SQLiteHelperUtils.executeSql(sql);
+                if (!SQLiteHelperUtils.executeSql(sql))
+                {
+                    CylanexConstants.showLog("saveEchatUserList failed, insert failed.");
+                    saved = false;
+                }
             }
-            return true;
+            return saved;
         }
 
         /**

@@ -12,12 +12,15 @@ namespace EvsaNia.Messages
         {
             try
             {
-                HttpWebResponse httpWebResponse = HttpWebResponseUtility.getHttpResponse(HttpConstants.getOfflineMessageUrl(server));
-                Stream responseStream = httpWebResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string ret_string = reader.ReadToEnd();
-                reader.Close();
-                responseStream.Close();
+                string ret_string;
+                using (HttpWebResponse httpWebResponse = HttpWebResponseUtility.getHttpResponse(HttpConstants.getOfflineMessageUrl(server)))
+                using (Stream responseStream = httpWebResponse.GetResponseStream())
+                using (StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret_string = reader.ReadToEnd();
+                    reader.Close();
+                    responseStream.Close();
+                }
 
                 bool ret = MessageJSONUtils.parseAndSaveOfflineMessage(userId, ret_string);
                 return ret;

@@ -22,13 +22,16 @@ namespace EvsaNia.Messages
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = WebSocketsAPI.getSendMsgUrl();
                 HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponseforSocket(url, message, null, null, encoding);
-                Stream responseStream = httpWebResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
+                using (httpWebResponse)
+                using (Stream responseStream = httpWebResponse.GetResponseStream())
+                using (StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
                 string ret_string = reader.ReadToEnd();
                 CylanexConstants.showLog(TAG, "sendMessage ret = " + ret_string);
                 reader.Close();
                 responseStream.Close();
                 return true;
+                }
             }
             catch (Exception e)
             {
@@ -51,12 +54,16 @@ namespace EvsaNia.Messages
                 parameters.Add("token", CylanexConfig.getAccessToken());
                 parameters.Add("message", msg);
                 HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponse(HttpConferenceConstants.sendMsgToGroupUrl(domain), parameters, null, (String)null, encoding);
-                Stream responseStream = httpWebResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string ret_string = reader.ReadToEnd();
+                string ret_string;
+                using (httpWebResponse)
+                using (Stream responseStream = httpWebResponse.GetResponseStream())
+                using (StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                ret_string = reader.ReadToEnd();
                 CylanexConstants.showLog(TAG,"sendMessage ret = " + ret_string);
                 reader.Close();
                 responseStream.Close();
+                }
                 JObject jObject = (JObject)JsonConvert.DeserializeObject(ret_string);
                 String ret = jObject["response"]["status"].ToString();
                 return ret.Equals("ok");
@@ -81,11 +88,15 @@ namespace EvsaNia.Messages
                 parameters.Add("token", CylanexConfig.getAccessToken());
                 parameters.Add("message", msg);
                 HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponse(HttpConferenceConstants.sendMsgToGroupUrl(server), parameters, null, (String)null, encoding);
-                Stream responseStream = httpWebResponse.GetResponseStream();
-                StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string ret_string = reader.ReadToEnd();
+                string ret_string;
+                using (httpWebResponse)
+                using (Stream responseStream = httpWebResponse.GetResponseStream())
+                using (StreamReader reader = new StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                ret_string = reader.ReadToEnd();
                 reader.Close();
                 responseStream.Close();
+                }
                 JObject jObject = (JObject)JsonConvert.DeserializeObject(ret_string);
                 String ret = jObject["response"]["status"].ToString();
                 return ret.Equals("ok");

@@ -34,6 +34,11 @@ namespace EvsaNia.Messages
                 return false;
             }
             String sortKey = "";
+            EchatInfo visitorInfo = EchatDAO.getVistorInfoByCylanexId(bean.opposite_user_id);
+            if (visitorInfo != null)
+            {
+                bean.opposite_user_name = visitorInfo.displayname == "" ? bean.opposite_user_id : visitorInfo.displayname;
+            }
             try
             {
                 sortKey = EcanConvertToCh.convertToSortkey(bean.opposite_user_name);
@@ -41,11 +46,6 @@ namespace EvsaNia.Messages
             catch (Exception)
             {
                 LogUtils.error("ContactsDAO", "convert to sort key failed.");
-            }
-            EchatInfo visitorInfo = EchatDAO.getVistorInfoByCylanexId(bean.opposite_user_id);
-            if (visitorInfo != null)
-            {
-                bean.opposite_user_name = visitorInfo.displayname == "" ? bean.opposite_user_id : visitorInfo.displayname;
             }
             if (isWhatsupExist(userId,bean.summary_type, bean.opposite_user_id, bean.opposite_user_name))
             {
@@ -184,10 +184,11 @@ namespace EvsaNia.Messages
             {
                 String opposite_user_id = dt.Rows[k][SQLiteHelperUtils.WhatsUpSummaryTable.OPPOSITE_USER_ID].ToString();
                 String name = dt.Rows[k][SQLiteHelperUtils.WhatsUpSummaryTable.OPPOSITE_USER_NAME].ToString();
+                String head_image = dt.Rows[k][SQLiteHelperUtils.WhatsUpSummaryTable.OPPOSITE_HEAD_IMAGE].ToString();
                 CompanyUser u = ContactsDAO.getCompanyUserByUserId(userId, opposite_user_id);
                 if (u != null)
                 {
-                    if (!u.display_name.Equals(name) || !u.head_image.Equals(opposite_user_id))
+                    if (!u.display_name.Equals(name) || !u.head_image.Equals(head_image))
                     {
                         updateWhatsupBean(userId, opposite_user_id, u.display_name, u.head_image);
                     }

@@ -59,6 +59,11 @@ namespace EvsaNia.Messages
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (mWebClient != null)
+            {
+                mWebClient.CancelAsync();
+                mWebClient.Dispose();
+            }
         }
 
         private void startToDownloadForLoacal()
@@ -73,6 +78,10 @@ namespace EvsaNia.Messages
             mWebClient.DownloadDataCompleted += new DownloadDataCompletedEventHandler(
                  (object sender1, DownloadDataCompletedEventArgs e1) =>
                  {
+                     if (e1.Error != null || e1.Cancelled)
+                     {
+                         return;
+                     }
                      byte[] data = e1.Result;
                      byte[] resultBytes;
                      if (!mFileBean.file_server_name.StartsWith("http"))
@@ -136,6 +145,10 @@ namespace EvsaNia.Messages
             mWebClient.DownloadFileCompleted += new AsyncCompletedEventHandler(
                 (object sender1, AsyncCompletedEventArgs e1) =>
                 {
+                    if (e1.Error != null || e1.Cancelled)
+                    {
+                        return;
+                    }
                     this.LengthTextBlock.Text = this.TryFindResource("downloaded_completed") as String;
 
                     if (mFileBean.is_conf_or_group)
@@ -152,6 +165,10 @@ namespace EvsaNia.Messages
 
         private void updateFileDownloadProgress(Int64 received, Int64 total)
         {
+            if (total <= 0)
+            {
+                return;
+            }
             String percentage = (int)((received * 100f) / total) + "%";
             this.LengthTextBlock.Text = (this.TryFindResource("downloaded_percent") as String) + " " + mFileName + "(" + percentage + ")";
             LengthProgressBar.Maximum = (double)total;

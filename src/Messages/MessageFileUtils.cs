@@ -195,9 +195,10 @@ namespace EvsaNia.Messages
                 return fileType;
             }
 
+            typeStr = typeStr.ToLower();
             if (typeStr.IndexOf(".") >= 0) {
                 //去掉.
-                typeStr = typeStr.ToLower().Replace(".","");
+                typeStr = typeStr.Replace(".","");
             }
 
             if (String.IsNullOrEmpty(typeStr)) {
@@ -302,7 +303,7 @@ namespace EvsaNia.Messages
             {
                 MessageFileBean fileObj = new MessageFileBean();
                 int idx = content.IndexOf(SERVER_FILE_FLAG_PATH);
-                String sizeStr = content.Substring(SERVER_FILE_FLAG_SIZE.Length, idx - SERVER_FILE_FLAG_PATH.Length);
+                String sizeStr = content.Substring(SERVER_FILE_FLAG_SIZE.Length, idx - SERVER_FILE_FLAG_SIZE.Length).Trim();
                 String fileUrlPath = content.Substring(idx + SERVER_FILE_FLAG_PATH.Length);
                 String fileName = fileUrlPath.Substring(fileUrlPath.LastIndexOf("/") + 1);
                 String fileType = fileUrlPath.Substring(fileUrlPath.LastIndexOf(".") + 1);
@@ -335,7 +336,7 @@ namespace EvsaNia.Messages
             {
                 MessageFileBean fileObj = new MessageFileBean();
                 int idx = content.IndexOf(SERVER_FILE_FLAG_PATH);
-                String sizeStr = content.Substring(SERVER_FILE_FLAG_SIZE.Length, idx - SERVER_FILE_FLAG_PATH.Length);
+                String sizeStr = content.Substring(SERVER_FILE_FLAG_SIZE.Length, idx - SERVER_FILE_FLAG_SIZE.Length).Trim();
                 String filePath = content.Substring(idx + SERVER_FILE_FLAG_PATH.Length);
                 String fileType = filePath.Substring(filePath.LastIndexOf(".") + 1);
 

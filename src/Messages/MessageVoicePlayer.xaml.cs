@@ -119,7 +119,7 @@ namespace EvsaNia.Messages
                     LengthTextBlock.Text = FindResource("voice_message_playing") as string;
                     startToPlay();
                 }
-                else if (requestUri != null && "http".Equals(requestUri.Scheme, StringComparison.CurrentCultureIgnoreCase))
+                else if (requestUri != null && ("http".Equals(requestUri.Scheme, StringComparison.CurrentCultureIgnoreCase) || "https".Equals(requestUri.Scheme, StringComparison.CurrentCultureIgnoreCase)))
                 {
                     if (CylanexConstants.IS_DEBUG)
                     {
@@ -168,9 +168,12 @@ namespace EvsaNia.Messages
         {
             try
             {
-                WebClient client = new WebClient();
-                client.Headers[HttpWebResponseUtility.AUTHORIZATION] = HttpWebResponseUtility.AUTHORIZATION_STR;
-                byte[] encrypt = client.DownloadData(mRequestUrl);
+                byte[] encrypt;
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers[HttpWebResponseUtility.AUTHORIZATION] = HttpWebResponseUtility.AUTHORIZATION_STR;
+                    encrypt = client.DownloadData(mRequestUrl);
+                }
  
                 string passwd = AESUtils.createSeed(mOppositeUserId, mFileName);
                 Stream stream = new MemoryStream(AESUtils.getDecryptBytes(passwd, encrypt));
@@ -179,6 +182,7 @@ namespace EvsaNia.Messages
             catch (Exception ex)
             {
                 CylanexConstants.showLog("mDownloadBackgroudWorker_DoWork failed, ex : " + ex.Message.ToString());
+                throw;
             }
         }
 
@@ -192,6 +196,10 @@ namespace EvsaNia.Messages
             if (e.Error == null)
             {
                 startToPlay();
+            }
+            else
+            {
+                LengthTextBlock.Text = FindResource("voice_message_play_failed") as string;
             }
         }
 
@@ -251,6 +259,9 @@ namespace EvsaNia.Messages
                 }
                 if (duration.TotalMilliseconds <= 0)
                 {
+                    mMediaPlayer.Stop();
+                    mMediaPlayer.Close();
+                    mMediaPlayer = null;
                     mPlayBackgroudWorker.ReportProgress(PROGRESS_FAILED);
                     Thread.Sleep(2000);
                 }
@@ -266,7 +277,7 @@ namespace EvsaNia.Messages
                                 mMediaPlayer.Close();
                                 mMediaPlayer=null;
                             }
-
+                            break;
                         }
                         Thread.Sleep(500);
                         mPlayBackgroudWorker.ReportProgress(PROGRESS_PLAYING, mMediaPlayer.Position);

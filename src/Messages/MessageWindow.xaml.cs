@@ -635,8 +635,10 @@ namespace EvsaNia.Messages
                 filesList.Add(fileBean);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                CylanexConstants.showLog(TAG, "sendFileMessage failed, ex : " + ex.Message.ToString());
+                return;
             }
 
             this.Dispatcher.BeginInvoke(new Action(() =>
@@ -650,7 +652,12 @@ namespace EvsaNia.Messages
 
         private void sendImageMessage()
         {
-            if (string.IsNullOrEmpty(mSendImagePath))
+            sendImageMessage(mSendImagePath);
+        }
+
+        private void sendImageMessage(string imagePath)
+        {
+            if (string.IsNullOrEmpty(imagePath))
             {
                 return;
             }
@@ -659,7 +666,7 @@ namespace EvsaNia.Messages
             string downReqUrl = mUserId + ":" + filename;
             String destpath = FileUtils.getMsgImageFilePathByUrl(downReqUrl);
             CylanexConstants.showLog("sendImageMessage...filename = " + filename + ", destpath = " + destpath);
-            bool result = ImageUtils.makeThumbnail(mSendImagePath, destpath);
+            bool result = ImageUtils.makeThumbnail(imagePath, destpath);
             if (result == false)
             {
                 CylanexConstants.showLog("Send Image Failed, thumbnail failed.");
@@ -789,7 +796,7 @@ namespace EvsaNia.Messages
                 {
                     CylanexConstants.showLog("take picture : " + imgpath);
                     mSendImagePath = imgpath;
-                    Thread sendTakePicture = new Thread(new ThreadStart(sendImageMessage));
+                    Thread sendTakePicture = new Thread(() => sendImageMessage(imgpath));
                     sendTakePicture.IsBackground = true;
                     sendTakePicture.Name = "Send Image Thread";
                     sendTakePicture.Start();
@@ -840,7 +847,7 @@ namespace EvsaNia.Messages
                 {
                     CylanexConstants.showLog("Select image : " + fileName);
                     mSendImagePath = fileName;
-                    Thread sendImageThread = new Thread(new ThreadStart(sendImageMessage));
+                    Thread sendImageThread = new Thread(() => sendImageMessage(fileName));
                     sendImageThread.IsBackground = true;
                     sendImageThread.Name = "Send Image Thread";
                     sendImageThread.Start();
@@ -1137,7 +1144,7 @@ namespace EvsaNia.Messages
                     && ((Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift))
             {
                 this.SendMessageTextBox.SelectedText = Environment.NewLine;
-                this.SendMessageTextBox.Select(this.SendMessageTextBox.SelectionStart + 1, 0);
+                this.SendMessageTextBox.Select(this.SendMessageTextBox.SelectionStart + Environment.NewLine.Length, 0);
                 e.Handled = true;
             }
 
@@ -1150,6 +1157,7 @@ namespace EvsaNia.Messages
                 {
                     sendfileMessagehelp(System.Windows.Clipboard.GetDataObject());
                 }
+                e.Handled = true;
             }
         }
 
@@ -1188,6 +1196,7 @@ namespace EvsaNia.Messages
             string filename = recfilename;
             string downReqUrl = recurl;
             string destpath = recfilepath;
+            recordfilepath = null;
             CylanexConstants.showLog("sendImageMessage...filename = " + filename + ", destpath = " + destpath);
             String seed = AESUtils.createSeed(mUserId, filename);
             Stream stream = FileUtils.fileToStream(destpath);

@@ -84,8 +84,13 @@ namespace EvsaNia
         [DllImport("ezpjsipwrapper.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void set_notify_callback(SipStackCallback callback);
 
-        [DllImport("ezpjsipwrapper.dll", CallingConvention = CallingConvention.Cdecl)]
-        public static extern StringBuilder getnotify();
+        [DllImport("ezpjsipwrapper.dll", EntryPoint = "getnotify", CallingConvention = CallingConvention.Cdecl)]
+        private static extern IntPtr getnotify_native();
+
+        public static StringBuilder getnotify()
+        {
+            return new StringBuilder(Marshal.PtrToStringAnsi(getnotify_native()));
+        }
 
         [DllImport("ezpjsipwrapper.dll", CallingConvention = CallingConvention.Cdecl)]
         public static extern void keepAliveFunction(int timeout);

@@ -86,7 +86,7 @@ namespace EvsaNia.ScreenShot
             Image image = new Image();
             image.Source = rtb;
             //保存截图
-            string path = System.AppDomain.CurrentDomain.BaseDirectory + System.Guid.NewGuid().ToString("N") + ".jpg";
+            string path = System.AppDomain.CurrentDomain.BaseDirectory + System.Guid.NewGuid().ToString("N") + ".png";
             BitmapSource frame = (BitmapSource)image.Source;
             PngBitmapEncoder png = new PngBitmapEncoder();
             png.Frames.Add(BitmapFrame.Create(frame));

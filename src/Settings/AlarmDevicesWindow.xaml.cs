@@ -46,6 +46,7 @@ namespace EvsaNia.Settings
 
         private DispatcherTimer mUpdateDevicesTimer;
         private const int UPDATE_TIME = 3000;
+        private bool mClosed;
 
         //查询列表
         private List<string> mquerylist;
@@ -86,7 +87,8 @@ namespace EvsaNia.Settings
             Action<IAsyncResult> resultFunction = asyncresult =>
             {
                 ObservableCollection<AlarmNumberBean> result = handler.EndInvoke(asyncresult);
-                if (result != null && result.Count >= 0)
+                if (mClosed) return;
+                if (result != null && result.Count > 0)
                 {
                     // allObsCollect must be set before IsChecked changes, because checking All
                     // raises CheckBox_Checked, which returns at once while allObsCollect is null
@@ -187,7 +189,7 @@ namespace EvsaNia.Settings
                            }
                            else return false;
                        })) return true;
-                       else return false;
+                       else return true;
                    });
                 }
             }
@@ -229,6 +231,7 @@ namespace EvsaNia.Settings
             // Stopping the timer keeps ticks from running after close, and the static reference
             // SettingsUI holds to this window is cleared.
             embedWeb.HideBrowser();
+            mClosed = true;
             if (mUpdateDevicesTimer != null)
             {
                 mUpdateDevicesTimer.Stop();

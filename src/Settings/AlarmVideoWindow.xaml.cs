@@ -124,7 +124,9 @@ namespace EvsaNia.Settings
             if (String.IsNullOrEmpty(videoCountText.Text))
                 return;
 
-            int count = Int32.Parse(videoCountText.Text.ToString());
+            int count;
+            if (!Int32.TryParse(videoCountText.Text.ToString(), out count))
+                return;
 
             initDataGrid(count);
         }

@@ -281,17 +281,19 @@ namespace EvsaNia.Settings
                 camera_index = mCallSettingBean == null ? 0 : mCallSettingBean.camera_index;
                 speaker_index = mCallSettingBean == null ? 0 : mCallSettingBean.speaker_index;
                 mic_index = mCallSettingBean == null ? 0 : mCallSettingBean.microphone_index;
-                // Without a bean, the resolution and frame-rate indices default to 1.
-                resolution_index = mCallSettingBean == null ? 1 : mCallSettingBean.video_resolution;
-                secondframes_index = mCallSettingBean == null ? 1 : mCallSettingBean.video_fps;
+                // Without a bean, the resolution and frame-rate indices default to 0.
+                resolution_index = mCallSettingBean == null ? 0 : mCallSettingBean.video_resolution;
+                secondframes_index = mCallSettingBean == null ? 0 : mCallSettingBean.video_fps;
                 audiocode_index = mCallSettingBean == null ? 0 : mCallSettingBean.audio_encoding;
+                transport_index = mCallSettingBean == null ? 0 : mCallSettingBean.transport;
+                CallUtils.matchTransportByindex(transport_index, ref transport);
 
                 // CallUtils turns the indices into the pixel size and frame rate held in mWidth,
                 // mHeight and mframe_rate, which every later video message carries.
                 CallUtils.matchResolutionByindex(resolution_index, ref mWidth, ref mHeight);
                 CallUtils.matchframerateByindex(secondframes_index, ref mframe_rate);
 
-                hard_encode_enable = mCallSettingBean == null ? 1 : mCallSettingBean.video_hard_encode;
+                hard_encode_enable = mCallSettingBean == null ? 0 : mCallSettingBean.video_hard_encode;
 
                 audio_p2p_enable = mCallSettingBean == null ? 0 : mCallSettingBean.audio_p2p;
                 mp2p_support = mCallSettingBean == null ? 0 : mCallSettingBean.p2p;

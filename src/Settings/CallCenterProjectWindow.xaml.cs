@@ -140,8 +140,7 @@ namespace EvsaNia.Settings
         /// Runs on whichever thread calls it: the background thread at load, the UI thread after
         /// delete or confirm. The fetch happens on that thread, while every control change is
         /// queued with BeginInvoke to run later on the UI thread. A null or empty result shows the
-        /// empty view. An exception from the fetch is only logged, and the loading view stays
-        /// visible.
+        /// empty view. An exception from the fetch is logged and also shows the empty view.
         /// </summary>
         public void InitView()
         {
@@ -175,6 +174,13 @@ namespace EvsaNia.Settings
             catch (System.Exception ex)
             {
                 CylanexConstants.showLog("InitView failed, e : " + ex.Message.ToString());
+
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    LoadingView.Visibility = System.Windows.Visibility.Collapsed;
+                    CallCenterProjectEmptyView.Visibility = System.Windows.Visibility.Visible;
+                    CallCenterProjectListBox.Visibility = System.Windows.Visibility.Collapsed;
+                }));
             }
         }
 

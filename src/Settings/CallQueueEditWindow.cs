@@ -21,6 +21,7 @@ namespace EvsaNia.Settings
 
         private string Start_Status;
         private bool Start_CallQueueTransferButton = false;
+        private bool Saved_CallQueue = false;
         public string acfp_phone = string.Empty;
 
         public CallQueueEditWindow(CallQueueBean callQueueBean, string userid)
@@ -90,6 +91,10 @@ namespace EvsaNia.Settings
         /// <param name="e"></param>
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            if (!Saved_CallQueue && mCallQueueBean != null)
+            {
+                mCallQueueBean.force_acfp = Start_CallQueueTransferButton ? FORCE_ACFP_ON : FORCE_ACFP_OFF;
+            }
             CallQueueWindow.mCallQueueEditWindow = null;
         }
 
@@ -140,6 +145,7 @@ namespace EvsaNia.Settings
                     int r = handler.EndInvoke(asyncresult);
                     if (r == SettingsAPI.SUCCESS)
                     {
+                        Saved_CallQueue = true;
                         Close();
                     }
                     else if (r == SettingsAPI.NOTTRANSFER_PHONE)

@@ -12,13 +12,13 @@ namespace EvsaNia.Settings
     /// </summary>
     public partial class CallQueueProjectItem : UserControl
     {
-        int IshitCount = 0;
+        static int IshitCount = 0;
         private string mUserId;
         private CallQueueWindow mCallQueueWindow;
         private CallQueueProject mCallQueueProject;
         private const string TAG = "[CYLANEX]CallQueue:";
         private UserInfo mUserInfo;
-        private string queue_idStr;
+        private static string queue_idStr;
 
         public CallQueueProjectItem(string userid, CallQueueWindow callQueueWindow, CallQueueProject callQueueProject, UserInfo userInfo)
         {
@@ -94,6 +94,7 @@ namespace EvsaNia.Settings
             if (ProjectName.IsChecked == true)
             {
                 CallQueueList.Visibility = System.Windows.Visibility.Visible;
+                CallQueueList.RemoveHandler(MouseWheelEvent, new MouseWheelEventHandler(CallQueueList_MouseWheel));
                 CallQueueList.AddHandler(MouseWheelEvent, new MouseWheelEventHandler(CallQueueList_MouseWheel), true);    
             }
             else

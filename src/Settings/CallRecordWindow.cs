@@ -208,7 +208,7 @@ namespace EvsaNia.Settings
                 mSearchWorker.WorkerSupportsCancellation = true;
                 mSearchWorker.RunWorkerCompleted += CallRecordSearchWorker_RunWorkerCompleted;
                 mSearchWorker.DoWork += CallRecordSearchWorker_DoWork;
-                mSearchWorker.RunWorkerAsync();
+                mSearchWorker.RunWorkerAsync(mSearchStr);
             }
         }
         /// <summary>
@@ -219,27 +219,51 @@ namespace EvsaNia.Settings
         private void CallRecordSearchWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             CylanexConstants.showLog(TAG + "CallRecordSearchWorker_DoWork...");
-            string search = mSearchStr.ToUpper();
-            mSearchList = new List<CallRecordBean>();
-            foreach (CallRecordBean Information in mCallRecordInfolist)
+            BackgroundWorker worker = sender as BackgroundWorker;
+            string search = ((string)e.Argument).ToUpper();
+            List<CallRecordBean> resultList = new List<CallRecordBean>();
+            List<CallRecordBean> sourceList = mCallRecordInfolist;
+            if (sourceList != null)
             {
-                if (Information.opposite_display_name.ToUpper().Contains(search))
+                foreach (CallRecordBean Information in sourceList)
                 {
-                    mSearchList.Add(Information);
+                    if (worker != null && worker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                    if (Information != null && Information.opposite_display_name != null && Information.opposite_display_name.ToUpper().Contains(search))
+                    {
+                        resultList.Add(Information);
+                    }
                 }
             }
+            e.Result = resultList;
         }
 
 
         private void CallRecordSearchWorker_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             CylanexConstants.showLog(TAG + "CallRecordSearchWorker_RunWorkerCompleted...");
-            this.CallRecordList.DataContext = mSearchList;
-            if (e.Error == null)
+            if (sender != mSearchWorker)
             {
-                mSearchWorker.Dispose();
-                mSearchWorker = null;
+                ((BackgroundWorker)sender).Dispose();
+                return;
             }
+            if (e.Error == null && !e.Cancelled)
+            {
+                if (!string.IsNullOrEmpty(mSearchStr))
+                {
+                    mSearchList = e.Result as List<CallRecordBean>;
+                    this.CallRecordList.DataContext = mSearchList;
+                }
+            }
+            else if (e.Error != null)
+            {
+                CylanexConstants.showLog(TAG + "CallRecordSearchWorker failed :" + e.Error.Message);
+            }
+            mSearchWorker.Dispose();
+            mSearchWorker = null;
         }
 
         /// <summary>

@@ -68,6 +68,7 @@ namespace EvsaNia.Settings
 
             Dispatcher.BeginInvoke(new Action(delegate
             {
+                if (null == mcamera_rtsp_list) return;
                 string title = this.FindResource("Camera_Preview") as string;
                 Title = title;
 
@@ -91,7 +92,7 @@ namespace EvsaNia.Settings
                     for (int i = 0; i < CylanexConfig.getOnvifCameraList().Count; i++)
                     {
                         string item_camera_rtsp = CameraPreviewUtils.camerafullnametoRtsp(CylanexConfig.getOnvifCameraList()[i].name);
-                        if (_camera_rtsp.Contains(item_camera_rtsp))
+                        if (_camera_rtsp.Split(',').Contains(item_camera_rtsp))
                         {
                             CylanexConfig.getOnvifCameraList()[i].ischeck = true;
                             mcamera_rtsp_list.Add(item_camera_rtsp);
@@ -133,6 +134,7 @@ namespace EvsaNia.Settings
                 {
                     PJSIPMsg msg_url = new PJSIPMsg(12);
                     PriorityQueue.push(msg_url);
+                    CylanexConfig.setIsMonitorCams(false);
                 }
             }
 

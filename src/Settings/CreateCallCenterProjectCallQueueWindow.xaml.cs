@@ -127,7 +127,7 @@ namespace EvsaNia.Settings
 
         void timer_Tick(object sender, EventArgs e)
         {
-            mDispatcherTimer.Stop();
+            ((System.Windows.Threading.DispatcherTimer)sender).Stop();
             Editmobile_tips.Visibility = Visibility.Hidden;
 
         }

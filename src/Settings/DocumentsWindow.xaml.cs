@@ -422,7 +422,7 @@ namespace EvsaNia.Settings {
                     string mess = TryFindResource("upload_file_failed") as string;
                     MessageBox.Show(mess);
                 }else
-                    InitListBoxView();
+                    new Thread(InitListBoxView) { IsBackground = true }.Start();
             };
             AsyncCallback asyncresult = new AsyncCallback(asyResult =>
             {

@@ -357,7 +357,7 @@ namespace EvsaNia.Settings
                 historySearchWorker.WorkerSupportsCancellation = true;
                 historySearchWorker.RunWorkerCompleted += historySearchWorker_RunWorkerCompleted;
                 historySearchWorker.DoWork += historySearchWorker_DoWork;
-                historySearchWorker.RunWorkerAsync();
+                historySearchWorker.RunWorkerAsync(search);
             }
         }
         private DataTable mHistorySearchDataTable = null;
@@ -369,6 +369,12 @@ namespace EvsaNia.Settings
         private void historySearchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             CylanexConstants.showLog(TAG + "historySearchWorker_RunWorkerCompleted...");
+            Tuple<string, DataTable> result = e.Error == null ? e.Result as Tuple<string, DataTable> : null;
+            if (result == null || result.Item1 != this.mSearchtext)
+            {
+                return;
+            }
+            mHistorySearchDataTable = result.Item2;
             this.HistoryListBox.DataContext = mHistorySearchDataTable;
 
             //无消息显示Textbox
@@ -393,7 +399,8 @@ namespace EvsaNia.Settings
         {
             CylanexConstants.showLog(TAG + "HistorySearchWorker_DoWork...");
 
-            mHistorySearchDataTable = MessageDAO.SearchHistory(mUserid, mSearchtext);
+            string search = e.Argument as string;
+            e.Result = new Tuple<string, DataTable>(search, MessageDAO.SearchHistory(mUserid, search));
         }
 
         //清除历史纪录查询
@@ -410,6 +417,10 @@ namespace EvsaNia.Settings
         {
             CylanexConstants.showLog(TAG + "Window_Activated...");
             this.updateHistory();
+            if (!string.IsNullOrEmpty(this.HistorySearchTextBox.Text))
+            {
+                this.starttoSearchHistory(this.HistorySearchTextBox.Text);
+            }
         }
 
 

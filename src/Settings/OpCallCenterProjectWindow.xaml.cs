@@ -143,6 +143,10 @@ namespace EvsaNia.Settings
                 // sent to the server.
                 this.Editmobile_tips.Visibility = Visibility.Visible;
                 //1秒钟后，错误提示消失
+                if (mDispatcherTimer != null)
+                {
+                    mDispatcherTimer.Stop();
+                }
                 mDispatcherTimer = new System.Windows.Threading.DispatcherTimer();
                 mDispatcherTimer.Interval = TimeSpan.FromMilliseconds(1000);
                 mDispatcherTimer.Tick += new EventHandler(timer_Tick);

@@ -19,7 +19,7 @@ namespace EvsaNia.Settings
 
 		public static Int64 pagesCount(Int64 total, int pagesize)
 		{
-			return total / pagesize + 1;
+			return total > 0 && total % pagesize == 0 ? total / pagesize : total / pagesize + 1;
 		}
 
 		public static Int64 currentPage(Int64 offset, Int32 pagesize, Int64 total)

@@ -150,6 +150,12 @@ namespace EvsaNia.Settings
                 mTerminalWindow.Close();
                 mTerminalWindow = null;
             }
+
+            if (mRecordListWindow != null)
+            {
+                mRecordListWindow.Close();
+                mRecordListWindow = null;
+            }
         }
 
         //是否在最前面
@@ -387,6 +393,11 @@ namespace EvsaNia.Settings
                             bean.duration = list2[i].duration;
                             list.Add(bean);
                         }
+                        if (null != mRecordListWindow)
+                        {
+                            mRecordListWindow.Close();
+                            mRecordListWindow = null;
+                        }
                         mRecordListWindow = new RecordListWindow(list);
                         mRecordListWindow.Show();
                         othersPopup.IsOpen = false;
@@ -406,8 +417,9 @@ namespace EvsaNia.Settings
                             }
                             Process.Start(new ProcessStartInfo(websiteUri.AbsoluteUri));
                         }
-                        catch (Exception)
+                        catch (Exception ex)
                         {
+                            LogUtils.error(TAG, "HelpsButton open failed, ex : " + ex.Message);
                         }
 
                         break;

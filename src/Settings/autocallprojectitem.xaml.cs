@@ -129,6 +129,11 @@ namespace EvsaNia.Settings
                     }
                     CylanexConstants.showLog(TAG + " processAutoCallStatus open...");
                 }
+                else
+                {
+                    AutoCallWindow.IsOpenProjectAutoCall[mAutoCallProjectBean.id] = false;
+                    OnOrOff_AutoCallButton.IsChecked = false;
+                }
             }
             else
             {
@@ -142,6 +147,11 @@ namespace EvsaNia.Settings
                         mListener.AutoCall_Click(mAutoCallWindow, false);
                     }
                     CylanexConstants.showLog(TAG + " processAutoCallStatus close...");
+                }
+                else
+                {
+                    AutoCallWindow.IsOpenProjectAutoCall[mAutoCallProjectBean.id] = true;
+                    OnOrOff_AutoCallButton.IsChecked = true;
                 }
             }
         }

@@ -102,6 +102,7 @@ namespace EvsaNia.Settings
                         AutoCallEmptyView.Visibility = Visibility.Collapsed;
                         contentScroll.Visibility = Visibility.Visible;
                         contentGrid.Children.Clear();
+                        contentGrid.RowDefinitions.Clear();
                         int count = mAutoCallProjectBeanCollection.Count;
                         InitRows(count, contentGrid);
                         for (int i = 0; i < count; i++)
@@ -117,6 +118,15 @@ namespace EvsaNia.Settings
             catch (Exception e)
             {
                 CylanexConstants.showLog("initCallListView failed, ex : " + e.Message.ToString());
+                this.Dispatcher.BeginInvoke((ThreadStart)delegate
+                {
+                    LoadingView.Visibility = Visibility.Collapsed;
+                    if (mAutoCallProjectBeanCollection == null || mAutoCallProjectBeanCollection.Count == 0)
+                    {
+                        AutoCallEmptyView.Visibility = Visibility.Visible;
+                        contentScroll.Visibility = Visibility.Collapsed;
+                    }
+                });
             }
         }
 
@@ -177,6 +187,10 @@ namespace EvsaNia.Settings
                     if (IsDelete) continue;
                     contentGrid.Children.RemoveAt(i);
                     contentGrid.RowDefinitions.RemoveAt(i);
+                    for (int k = i; k < contentGrid.Children.Count; k++)
+                    {
+                        Grid.SetRow(contentGrid.Children[k], k);
+                    }
                     if (mIsAutoCall)
                     {
                         mAutoCallProjectBeanCollection.RemoveAt(i);
@@ -360,6 +374,11 @@ namespace EvsaNia.Settings
         {
             string result = SettingsAPI.getAutoCallStatus(CylanexConfig.getDomainBean().php_restapi, mUserId,
                 Status_type);
+            if (((BackgroundWorker)sender).CancellationPending)
+            {
+                e.Cancel = true;
+                return;
+            }
             if (!string.IsNullOrEmpty(result))
             {
                 CylanexConstants.showLog("AutoCall Status, e : " + result);
@@ -378,9 +397,14 @@ namespace EvsaNia.Settings
         {
             try
             {
-                if (e.Error == null)
+                BackgroundWorker worker = sender as BackgroundWorker;
+                if (e.Error != null)
                 {
-                    mBackgroundWorker.Dispose();
+                    CylanexConstants.showLog("AutoCall Status failed, ex : " + e.Error.Message);
+                }
+                worker.Dispose();
+                if (mBackgroundWorker == worker)
+                {
                     mBackgroundWorker = null;
                 }
             }
@@ -410,7 +434,9 @@ namespace EvsaNia.Settings
             {
                 return;
             }
-            initCallListView();
+            Thread threadInitView = new Thread(initCallListView);
+            threadInitView.IsBackground = true;
+            threadInitView.Start();
         }
     }
 }

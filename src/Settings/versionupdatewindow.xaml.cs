@@ -174,7 +174,11 @@ namespace EvsaNia.Settings
 
                 myprocess.Start();
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                CylanexConstants.showLog(TAG + "progress_file_down_finished, ex: " + ex.Message.ToString());
+                this.progress_file_down_error();
+            }
         }
 
         private void progress_file_down_percent(Object o)
@@ -242,35 +246,50 @@ namespace EvsaNia.Settings
                 Double totalSize = Math.Round((Double)mResponse.ContentLength / 1048576.0, 2);
                 mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DWON_INIT, totalSize);
                 FileStream fileStream = new FileStream(mReplace.sourcePath, FileMode.Create);
-                byte[] sizebuffer = new byte[102400];
-                int read = mStream.Read(sizebuffer, 0, sizebuffer.Length);
-                long size = mResponse.ContentLength / 100;
-                long mNextTotal = size;
-
-                mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DOWN_PERCENT, 0);
-                while (read > 0)
+                bool finished = false;
+                try
                 {
-                    fileStream.Write(sizebuffer, 0, read);
+                    byte[] sizebuffer = new byte[102400];
+                    int read = mStream.Read(sizebuffer, 0, sizebuffer.Length);
+                    long size = mResponse.ContentLength / 100;
+                    long mNextTotal = size;
 
-                    if (mDownloadBackgroundWorker.CancellationPending)
+                    mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DOWN_PERCENT, 0);
+                    while (read > 0)
                     {
-                        break;
-                    }
-                    if (fileStream.Position == mResponse.ContentLength)
-                    {
-                        mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DOWN_FINISHED, mReplace);
-                        break;
-                    }
+                        fileStream.Write(sizebuffer, 0, read);
 
-                    if (fileStream.Position > mNextTotal)
-                    {
-                        mNextTotal = mNextTotal + size;
-                        mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DOWN_PERCENT, (fileStream.Position * 100) / mResponse.ContentLength);
+                        if (mDownloadBackgroundWorker.CancellationPending)
+                        {
+                            break;
+                        }
+                        if (fileStream.Position == mResponse.ContentLength)
+                        {
+                            finished = true;
+                            break;
+                        }
+
+                        if (mResponse.ContentLength > 0 && fileStream.Position > mNextTotal)
+                        {
+                            mNextTotal = mNextTotal + size;
+                            mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DOWN_PERCENT, (fileStream.Position * 100) / mResponse.ContentLength);
+                        }
+                        read = mStream.Read(sizebuffer, 0, sizebuffer.Length);
                     }
-                    read = mStream.Read(sizebuffer, 0, sizebuffer.Length);
+                    if (read <= 0 && mResponse.ContentLength < 0)
+                    {
+                        finished = true;
+                    }
                 }
-                fileStream.Close();
-                mStream.Close();
+                finally
+                {
+                    fileStream.Close();
+                    mStream.Close();
+                }
+                if (finished)
+                {
+                    mDownloadBackgroundWorker.ReportProgress(PROGRESS_FILE_DOWN_FINISHED, mReplace);
+                }
 
             }
             catch (System.Net.WebException wex)

@@ -89,6 +89,11 @@ namespace EvsaNia.Settings
             catch (System.Exception ex)
             {
                 CylanexConstants.showLog("InitVoiceMailView failed, ex : " + ex.Message.ToString());
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    this.LoadingView.Visibility = Visibility.Hidden;
+                    this.VoicemailEmptyView.Visibility = Visibility.Visible;
+                }));
             }
         }
 
@@ -117,6 +122,11 @@ namespace EvsaNia.Settings
         private void Window_Closing(object sender, CancelEventArgs e)
         {
             SettingsUI.mVoiceMailWindow = null;
+            if (mMediaPlayer != null)
+            {
+                mMediaPlayer.Close();
+                mMediaPlayer = null;
+            }
         }
 
 
@@ -153,6 +163,7 @@ namespace EvsaNia.Settings
 
         private string mSearchStr;
         private BackgroundWorker mSearchWorker;
+        private MediaPlayer mMediaPlayer;
 
         private void starttoSearch(string search)
         {
@@ -182,13 +193,23 @@ namespace EvsaNia.Settings
                 mSearchWorker.WorkerSupportsCancellation = true;
                 mSearchWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(this.VoicemailSearchWorker_RunWorkerCompleted);
                 mSearchWorker.DoWork += new DoWorkEventHandler(this.VoicemailSearchWorker_DoWork);
-                mSearchWorker.RunWorkerAsync();
+                mSearchWorker.RunWorkerAsync(mSearchStr);
             }
         }
 
         private void VoicemailSearchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             CylanexConstants.showLog("[CYLANEX]VoiceMail:VoicemailSearchWorker_RunWorkerCompleted...");
+            if (sender != mSearchWorker || e.Cancelled || string.IsNullOrEmpty(mSearchStr))
+            {
+                return;
+            }
+            if (e.Error != null)
+            {
+                CylanexConstants.showLog("[CYLANEX]VoiceMail:VoicemailSearchWorker failed, ex : " + e.Error.Message);
+                return;
+            }
+            mSearchList = e.Result as List<VoiceBean>;
             this.VoicemailList.DataContext = mSearchList;
             if (mSearchList != null && mSearchList.Count > 0)
             {
@@ -203,23 +224,30 @@ namespace EvsaNia.Settings
         private void VoicemailSearchWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             CylanexConstants.showLog("[CYLANEX]VoiceMail:VoicemailSearchWorker_DoWork...");
-            string search = mSearchStr.ToLower();
-            mSearchList = new List<VoiceBean>();
+            BackgroundWorker worker = sender as BackgroundWorker;
+            string search = ((string)e.Argument).ToLower();
+            List<VoiceBean> result = new List<VoiceBean>();
 
             foreach (VoiceBean mVoiceBean in mAllVoiceList)
             {
+                if (worker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    return;
+                }
                 if (mVoiceBean == null)
                 {
                     continue;
                 }
                 else if (mVoiceBean.display_name.ToLower().Contains(search)
-                    || mVoiceBean.sort_key.Contains(search)//name
+                    || mVoiceBean.sort_key.ToLower().Contains(search)//name
                     || mVoiceBean.caller.Contains(search))
                 {
-                    mSearchList.Add(mVoiceBean);
+                    result.Add(mVoiceBean);
                 }
 
             }
+            e.Result = result;
         }
 
         private void Voicemail_SearchClear_Click(object sender, RoutedEventArgs e)
@@ -261,7 +289,11 @@ namespace EvsaNia.Settings
             SettingsAPI.getVoicemailFile(CylanexConfig.getDomainBean().restapi, id, vmfile);
             if (FileUtils.IsVoiceFileExist(vmfile))
             {
-                MediaPlayer mMediaPlayer = new MediaPlayer();
+                if (mMediaPlayer != null)
+                {
+                    mMediaPlayer.Close();
+                }
+                mMediaPlayer = new MediaPlayer();
                 mMediaPlayer.Open(new Uri(FileUtils.getVoiceFileUrl(vmfile), UriKind.Absolute));
                 mMediaPlayer.Play();
             } 

@@ -27,8 +27,8 @@ namespace EvsaNia.Sockets
     {
         public String group_id { get; set; }
         /// <summary>
-        /// addGroupWhatsup uses this as the recent-chat entry's opposite id and updateGroupBean
-        /// writes it, but both insert paths store group_id in the UUID column instead.
+        /// updateGroupBean writes this, but both insert paths store group_id in the UUID column
+        /// instead, and addGroupWhatsup uses group_id as the recent-chat entry's opposite id.
         /// </summary>
         public String uuid { get; set; }
         public String create_by { get; set; }
@@ -102,7 +102,7 @@ namespace EvsaNia.Sockets
             sumBean.update_time = bean.create_time;
             sumBean.summary_type = SQLiteHelperUtils.WhatsUpSummaryTable.TYPE_GROUP_CHAT;
             sumBean.opposite_user_name = bean.name;
-            sumBean.opposite_user_id = bean.uuid;
+            sumBean.opposite_user_id = bean.group_id;
             sumBean.last_content = "cylanex_group_chat";
             sumBean.opposite_head_image = bean.head_image;
 

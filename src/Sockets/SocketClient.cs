@@ -21,7 +21,14 @@ namespace EvsaNia.Sockets
             clientsocket.BeginConnect(serverendpoint, (asyncResult) =>
             {
                 Socket socket = (Socket)asyncResult.AsyncState;
-                socket.EndConnect(asyncResult);
+                try
+                {
+                    socket.EndConnect(asyncResult);
+                }
+                catch (SocketException e)
+                {
+                    CylanexConstants.showLog(TAG + "EndConnect is error,ex :" + e.Message.ToString());
+                }
             }, clientsocket);
         }
 
@@ -33,7 +40,14 @@ namespace EvsaNia.Sockets
             clientsocket.BeginSend(data, 0, data.Length, SocketFlags.None, (asyncResult) =>
              {
                  Socket socket = (Socket)asyncResult.AsyncState;
-                 int sent = socket.EndSend(asyncResult);
+                 try
+                 {
+                     int sent = socket.EndSend(asyncResult);
+                 }
+                 catch (SocketException e)
+                 {
+                     CylanexConstants.showLog(TAG + "EndSend is error,ex :" + e.Message.ToString());
+                 }
              }, clientsocket);
             }
             catch (SocketException e)
@@ -69,10 +83,13 @@ namespace EvsaNia.Sockets
 
         public void destroySocket()
         {
-            if (clientsocket != null && clientsocket.Connected)
+            if (clientsocket != null)
             {
-                clientsocket.Shutdown(SocketShutdown.Both);
-                clientsocket.Disconnect(true);
+                if (clientsocket.Connected)
+                {
+                    clientsocket.Shutdown(SocketShutdown.Both);
+                    clientsocket.Disconnect(true);
+                }
                 clientsocket.Close();
                 clientsocket = null;
             }

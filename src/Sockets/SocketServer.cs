@@ -39,7 +39,17 @@ namespace EvsaNia.Sockets
                 serversocket.BeginAccept((asyncResult) =>
                 {
                     Socket socket = (Socket)asyncResult.AsyncState;
-                    remotesocket = socket.EndAccept(asyncResult);
+                    try
+                    {
+                        remotesocket = socket.EndAccept(asyncResult);
+                    }
+                    catch (System.ObjectDisposedException)
+                    {
+                    }
+                    catch (SocketException e)
+                    {
+                        CylanexConstants.showLog(TAG + "EndAccept is error,ex :" + e.Message.ToString());
+                    }
 
                 }, serversocket); }
             catch (SocketException e)
@@ -93,9 +103,10 @@ namespace EvsaNia.Sockets
         }
         public void destroySocket()
         {
-            if (remotesocket != null && remotesocket.Connected)
+            if (remotesocket != null)
             {
-                remotesocket.Shutdown(SocketShutdown.Both);
+                if (remotesocket.Connected)
+                    remotesocket.Shutdown(SocketShutdown.Both);
                 remotesocket.Close();
                 remotesocket = null;
             }

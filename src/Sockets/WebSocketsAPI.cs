@@ -93,15 +93,18 @@ namespace EvsaNia.Sockets
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = getGroupAddUrl();
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, messageJson, null, null, encoding, true, false, null);
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string content = reader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "add group ret = " + content);
+                string content;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, messageJson, null, null, encoding, true, false, null))
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
+                {
+                    content = reader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "add group ret = " + content);
                 
                 
-                reader.Close();
-                stream.Close();
+                    reader.Close();
+                    stream.Close();
+                }
                 JObject obj = (JObject)JsonConvert.DeserializeObject(content);
                 if (obj.Property("result") == null) {
                     return null;
@@ -141,13 +144,16 @@ namespace EvsaNia.Sockets
             try {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = getGroupByGroupidUrl(group_id);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponseforSocket(url,null, null,true);
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string content = reader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "get group ret = " + content);
-                reader.Close();
-                stream.Close();
+                string content;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponseforSocket(url,null, null,true))
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
+                {
+                    content = reader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "get group ret = " + content);
+                    reader.Close();
+                    stream.Close();
+                }
                 JObject obj = (JObject)JsonConvert.DeserializeObject(content);
 
                 GroupBean model = new GroupBean();
@@ -191,13 +197,16 @@ namespace EvsaNia.Sockets
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = getGroupByGroupidUrl(group_id);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponseforSocket(url, null, null, true);
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string content = reader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "get group ret = " + content);
-                reader.Close();
-                stream.Close();
+                string content;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponseforSocket(url, null, null, true))
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
+                {
+                    content = reader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "get group ret = " + content);
+                    reader.Close();
+                    stream.Close();
+                }
                 JObject obj = (JObject)JsonConvert.DeserializeObject(content);
 
                 GroupBean model = new GroupBean();
@@ -247,15 +256,18 @@ namespace EvsaNia.Sockets
                 }
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = getGroupModifyUrl(group_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, messageJson, null, null, encoding, true, false, null);
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string content = reader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "add group ret = " + content);
+                string content;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, messageJson, null, null, encoding, true, false, null))
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
+                {
+                    content = reader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "add group ret = " + content);
 
 
-                reader.Close();
-                stream.Close();
+                    reader.Close();
+                    stream.Close();
+                }
                 JObject obj = (JObject)JsonConvert.DeserializeObject(content);
                 if (obj.Property("result") != null && obj["result"].ToString().Equals("DONE"))
                 {
@@ -289,8 +301,8 @@ namespace EvsaNia.Sockets
                         groupBean.head_image = sb.ToString();
                         GroupDAO.updateGroupBean(userid, groupBean);
                     }
+                    return true;
                 }
-                return true;
             }
             catch (Exception e)
             {
@@ -305,15 +317,18 @@ namespace EvsaNia.Sockets
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = getGroupDeleteUrl(group_id);
-                HttpWebResponse response = HttpWebResponseUtility.deleteHttpResponseforSocket(url, null, null, encoding, true);
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string content = reader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "add group ret = " + content);
+                string content;
+                using (HttpWebResponse response = HttpWebResponseUtility.deleteHttpResponseforSocket(url, null, null, encoding, true))
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
+                {
+                    content = reader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "add group ret = " + content);
 
 
-                reader.Close();
-                stream.Close();
+                    reader.Close();
+                    stream.Close();
+                }
                 JObject obj = (JObject)JsonConvert.DeserializeObject(content);
                 if (obj.Property("result") == null)
                 {
@@ -345,15 +360,18 @@ namespace EvsaNia.Sockets
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = getGroupUrl();
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponseforSocket(url, null, null, true);
-                Stream stream = response.GetResponseStream();
-                StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
-                string content = reader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "add group ret = " + content);
+                string content;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponseforSocket(url, null, null, true))
+                using (Stream stream = response.GetResponseStream())
+                using (StreamReader reader = new StreamReader(stream, Encoding.GetEncoding("utf-8")))
+                {
+                    content = reader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "add group ret = " + content);
 
 
-                reader.Close();
-                stream.Close();
+                    reader.Close();
+                    stream.Close();
+                }
 
                 object obj = JsonConvert.DeserializeObject(content);
 

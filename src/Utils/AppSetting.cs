@@ -38,10 +38,11 @@ namespace EvsaNia.Utils
         //true: start, false: stop
         public static void selfRunning(bool isStart, string appName, string appPath)
         {
+            RegistryKey reg = null;
             try
             {
                 bool isExist = false;
-                RegistryKey reg = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
+                reg = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run", true);
                 if (reg == null)
                 {
                     reg = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
@@ -75,6 +76,11 @@ namespace EvsaNia.Utils
             catch (System.Exception Exp)
             {
                 CylanexConstants.showLog("selfRunning, ex: " + Exp.Message.ToString());
+            }
+            finally
+            {
+                if (reg != null)
+                    reg.Close();
             }
         }
     }

@@ -362,6 +362,8 @@ namespace EvsaNia.Utils
 			catch (Exception ex)
 			{
 				CylanexConstants.showLog("saveMsgVoiceByUrl failed, ex : " + ex.Message.ToString());
+				fileStream.Close();
+				File.Delete(msgFilePath);
 			}
 			finally
 			{
@@ -389,7 +391,16 @@ namespace EvsaNia.Utils
 				JpegBitmapEncoder jpegBitmapEncoder = new JpegBitmapEncoder();
 				jpegBitmapEncoder.Frames.Add(BitmapFrame.Create(bitmap));
 				FileStream fileStream = new FileStream(filePath, FileMode.Create, FileAccess.ReadWrite);
-				jpegBitmapEncoder.Save(fileStream);
+				try
+				{
+					jpegBitmapEncoder.Save(fileStream);
+				}
+				catch
+				{
+					fileStream.Close();
+					File.Delete(filePath);
+					throw;
+				}
 				fileStream.Close();
 			}
 			catch (Exception ex)

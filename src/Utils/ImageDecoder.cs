@@ -408,7 +408,7 @@ namespace EvsaNia.Utils
                                     else if ("file".Equals(imgUri.Scheme, StringComparison.CurrentCultureIgnoreCase))
                                     {
                                         //本地头像
-                                        using (FileStream fs = new FileStream(urlList[i], FileMode.Open))
+                                        using (FileStream fs = new FileStream(imgUri.LocalPath, FileMode.Open))
                                         {
                                             bm = new BitmapImage();
                                             bm.BeginInit();

@@ -111,17 +111,27 @@ namespace EvsaNia.Utils{
 
 
             //新建一个画板
-            Image newImage = new Bitmap(towidth, toheight);
-            //创建画布
-            Graphics graphic = Graphics.FromImage(newImage);
-            // High-quality interpolation governs the resize. The canvas is then painted white, so
-            // transparent source areas come out white in the JPEG, which has no transparency.
-            graphic.InterpolationMode = InterpolationMode.High;
-            graphic.SmoothingMode = SmoothingMode.HighQuality;
-            //用白色来清除所有内容
-            graphic.Clear(Color.White);
-            //在指定位置按指定大小绘制原始图片
-            graphic.DrawImage(originalImage, new Rectangle(0, 0, towidth, toheight), new Rectangle(x, y, ow, oh), GraphicsUnit.Pixel);
+            Image newImage = null;
+            Graphics graphic = null;
+            try {
+                newImage = new Bitmap(towidth, toheight);
+                //创建画布
+                graphic = Graphics.FromImage(newImage);
+                // High-quality interpolation governs the resize. The canvas is then painted white, so
+                // transparent source areas come out white in the JPEG, which has no transparency.
+                graphic.InterpolationMode = InterpolationMode.High;
+                graphic.SmoothingMode = SmoothingMode.HighQuality;
+                //用白色来清除所有内容
+                graphic.Clear(Color.White);
+                //在指定位置按指定大小绘制原始图片
+                graphic.DrawImage(originalImage, new Rectangle(0, 0, towidth, toheight), new Rectangle(x, y, ow, oh), GraphicsUnit.Pixel);
+            }
+            catch {
+                originalImage.Dispose();
+                if (newImage != null) newImage.Dispose();
+                if (graphic != null) graphic.Dispose();
+                throw;
+            }
             // Save errors are logged and reported as false. The finally block disposes the source
             // image, the new bitmap and the graphics object whether or not the save worked.
             try {
@@ -148,8 +158,9 @@ namespace EvsaNia.Utils{
         /// logged.
         /// </summary>
         public static void byteArrayToImage(byte[] vframe, int width, int height, int size) {
+            Bitmap bitmap = null;
             try {
-                Bitmap bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
+                bitmap = new Bitmap(width, height, PixelFormat.Format24bppRgb);
                 BitmapData bmpData = bitmap.LockBits(new Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
                 Marshal.Copy(vframe, 0, bmpData.Scan0, size);
                 bitmap.UnlockBits(bmpData);
@@ -158,6 +169,9 @@ namespace EvsaNia.Utils{
             }
             catch (System.Exception ex) {
                 CylanexConstants.showLog("byteArrayToImage failed, e : " + ex.Message.ToString());
+            }
+            finally {
+                if (bitmap != null) bitmap.Dispose();
             }
         }
     }

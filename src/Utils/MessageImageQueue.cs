@@ -97,7 +97,7 @@ namespace EvsaNia.Utils
                             request_url = request_url.ToLower();
                             // Applies the same extension check as Queue, so items are filtered
                             // again here.
-                            if (!request_url.EndsWith("jpg") && !request_url.EndsWith("jepg") && !request_url.EndsWith("png"))
+                            if (!request_url.EndsWith("jpg") && !request_url.EndsWith("jpeg") && !request_url.EndsWith("png"))
                             {
                                 return;
                             }
@@ -217,8 +217,8 @@ namespace EvsaNia.Utils
             lock (Stacks)
             {
                 string urlLower = url.ToLower();
-                // Urls that do not end in jpg, jepg or png are ignored without notice.
-                if (!urlLower.EndsWith("jpg") && !urlLower.EndsWith("jepg") && !urlLower.EndsWith("png"))
+                // Urls that do not end in jpg, jpeg or png are ignored without notice.
+                if (!urlLower.EndsWith("jpg") && !urlLower.EndsWith("jpeg") && !urlLower.EndsWith("png"))
                 {
                     return;
                 }

@@ -44,7 +44,7 @@ namespace EvsaNia.Web
 
         ~EmbedBrowser()
         {
-            HideBrowser();
+            this.Dispatcher.BeginInvoke(new Action(HideBrowser));
         }
 
 

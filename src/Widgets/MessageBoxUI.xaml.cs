@@ -4,7 +4,7 @@
  * make it the owner when WPF hosts it, and block in ShowDialog. Once the box's source exists, a
  * hook on that recorded window catches clicks on it while it is disabled, then activates and
  * blinks the modal window instead. Button clicks store their answer in the static diagResult,
- * which the three-argument Show reads, resets and maps to a MessageBoxResult.
+ * which every Show overload reads, resets and maps to a MessageBoxResult.
  */
 using EvsaNia.Utils;
 using System;
@@ -68,7 +68,9 @@ namespace EvsaNia.Widgets {
                 // Hooks the window recorded in hwnd, not this box, so its messages reach WndProc
                 // while the box is open; a handle that WPF does not host gives a null source, and
                 // no hook is added.
-                source.AddHook(new HwndSourceHook(WndProc));
+                HwndSourceHook hook = new HwndSourceHook(WndProc);
+                source.AddHook(hook);
+                this.Closed += (s, args) => source.RemoveHook(hook);
             }
         }
 
@@ -233,8 +235,10 @@ namespace EvsaNia.Widgets {
             // the box has no owner.
             mbui.Owner = source == null ? null : source.RootVisual as Window;
             bool? b = mbui.ShowDialog(); 
-            // Only a true return from ShowDialog gives OK; these one- and two-argument overloads
-            // neither read nor reset diagResult.
+            // The click's stored answer replaces ShowDialog's return value and is cleared; only
+            // true gives OK.
+            b = diagResult;
+            diagResult = null;
             return b == true ? MessageBoxResult.OK : MessageBoxResult.None; 
         }
 
@@ -245,6 +249,8 @@ namespace EvsaNia.Widgets {
             HwndSource source = HwndSource.FromHwnd(hwnd);
             mbui.Owner = source == null ? null : source.RootVisual as Window;
             bool? b = mbui.ShowDialog();
+            b = diagResult;
+            diagResult = null;
             return b == true ? MessageBoxResult.OK : MessageBoxResult.None; 
         }
 

@@ -1,7 +1,7 @@
 /*
  * Stores and reads one user's server settings in the local SQLite domain table through
  * SQLiteHelperUtils. saveDomain maps bean fields to column names and inserts a row. getDomainBean
- * selects rows by user id and fills a bean from the first one. org_name is read back but never
+ * selects rows by user id and fills a bean from the newest one. org_name is read back but never
  * written here, so it holds whatever that column already contains.
  */
 using EvsaNia.SqliteHelpers;
@@ -15,7 +15,7 @@ namespace EvsaNia.domain
     {
         /// <summary>
         /// Inserts a row every time it is called, keyed by cylanex_id in the user-id column;
-        /// getDomainBean reads only the first matching row.
+        /// getDomainBean reads only the most recently inserted matching row.
         /// </summary>
         public static void saveDomain(DomainBean bean)
         {
@@ -40,7 +40,7 @@ namespace EvsaNia.domain
             // is empty.
             string safeUserId = userId == null ? null : userId.Replace("'", "''");
             var sql = "SELECT * FROM " + SQLiteHelperUtils.DomainTable.TABLE_NAME + " WHERE "
-              + SQLiteHelperUtils.USER_ID + " = '" + safeUserId + "'";
+              + SQLiteHelperUtils.USER_ID + " = '" + safeUserId + "' ORDER BY rowid DESC";
             var dt =SQLiteHelperUtils.getDataTable(sql);
 
             try

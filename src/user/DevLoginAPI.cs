@@ -41,6 +41,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG,"getDomainByDevKey exception status = " + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 // Callers get the WebExceptionStatus name, such as Timeout or ConnectFailure, in
                 // place of a body, so they must tell these strings apart from real replies.
                 return e.Status.ToString();
@@ -79,6 +83,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG, "getDevUserInfo exception status = " + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 return e.Status.ToString();
             }
             catch (Exception e)

@@ -17,12 +17,13 @@ namespace EvsaNia.user
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse res = HttpWebResponseUtility.getHttpResponse(HttpConstants.getUserInfoUrl(server, userId));
-                Stream resStream = res.GetResponseStream();
-                StreamReader reader = new StreamReader(resStream, Encoding.GetEncoding("utf-8"));
-                string json = reader.ReadToEnd();
-                reader.Close();
-                resStream.Close();
+                string json;
+                using (HttpWebResponse res = HttpWebResponseUtility.getHttpResponse(HttpConstants.getUserInfoUrl(server, userId)))
+                using (Stream resStream = res.GetResponseStream())
+                using (StreamReader reader = new StreamReader(resStream, Encoding.GetEncoding("utf-8")))
+                {
+                    json = reader.ReadToEnd();
+                }
                 return UserUtils.updateDbAfterParseUserJson(json);
             }
             catch (Exception e)
@@ -37,12 +38,13 @@ namespace EvsaNia.user
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse res = HttpWebResponseUtility.getHttpResponse(HttpConstants.getUserInfoUrl(server, userId), 2000);
-                Stream resStream = res.GetResponseStream();
-                StreamReader reader = new StreamReader(resStream, Encoding.GetEncoding("utf-8"));
-                string json = reader.ReadToEnd();
-                reader.Close();
-                resStream.Close();
+                string json;
+                using (HttpWebResponse res = HttpWebResponseUtility.getHttpResponse(HttpConstants.getUserInfoUrl(server, userId), 2000))
+                using (Stream resStream = res.GetResponseStream())
+                using (StreamReader reader = new StreamReader(resStream, Encoding.GetEncoding("utf-8")))
+                {
+                    json = reader.ReadToEnd();
+                }
                 JObject jobj = (JObject)JsonConvert.DeserializeObject(json);
                 String s = jobj["response"]["status"].ToString();
                 if (s.Equals("ok"))

@@ -47,6 +47,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG,"getLdapDomainByDevKey exception status =" + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 return e.Status.ToString();
             }
         }
@@ -80,6 +84,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG,"createUserByDevKey exception status =" + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 // A status name such as Timeout comes back as an ordinary string, so callers must
                 // check for it before parsing the result as a server reply.
                 return e.Status.ToString();

@@ -47,6 +47,10 @@ namespace EvsaNia.User
             {
 
                 CylanexConstants.showLog(TAG,"getDomainInfo exception status = " + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 // A status name such as Timeout or NameResolutionFailure comes back in place of
                 // reply text, and callers must check for it before parsing.
                 return e.Status.ToString();
@@ -80,6 +84,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG, "getProvisionInfo exception status = " + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 return e.Status.ToString();
             }
             catch (Exception e)
@@ -113,6 +121,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG, "getSipCodec exception status = " + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 return e.Status.ToString();
             }
             catch (Exception e)
@@ -151,6 +163,10 @@ namespace EvsaNia.User
             catch (WebException e)
             {
                 CylanexConstants.showLog(TAG,"Login exception status = " + e.Status.ToString());
+                if (e.Response != null)
+                {
+                    e.Response.Close();
+                }
                 return e.Status.ToString();
             }
             catch (Exception e)

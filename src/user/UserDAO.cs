@@ -751,7 +751,7 @@ namespace EvsaNia.user
         public static bool saveSecondaryAccList(List<SecondaryAccBean> SecondaryAccList, String userid)
         {
             //Delete first
-            if (!clearSecondary(userid))
+            if ((SecondaryAccList == null || SecondaryAccList.Count == 0) && !clearSecondary(userid))
             {
                 CylanexConstants.showLog("clearSecondaryAcc failed.");
                 return false;
@@ -761,6 +761,8 @@ namespace EvsaNia.user
                 if (SecondaryAccList != null && SecondaryAccList.Count > 0)
                 {
                     List<string> inSqlStatementMethList = new List<string>();
+                    inSqlStatementMethList.Add("DELETE FROM " + SQLiteHelperUtils.SecondaryAccountTable.TABLE_NAME
+                        + " WHERE " + SQLiteHelperUtils.USER_ID + " = " + "'" + escapeSql(userid) + "'");
                     foreach (SecondaryAccBean info in SecondaryAccList)
                     {
                         string sql = "INSERT INTO " + SQLiteHelperUtils.SecondaryAccountTable.TABLE_NAME + "("

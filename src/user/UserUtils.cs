@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using EvsaNia.User;
 using System.Security.Cryptography;
@@ -11,7 +12,7 @@ namespace EvsaNia.user
     {
         public static bool isCylanexId(string identifier)
         {
-            string str = "^(788\\d{7})|(799\\d{7})$";
+            string str = "^((788\\d{7})|(799\\d{7}))$";
             System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex(str);
             System.Text.RegularExpressions.Match ma1 = reg1.Match(identifier);
             return ma1.Success;
@@ -30,7 +31,7 @@ namespace EvsaNia.user
          */ 
         public static bool isCloudpbx(string str1, string str2, string value1, string value2)
         {
-            string str = "^" + value1 + "\\d{7}|" + value2 + "\\d{3}$";
+            string str = "^(" + value1 + "\\d{7}|" + value2 + "\\d{3})$";
             System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex(str);
 
             System.Text.RegularExpressions.Match ma1 = reg1.Match(str1);
@@ -53,15 +54,15 @@ namespace EvsaNia.user
 
         public static bool isCallNumber(string number)
         {
-            string str = "^(788\\d{7})$|^(799\\d{7})$|^(\\d{4})$|^([1]+[3,8]+\\d{9})$|^(86[1]+[3,8]+\\d{9})$|^(886[1]+[3,8]+\\d{9})$"
-                        +" |^(\\d{10})$";
+            string str = "^(788\\d{7})$|^(799\\d{7})$|^(\\d{4})$|^(1[38]\\d{9})$|^(861[38]\\d{9})$|^(8861[38]\\d{9})$"
+                        +"|^(\\d{10})$";
             System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex(str);
             System.Text.RegularExpressions.Match ma1 = reg1.Match(number);
             return ma1.Success;
         }
         public static bool isPhoneNumber(string user)
         {
-            string str = "^([1]+[3,8]+\\d{9})$|^(86+[1]+[3,8]+\\d{9})$|^(886+[1]+[3,8]+\\d{9})$";
+            string str = "^(1[38]\\d{9})$|^(861[38]\\d{9})$|^(8861[38]\\d{9})$";
             System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex(str);
             System.Text.RegularExpressions.Match ma1 = reg1.Match(user);
             return ma1.Success;
@@ -145,10 +146,9 @@ namespace EvsaNia.user
         {
             try
             {
-                UserDAO.clearSipCodec(userId);
-
                 JObject jsonobject = (JObject)JsonConvert.DeserializeObject(result);
                 JArray sipCodecList = (JArray)jsonobject["response"]["codecs"];
+                List<SipCodec> parsedCodecs = new List<SipCodec>();
 
                 for (int i = 0; i < sipCodecList.Count; i++)
                 {
@@ -156,6 +156,12 @@ namespace EvsaNia.user
                     sipCodec.codec = sipCodecList[i]["codec"].ToString();
                     sipCodec.priority = sipCodecList[i]["priority"].ToString();
 
+                    parsedCodecs.Add(sipCodec);
+                }
+
+                UserDAO.clearSipCodec(userId);
+                foreach (SipCodec sipCodec in parsedCodecs)
+                {
                     UserDAO.saveSipCodec(userId, sipCodec);
                 }
 

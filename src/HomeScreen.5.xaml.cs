@@ -147,17 +147,21 @@ namespace EvsaNia {
                 searchWorker.RunWorkerCompleted +=
                                 new RunWorkerCompletedEventHandler(searchWorker_RunWorkerCompleted);
                 searchWorker.DoWork += new DoWorkEventHandler(searchWorker_DoWork);
-                searchWorker.RunWorkerAsync();
+                searchWorker.RunWorkerAsync(search);
             }
         }
 
         void searchWorker_DoWork(object sender, DoWorkEventArgs e) {
             CylanexConstants.showLog("[CYLANEX]HomeScreen:searchWorker_DoWork...");
-            mSearchDataTable = ContactsDAO.searchContacts(CylanexConfig.getCurrentUserId(), mSearchText);
+            string search = e.Argument as string;
+            e.Result = Tuple.Create(search, ContactsDAO.searchContacts(CylanexConfig.getCurrentUserId(), search));
         }
 
         void searchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             CylanexConstants.showLog("[CYLANEX]HomeScreen:searchWorker_RunWorkerCompleted...");
+            Tuple<string, DataTable> result = e.Error == null ? e.Result as Tuple<string, DataTable> : null;
+            if (result == null || result.Item1 != mSearchText) return;
+            mSearchDataTable = result.Item2;
             ContactsListBox.DataContext = mSearchDataTable;
             if (mSearchDataTable != null && mSearchDataTable.Rows != null && mSearchDataTable.Rows.Count > 0) {
                 ContactsListBox.Visibility = Visibility.Visible;
@@ -224,17 +228,21 @@ namespace EvsaNia {
                 searchWorker.RunWorkerCompleted +=
                                 new RunWorkerCompletedEventHandler(whatsupSearchWorker_RunWorkerCompleted);
                 searchWorker.DoWork += new DoWorkEventHandler(whatsupSearchWorker_DoWork);
-                searchWorker.RunWorkerAsync();
+                searchWorker.RunWorkerAsync(search);
             }
         }
 
         void whatsupSearchWorker_DoWork(object sender, DoWorkEventArgs e) {
             CylanexConstants.showLog("[CYLANEX]HomeScreen:whatsupSearchWorker_DoWork...");
-            mWhatsupSearchDataTable = MessageDAO.searchWhatsup(CylanexConfig.getCurrentUserId(), mWhatsupSearchText);
+            string search = e.Argument as string;
+            e.Result = Tuple.Create(search, MessageDAO.searchWhatsup(CylanexConfig.getCurrentUserId(), search));
         }
 
         void whatsupSearchWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             CylanexConstants.showLog("[CYLANEX]HomeScreen:whatsupSearchWorker_RunWorkerCompleted...");
+            Tuple<string, DataTable> result = e.Error == null ? e.Result as Tuple<string, DataTable> : null;
+            if (result == null || result.Item1 != mWhatsupSearchText) return;
+            mWhatsupSearchDataTable = result.Item2;
             WhatsUpListBox.DataContext = mWhatsupSearchDataTable;
             if (mWhatsupSearchDataTable != null &&
                 mWhatsupSearchDataTable.Rows != null &&

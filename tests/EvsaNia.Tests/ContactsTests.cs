@@ -50,6 +50,23 @@ namespace EvsaNia.Tests
         }
 
         [Fact]
+        public void AnIncompleteDirectoryEntryKeepsTheEntriesAfterIt()
+        {
+            string alice = Backend.LogIn();
+            // The first group comes without a description, the first link without a user.
+            string directory = "{'response':{'status':'ok','users':[{'id':'5','firstname':'Eve','lastname':'Ng','userid':'7881000005',"
+                + "'department':'','headimage':'','title':'','group_id':'21'}],'groups':["
+                + "{'id':'20','parent_group_id':'0','name':'Support','ext':'','phone':'','head_image':'','admin_id':'1'},"
+                + "{'id':'21','parent_group_id':'0','name':'Ops','description':'','ext':'','phone':'','head_image':'','admin_id':'1'}],"
+                + "'usergroups':[{'group_id':'21'},{'user_id':'5','group_id':'21'}]}}";
+
+            Assert.True(ContactsUtils.parseCompanyUserAndSaveToDB(alice, directory, "http://127.0.0.1/"));
+            DataTable groups = ContactsDAO.getContactsDataTable(alice, ContactsDAO.COLLECTION_TYPE_GROUP, ContactsDAO.COLLECTION_STATUS_ALL);
+            Assert.Equal("Ops", groups.Rows.Cast<DataRow>().Single()[Table.COMPANY_CONTACT_DISPLAY_NAME]);
+            Assert.Equal("7881000005", ContactsDAO.getCompanyGroupUserList(alice, 21).Single().contact_user_id);
+        }
+
+        [Fact]
         public void PresenceSyncUpdatesContactStatus()
         {
             DomainBean domain;

@@ -69,7 +69,14 @@ namespace EvsaNia.Sockets
                 remotesocket.BeginSend(data, 0, data.Length, SocketFlags.None, (asyncResult) =>
                 {
                     Socket remotesocket = (Socket)asyncResult.AsyncState;
-                    int sent = remotesocket.EndSend(asyncResult);
+                    try
+                    {
+                        int sent = remotesocket.EndSend(asyncResult);
+                    }
+                    catch (SocketException e)
+                    {
+                        CylanexConstants.showLog(TAG + "EndSend is error,ex :" + e.Message.ToString());
+                    }
                 }, remotesocket);
             }
             catch (SocketException e)

@@ -53,6 +53,16 @@ namespace EvsaNia.Tests
             Assert.Equal(group.create_time, listed.create_time);
         }
 
+        // A group bean whose uuid is unset still gets its recent-chat entry under its group id.
+        [Fact]
+        public void GroupSavedWithoutUuidGetsItsSummary()
+        {
+            Backend.LogIn();
+            var group = new GroupBean { group_id = System.Guid.NewGuid().ToString(), name = "Crew", create_by = Alice, members = Alice + ",", head_image = "" };
+            Assert.True(GroupDAO.saveGroupBean(Alice, group));
+            Assert.Equal("Crew", MessageDAO.getWhatsupBeanByOppositeUserId(Alice, group.group_id)?.opposite_user_name);
+        }
+
         // As the group window's send (ConferenceAPI.sendToGroup over the push host), then the other member's push
         // worker: the line is stored unread and the group fetched and listed. A group the sender is not in refuses it.
         [Fact]

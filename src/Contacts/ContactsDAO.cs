@@ -170,10 +170,10 @@ namespace EvsaNia.Contacts
          */
         public static bool clearCompanyUser(string userId)
         {
-            SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.CompanyUserTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
-            SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.CompanyUserInfoTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
-            SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.CompanyGroupUserTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
-            return true;
+            bool cleared = SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.CompanyUserTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
+            cleared &= SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.CompanyUserInfoTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
+            cleared &= SQLiteHelperUtils.executeSql("DELETE FROM " + SQLiteHelperUtils.CompanyGroupUserTable.TABLE_NAME + " WHERE " + SQLiteHelperUtils.USER_ID + " = '" + escapeSql(userId) + "'");
+            return cleared;
         }
 
         public static readonly int COLLECTION_TYPE_ALL = 0;

@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using EvsaNia.Contacts;
+using EvsaNia.domain;
 using EvsaNia.MonitorCams;
 using EvsaNia.SqliteHelpers;
 using EvsaNia.SqliteHelpers.DataAccess;
@@ -111,6 +112,15 @@ namespace EvsaNia.Tests
             Assert.Equal(new[] { "203" }, u1.Select(a => a.phone));
             Assert.Equal("o'realm", u1[0].sip_realm);
             Assert.Equal(new[] { "301" }, UserDAO.getUserSecondaryAccList("u2").Select(a => a.phone));
+        }
+
+        [Fact]
+        public void SavingTheDomainAgainReadsTheNewSettings()
+        {
+            SQLiteHelperUtils.initDatabase();
+            DomainDAO.saveDomain(new DomainBean { cylanex_id = "u1", restapi = "http://old/" });
+            DomainDAO.saveDomain(new DomainBean { cylanex_id = "u1", restapi = "http://new/" });
+            Assert.Equal("http://new/", DomainDAO.getDomainBean("u1").restapi);
         }
 
         [Fact]

@@ -49,6 +49,7 @@ namespace EvsaNia.Tests
             Assert.Equal(DomainUtils.LOGIN_TYPE_PHONE, DomainUtils.getDomainTypeByLoginStr("13800000001"));
             Assert.Equal(DomainUtils.LOGIN_TYPE_PHONE, DomainUtils.getDomainTypeByLoginStr("8613800000001"));
             Assert.Equal(DomainUtils.LOGIN_TYPE_USER_NAME, DomainUtils.getDomainTypeByLoginStr("alice"));
+            Assert.Equal(DomainUtils.LOGIN_TYPE_USER_NAME, DomainUtils.getDomainTypeByLoginStr("alice7991234567"));
         }
 
         [Fact]

@@ -41,12 +41,14 @@ namespace EvsaNia.Settings
                 if (CylanexConstants.SUPPORT_CYLANEX_PHONE_EN)
                     url = HttpConstants.getAppVersionUrl(CylanexConstants.EN_UPDATE_VER_WEB);
 
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url, null, null, false);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url, null, null, false))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["response"]["status"].ToString();
@@ -78,13 +80,18 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getSipConfigUrl(CylanexConfig.getDomainBean().new_php_restapi);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url);
-                if (response == null) return false;
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url))
+                {
+                    if (response == null) return false;
+                    using (Stream streamReceive = response.GetResponseStream())
+                    using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                    {
+                        retString = streamReader.ReadToEnd();
+                        streamReader.Close();
+                        streamReceive.Close();
+                    }
+                }
 
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
@@ -124,12 +131,15 @@ namespace EvsaNia.Settings
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getBlackListUrl(server, contactId));
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getBlackListUrl(server, contactId)))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 JArray results = (JArray)jo["results"];
@@ -160,12 +170,15 @@ namespace EvsaNia.Settings
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getDocumentListUrl(server, userid));
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getDocumentListUrl(server, userid)))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["response"]["status"].ToString();
@@ -265,12 +278,15 @@ namespace EvsaNia.Settings
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getVoicemailListUrl(restapi, offset, pagesize));
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getVoicemailListUrl(restapi, offset, pagesize)))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("Get voicemail retString : " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
@@ -357,12 +373,14 @@ namespace EvsaNia.Settings
                 try
                 {
                     Encoding encoding = Encoding.GetEncoding("utf-8");
-                    HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getVoicemailFileUrl(restapi, Id));
-                    Stream streamReceive = response.GetResponseStream();
-                    FileStream fs = new FileStream(FileUtils.getVoiceFileUrl(vm_file), FileMode.Create);
-                    streamReceive.CopyTo(fs);
-                    fs.Close();
-                    streamReceive.Close();
+                    using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getVoicemailFileUrl(restapi, Id)))
+                    using (Stream streamReceive = response.GetResponseStream())
+                    {
+                        FileStream fs = new FileStream(FileUtils.getVoiceFileUrl(vm_file), FileMode.Create);
+                        streamReceive.CopyTo(fs);
+                        fs.Close();
+                        streamReceive.Close();
+                    }
 
                 }
                 catch (Exception e)
@@ -377,12 +395,15 @@ namespace EvsaNia.Settings
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getAutoCallUrl(server, userid));
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getAutoCallUrl(server, userid)))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 string code = jo["code"].ToString();
@@ -437,12 +458,15 @@ namespace EvsaNia.Settings
                 parameters.Add("cylanex_id", phone);
                 parameters.Add("type", type);
                 string url = HttpConstants.getAutoCallStatusUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 CylanexConstants.showLog("getAutoCallStatus retString = " + retString);
 
@@ -471,12 +495,15 @@ namespace EvsaNia.Settings
                 parameters.Add("type", type);
                 parameters.Add("phone_book_id", phone_book_id);
                 string url = HttpConstants.processAutoCallStatusUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 CylanexConstants.showLog("processAutoCallStatus retString = " + retString);
 
@@ -500,12 +527,15 @@ namespace EvsaNia.Settings
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getCallRecordInfoUrl(restapi));
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getCallRecordInfoUrl(restapi)))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 JArray jo = (JArray)JsonConvert.DeserializeObject(retString);
                 int len = jo.Count;
@@ -597,33 +627,37 @@ namespace EvsaNia.Settings
                 CylanexConstants.showLog("DownloadDocument...");
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 var url = Webserver + file_path;
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url);
-                long totalBytes = response.ContentLength;
-                Stream streamResponse = response.GetResponseStream();
-                string document_path = FileUtils.getDocumentUrl(file_name);
-                streamFile = new FileStream(document_path, FileMode.Create);
-                byte[] nRead = new byte[1024];
-                long totalDownloadedByte = 0;
-                
-                float percent = 0;
-                int nReadSize = streamResponse.Read(nRead, 0, nRead.Length);
-                while (nReadSize > 0)
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url))
                 {
-                    totalDownloadedByte = nReadSize + totalDownloadedByte;
-                    streamFile.Write(nRead, 0, nReadSize);
-                    nReadSize = streamResponse.Read(nRead, 0, nRead.Length);
-                    percent = (float)totalDownloadedByte / (float)totalBytes * 100;
-                    if (selectList == ORG)
-                        SettingsAPI.orgDocumentList[index].downloadprecent = ((int)percent).ToString() + "%";
-                    else if (selectList == GROUP)
-                        SettingsAPI.groupsDocumentList[index].downloadprecent = ((int)percent).ToString() + "%";
-                    else
-                        SettingsAPI.userDocumentList[index].downloadprecent = ((int)percent).ToString() + "%";
-                }
+                    long totalBytes = response.ContentLength;
+                    using (Stream streamResponse = response.GetResponseStream())
+                    {
+                        string document_path = FileUtils.getDocumentUrl(file_name);
+                        streamFile = new FileStream(document_path, FileMode.Create);
+                        byte[] nRead = new byte[1024];
+                        long totalDownloadedByte = 0;
+                
+                        float percent = 0;
+                        int nReadSize = streamResponse.Read(nRead, 0, nRead.Length);
+                        while (nReadSize > 0)
+                        {
+                            totalDownloadedByte = nReadSize + totalDownloadedByte;
+                            streamFile.Write(nRead, 0, nReadSize);
+                            nReadSize = streamResponse.Read(nRead, 0, nRead.Length);
+                            percent = (float)totalDownloadedByte / (float)totalBytes * 100;
+                            if (selectList == ORG)
+                                SettingsAPI.orgDocumentList[index].downloadprecent = ((int)percent).ToString() + "%";
+                            else if (selectList == GROUP)
+                                SettingsAPI.groupsDocumentList[index].downloadprecent = ((int)percent).ToString() + "%";
+                            else
+                                SettingsAPI.userDocumentList[index].downloadprecent = ((int)percent).ToString() + "%";
+                        }
 
-                streamFile.Close();
-                streamResponse.Close();
-                return true;
+                        streamFile.Close();
+                        streamResponse.Close();
+                        return true;
+                    }
+                }
             }
             catch (Exception e)
             {
@@ -649,12 +683,15 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string URI = HttpConstants.getCallQueueListUrl(server, userid);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(URI);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(URI))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 if (status == "ok")
@@ -702,12 +739,15 @@ namespace EvsaNia.Settings
                 parameters.Add("queue_id", Bean.queue_id);
                 parameters.Add("status", Bean.status);
                 parameters.Add("force_acfp", Bean.force_acfp);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("UpdateCallQueueStatus retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
@@ -742,12 +782,15 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getAllCallQueueProjectUrl(server, userid);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 if (status == "ok")
@@ -780,12 +823,15 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getQueueListWithCylanexIdAndProjectUrl(server, userid, project_id);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 if (status == "ok")
@@ -839,12 +885,15 @@ namespace EvsaNia.Settings
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("queue_id", queue_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("UpdateCallQueueStatus retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
@@ -867,12 +916,15 @@ namespace EvsaNia.Settings
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("name", name);
                 parameters.Add("desc", desc);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("AddCallQueueProject retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -896,12 +948,15 @@ namespace EvsaNia.Settings
                 parameters.Add("name", name);
                 parameters.Add("desc", desc);
                 parameters.Add("project_id", project_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("UpdateCallQueueProject retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -923,12 +978,15 @@ namespace EvsaNia.Settings
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("project_id", project_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("RemoveCallQueueProject retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -957,12 +1015,15 @@ namespace EvsaNia.Settings
                 parameters.Add("max_wait_time", mCallCenterProject_CallQueueBean.max_wait_time);
                 parameters.Add("re_answer_response_time", mCallCenterProject_CallQueueBean.re_answer_response_time);
                 parameters.Add("record", mCallCenterProject_CallQueueBean.record);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("UpdateCallQueue retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -991,12 +1052,15 @@ namespace EvsaNia.Settings
                 parameters.Add("max_wait_time", callCenterProject_CallQueueBean.max_wait_time);
                 parameters.Add("re_answer_response_time", callCenterProject_CallQueueBean.re_answer_response_time);
                 parameters.Add("record", callCenterProject_CallQueueBean.record);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("CreateCallQueue retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -1018,12 +1082,15 @@ namespace EvsaNia.Settings
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("queue_id", callCenterProject_CallQueueBean.queue_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("DeleteCallQueue retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -1045,12 +1112,15 @@ namespace EvsaNia.Settings
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("queue_id", callCenterProject_CallQueueBean.queue_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 if (status == "ok")
@@ -1084,12 +1154,15 @@ namespace EvsaNia.Settings
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("queue_id", queue_id);
                 parameters.Add("add_cylanex_ids", add_cylanex_ids);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("DeleteMembersToCallQueue retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -1112,12 +1185,15 @@ namespace EvsaNia.Settings
                 parameters.Add("cylanex_id", userid);
                 parameters.Add("queue_id", queue_id);
                 parameters.Add("add_cylanex_ids", add_cylanex_ids);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 CylanexConstants.showLog("AddMembersToCallQueue retString = " + retString);
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 int code = (int)jo["code"];
@@ -1139,12 +1215,15 @@ namespace EvsaNia.Settings
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
                 parameters.Add("limit", limit.ToString());
 
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
@@ -1201,12 +1280,14 @@ namespace EvsaNia.Settings
                 parameters.Add("video_upload_uuid", upload_uuid);
                 parameters.Add("is_handled", is_handled ? "1" : "0");
 
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    string retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
             }
             catch (WebException e)
             {
@@ -1220,12 +1301,15 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getOssAuthUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 if (status.Equals("ok"))
@@ -1252,12 +1336,15 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getRemoteControlAccountUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();
                 if (status.Equals("ok"))
@@ -1292,12 +1379,14 @@ namespace EvsaNia.Settings
                 parameters.Add("cylanex_id", cylanex_id);
                 parameters.Add("type", type);
 
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    string retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
             }
             catch (WebException e)
             {
@@ -1313,13 +1402,15 @@ namespace EvsaNia.Settings
                 string url = HttpConstants.getAlarmNumbersUrl(server);
                 IDictionary<string, string> parameters = new Dictionary<string, string>();
 
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
-                return retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, parameters, null, null, encoding))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    string retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                    return retString;
+                }
             }
             catch (WebException e)
             {
@@ -1372,12 +1463,15 @@ namespace EvsaNia.Settings
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getAppFooterInfoUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, (IDictionary<string, string>)null, null, null, encoding, false);
-                Stream streamReceive = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                streamReceive.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, (IDictionary<string, string>)null, null, null, encoding, false))
+                using (Stream streamReceive = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    streamReceive.Close();
+                }
 
                 JObject jo = (JObject)JsonConvert.DeserializeObject(retString);
                 string status = jo["status"].ToString();

@@ -49,13 +49,15 @@ namespace EvsaNia.Meeting
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String clientUrl = HttpConstants.GetMeetingKeysUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.getHttpResponse(clientUrl);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.getHttpResponse(clientUrl))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -101,13 +103,15 @@ namespace EvsaNia.Meeting
                 if (!String.IsNullOrEmpty(priority))
                     dicParam.Add("priority", priority);
                 String clientUrl = HttpConstants.CreateMeetingKeyUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -148,13 +152,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("priority", priority);
 
                 String clientUrl = HttpConstants.UpdateMeetingKeyUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -195,13 +201,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("meeting_key", meetingkey);
 
                 String clientUrl = HttpConstants.DeleteMeetingKeyUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -228,13 +236,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("meeting_key", meetingkey);
 
                 String clientUrl = HttpConstants.GetJoinMeetingInfoUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -268,13 +278,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("meeting_key", meetingkey);
 
                 String clientUrl = HttpConstants.GetJoinMeetingInfoUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -351,13 +363,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("group_uuid", groupuuid);
 
                 String clientUrl = HttpConstants.StartMeetingUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 int code = int.Parse(obj["code"].ToString());
@@ -382,13 +396,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("platform", MEETING_PLATFORM);
 
                 String clientUrl = HttpConstants.StopMeetingUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -415,13 +431,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("cylanex_id", oper_user_id);
 
                 String clientUrl = HttpConstants.UpdateJoinMeetingInfoUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -452,13 +470,15 @@ namespace EvsaNia.Meeting
                     dicParam.Add("name", displayname);
 
                 String clientUrl = HttpConstants.GetTemporaryUserUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, false);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, false))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -491,13 +511,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("meeting_key", meetingkey);
 
                 String clientUrl = HttpConstants.GetMeetingStatusUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -526,13 +548,15 @@ namespace EvsaNia.Meeting
                 dicParam.Add("cylanex_id", cylanexId);
 
                 String clientUrl = HttpConstants.getUserInfoUrl(server);
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
-
-                string ret = streamRead.ReadToEnd();
-                streamRead.Close();
-                streamResponse.Close();
+                string ret;
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamRead.ReadToEnd();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
 
                 JObject obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = obj["status"].ToString();
@@ -561,16 +585,17 @@ namespace EvsaNia.Meeting
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String clientUrl = WebSocketsAPI.getSendMsgUrl();
-                HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponseforSocket(clientUrl, message, null, null, encoding, true, false, null);
-                Stream streamResponse = myResponse.GetResponseStream();
-                StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8"));
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponseforSocket(clientUrl, message, null, null, encoding, true, false, null))
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
+                {
+                    string ret = streamRead.ReadToEnd();
 
-                string ret = streamRead.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "sendMessage ret = " + ret);
 
-                CylanexConstants.showLog(TAG, "sendMessage ret = " + ret);
-
-                streamRead.Close();
-                streamResponse.Close();
+                    streamRead.Close();
+                    streamResponse.Close();
+                }
             }
             catch (Exception e)
             {

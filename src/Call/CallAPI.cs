@@ -34,12 +34,15 @@ namespace EvsaNia.Call
                 dicPostData.Add("platform", platform);
                 dicPostData.Add("audio_support_p2p", audio_support_p2p + "");
                 String url = HttpConstants.setParamsUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, dicPostData, 2000, null, encoding, true);
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, dicPostData, 2000, null, encoding, true))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 int code = int.Parse(ret_obj["code"] + "");
                 return code;
@@ -74,12 +77,15 @@ namespace EvsaNia.Call
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.postCdrUrl(CylanexConfig.getDomainBean().new_php_restapi);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createCdrJSON(cdr), null, null, encoding);
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createCdrJSON(cdr), null, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
             }
@@ -94,12 +100,15 @@ namespace EvsaNia.Call
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.getCeateTicketsUrl(CylanexConfig.getDomainBean().new_php_restapi);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createTicketInfoJSON(contact, cylanex_id, message), null, null, encoding);
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createTicketInfoJSON(contact, cylanex_id, message), null, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
             }
@@ -114,12 +123,15 @@ namespace EvsaNia.Call
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.getCreateConatactUrl(CylanexConfig.getDomainBean().new_php_restapi);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createContactInfoJSON(contact), null, null, encoding);
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createContactInfoJSON(contact), null, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
                 if (status.Equals("ok"))
@@ -138,12 +150,15 @@ namespace EvsaNia.Call
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.freeCustomerUrl(CylanexConfig.getDomainBean().new_php_restapi);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createFreeCustomJson(phonenumber), null, null, encoding);
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createFreeCustomJson(phonenumber), null, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
             }
@@ -248,11 +263,18 @@ namespace EvsaNia.Call
                 String url = HttpConstants.getQueueInfoUrl(server, queuename);
 
                 IDictionary<String, String> dicPostData = new Dictionary<String, String>();
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url, 2000, null, false);
-                if (response == null) return null;
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(url, 2000, null, false))
+                {
+                    if (response == null) return null;
+                    using (Stream backstream = response.GetResponseStream())
+                    using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                    {
+                        ret = streamReader.ReadToEnd();
+                        streamReader.Close();
+                        backstream.Close();
+                    }
+                }
                 CylanexConstants.showLog(TAG, "getQueueInfo ret = " + ret);
                 incommingcallInfo callinfo = new incommingcallInfo();
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
@@ -315,8 +337,6 @@ namespace EvsaNia.Call
                 callinfo.max_wait_time = max_wait_time;
                 callinfo.members = members;
                 callinfo.agents = agents;
-                streamReader.Close();
-                backstream.Close();
                 return callinfo;
 
             }
@@ -352,13 +372,15 @@ namespace EvsaNia.Call
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.obtainCustomerUrl(server);
                 IDictionary<String, String> dicPostData = new Dictionary<String, String>();
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createObtainCountJSON(count), null, null, encoding);
-
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createObtainCountJSON(count), null, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
                 String message = ret_obj["message"] + "";
@@ -398,13 +420,18 @@ namespace EvsaNia.Call
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.getContactAndTicketsUrl(server);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createPhoneJSON(phone), null, null,encoding);
-                if (response == null) return null;
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponseforSocket(url, createPhoneJSON(phone), null, null,encoding))
+                {
+                    if (response == null) return null;
+                    using (Stream backstream = response.GetResponseStream())
+                    using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                    {
+                        ret = streamReader.ReadToEnd();
+                        streamReader.Close();
+                        backstream.Close();
+                    }
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
                 if (status.Equals("ok"))
@@ -463,13 +490,15 @@ namespace EvsaNia.Call
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 String url = HttpConstants.getCallTaskUrl(server);
                 IDictionary<String, String> dicPostData = new Dictionary<String, String>();
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, null, 2000, null, encoding);
-
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, null, 2000, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
                 if (status.Equals("ok"))
@@ -516,12 +545,15 @@ namespace EvsaNia.Call
                 String url = HttpConstants.getParamsUrl(server);
                 IDictionary<String, String> dicPostData = new Dictionary<String, String>();
                 dicPostData.Add("cylanex_id", cylanex_id);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, dicPostData, 2000, null, encoding);
-                Stream backstream = response.GetResponseStream();
-                StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8"));
-                String ret = streamReader.ReadToEnd();
-                streamReader.Close();
-                backstream.Close();
+                String ret;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, dicPostData, 2000, null, encoding))
+                using (Stream backstream = response.GetResponseStream())
+                using (StreamReader streamReader = new StreamReader(backstream, Encoding.GetEncoding("utf-8")))
+                {
+                    ret = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    backstream.Close();
+                }
                 JObject ret_obj = (JObject)JsonConvert.DeserializeObject(ret);
                 String status = ret_obj["status"] + "";
                 if (status.Equals("ok"))

@@ -37,13 +37,15 @@ namespace EvsaNia.Contacts
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
 
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(FixedHost.map("https://uim.pbx-service.example/v1.5/org/") + org_id + "/webplugins", null, null, true);
-
-                System.IO.Stream responseStream = response.GetResponseStream();
-                System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                responseStream.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(FixedHost.map("https://uim.pbx-service.example/v1.5/org/") + org_id + "/webplugins", null, null, true))
+                using (System.IO.Stream responseStream = response.GetResponseStream())
+                using (System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    responseStream.Close();
+                }
 
                 JObject jsonout = (JObject)JsonConvert.DeserializeObject(retString);
 
@@ -122,14 +124,16 @@ namespace EvsaNia.Contacts
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 IDictionary<string, string> param=new Dictionary<string,string>();
                 param.Add("uuid",uuid);
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(HttpConstants.getPersionDataUrl(CylanexConfig.getDomainBean().new_php_restapi), param, null, null, encoding, true);
-
-                System.IO.Stream responseStream = response.GetResponseStream();
-                System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                CylanexConstants.showLog(TAG, "sendMessage ret = " + retString);
-                streamReader.Close();
-                responseStream.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(HttpConstants.getPersionDataUrl(CylanexConfig.getDomainBean().new_php_restapi), param, null, null, encoding, true))
+                using (System.IO.Stream responseStream = response.GetResponseStream())
+                using (System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    CylanexConstants.showLog(TAG, "sendMessage ret = " + retString);
+                    streamReader.Close();
+                    responseStream.Close();
+                }
                 JObject jsonout = (JObject)JsonConvert.DeserializeObject(retString);
 
                 WebVisitorInfo info = new WebVisitorInfo();
@@ -166,12 +170,15 @@ namespace EvsaNia.Contacts
             try
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
-                HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(HttpConstants.GeteChatCommonContent(CylanexConfig.getDomainBean().new_php_restapi), null, null, null, encoding, true);
-                System.IO.Stream responseStream = response.GetResponseStream();
-                System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                responseStream.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(HttpConstants.GeteChatCommonContent(CylanexConfig.getDomainBean().new_php_restapi), null, null, null, encoding, true))
+                using (System.IO.Stream responseStream = response.GetResponseStream())
+                using (System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    responseStream.Close();
+                }
 
                 JObject jsonout = (JObject)JsonConvert.DeserializeObject(retString);
                 JArray fqa = (JArray)jsonout["results"]["faq"];
@@ -259,13 +266,15 @@ namespace EvsaNia.Contacts
             {
                 Encoding encoding = Encoding.GetEncoding("utf-8");
 
-                HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getEchatInitDataUrl(CylanexConfig.getDomainBean().new_php_restapi), null, null, true);
-
-                System.IO.Stream responseStream = response.GetResponseStream();
-                System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8"));
-                string retString = streamReader.ReadToEnd();
-                streamReader.Close();
-                responseStream.Close();
+                string retString;
+                using (HttpWebResponse response = HttpWebResponseUtility.getHttpResponse(HttpConstants.getEchatInitDataUrl(CylanexConfig.getDomainBean().new_php_restapi), null, null, true))
+                using (System.IO.Stream responseStream = response.GetResponseStream())
+                using (System.IO.StreamReader streamReader = new System.IO.StreamReader(responseStream, Encoding.GetEncoding("utf-8")))
+                {
+                    retString = streamReader.ReadToEnd();
+                    streamReader.Close();
+                    responseStream.Close();
+                }
                 JObject jsonout = (JObject)JsonConvert.DeserializeObject(retString);
 
                 JArray value = (JArray)jsonout["results"];

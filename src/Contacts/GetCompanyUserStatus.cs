@@ -13,12 +13,15 @@ namespace EvsaNia.Contacts
         {
             try
             {
-                HttpWebResponse res = HttpWebResponseUtility.getHttpResponse(HttpConstants.getCompanyUserStatusUrl(server, userId));
-                Stream resStream = res.GetResponseStream();
-                StreamReader reader = new StreamReader(resStream, Encoding.GetEncoding("utf-8"));
-                string json = reader.ReadToEnd();
-                reader.Close();
-                resStream.Close();
+                string json;
+                using (HttpWebResponse res = HttpWebResponseUtility.getHttpResponse(HttpConstants.getCompanyUserStatusUrl(server, userId)))
+                using (Stream resStream = res.GetResponseStream())
+                using (StreamReader reader = new StreamReader(resStream, Encoding.GetEncoding("utf-8")))
+                {
+                    json = reader.ReadToEnd();
+                    reader.Close();
+                    resStream.Close();
+                }
                 return ContactsUtils.parseCompanyUserStatusAndSave(userId, json);
             }
             catch (Exception e)

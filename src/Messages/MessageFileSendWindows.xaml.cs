@@ -415,15 +415,16 @@ namespace EvsaNia.Messages
                 mBackgroundWorker.ReportProgress(SEND_FILE_PROGRESS, fileLength);
                 requestStream.Write(foot, 0, foot.Length);
 
-                System.Net.WebResponse responses = webRequest.GetResponse();
-                Stream responseStream = responses.GetResponseStream();
+                using (System.Net.WebResponse responses = webRequest.GetResponse())
+                using (Stream responseStream = responses.GetResponseStream())
+                using (StreamReader sr = new StreamReader(responseStream))
+                {
+                    String result = sr.ReadToEnd();
+                    sr.Close();
+                    responses.Close();
 
-                StreamReader sr = new StreamReader(responseStream);
-                String result = sr.ReadToEnd();
-                sr.Close();
-                responses.Close();
-
-                return result;
+                    return result;
+                }
             }
             catch (Exception e)
             {

@@ -72,7 +72,9 @@ namespace EvsaNia
             String buttonValue = button.Tag.ToString();
             if (buttonValue.Equals("add"))
             {
-                numberTextBox.Text = (int.Parse(numberTextBox.Text.ToString()) + 1).ToString();
+                int num;
+                if (int.TryParse(numberTextBox.Text.ToString(), out num))
+                    numberTextBox.Text = (num + 1).ToString();
             }
             else if (buttonValue.Equals("cut"))
             {
@@ -95,7 +97,10 @@ namespace EvsaNia
             if (buttonValue.Equals("getnumber"))
             {
                 // The value in the count box is the number of customers requested from the server.
-                obtainNumberList(int.Parse(numberTextBox.Text.ToString()));
+                int count;
+                if (!int.TryParse(numberTextBox.Text.ToString(), out count))
+                    return;
+                obtainNumberList(count);
             }
             else if (buttonValue.Equals("makecall"))
             {

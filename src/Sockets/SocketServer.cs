@@ -39,7 +39,17 @@ namespace EvsaNia.Sockets
                 serversocket.BeginAccept((asyncResult) =>
                 {
                     Socket socket = (Socket)asyncResult.AsyncState;
-                    remotesocket = socket.EndAccept(asyncResult);
+                    try
+                    {
+                        remotesocket = socket.EndAccept(asyncResult);
+                    }
+                    catch (System.ObjectDisposedException)
+                    {
+                    }
+                    catch (SocketException e)
+                    {
+                        CylanexConstants.showLog(TAG + "EndAccept is error,ex :" + e.Message.ToString());
+                    }
 
                 }, serversocket); }
             catch (SocketException e)
@@ -59,7 +69,14 @@ namespace EvsaNia.Sockets
                 remotesocket.BeginSend(data, 0, data.Length, SocketFlags.None, (asyncResult) =>
                 {
                     Socket remotesocket = (Socket)asyncResult.AsyncState;
-                    int sent = remotesocket.EndSend(asyncResult);
+                    try
+                    {
+                        int sent = remotesocket.EndSend(asyncResult);
+                    }
+                    catch (SocketException e)
+                    {
+                        CylanexConstants.showLog(TAG + "EndSend is error,ex :" + e.Message.ToString());
+                    }
                 }, remotesocket);
             }
             catch (SocketException e)
@@ -93,9 +110,10 @@ namespace EvsaNia.Sockets
         }
         public void destroySocket()
         {
-            if (remotesocket != null && remotesocket.Connected)
+            if (remotesocket != null)
             {
-                remotesocket.Shutdown(SocketShutdown.Both);
+                if (remotesocket.Connected)
+                    remotesocket.Shutdown(SocketShutdown.Both);
                 remotesocket.Close();
                 remotesocket = null;
             }

@@ -376,7 +376,7 @@ namespace EvsaNia
                         progress_socket_ConferenceInvite(e.UserState);
                         break;
                     }
-                case 27:
+                case PROGRESS_SOCKET_GROUP_ADD:
                     {
                         progress_socket_group_add(e.UserState);
                         break;

@@ -411,75 +411,75 @@ namespace EvsaNia
             LogUtils.info(TAG, "mPJSIPBackgroundWorker_ProgressChanged progress = " + e.ProgressPercentage);
             switch (e.ProgressPercentage)
             {
-                case 1:
+                case PROGRESS_RECEIVE_USER_MESSAGE:
                     progress_ReceiveUserMessage(e.UserState);
                     break;
-                case 97:
+                case PROGRESS_RECEIVE_AGENT_MESSAGE:
                     progress_ReceiveAgentMessage(e.UserState);
                     break;
-                case 2:
+                case PROGRESS_UPDATE_CURRENT_MESSAGE:
                     progress_UpdateCurrentMessage(e.UserState);
                     break;
-                case 3:
+                case PROGRESS_INCOMING_CALL:
                     progress_IncomingCall(e.UserState);
                     break;
-                case 4:
+                case PROGRESS_UPDATE_CALL_STATE:
                     progress_UpdateCallState(e.UserState);
                     break;
-                case 5:
+                case PROGRESS_MAKE_CALL:
                     progress_MakeCall(e.UserState);
                     break;
-                case 6:
+                case PROGRESS_UPDATE_CALL_MESSAGE:
                     progress_UpdateCallMessage(e.UserState);
                     break;
-                case 7:
+                case PROGRESS_UPDATE_WHATS_UP:
                     progress_UpdateWhatsUp(e.UserState);
                     break;
-                case 8:
+                case PROGRESS_CONFERENCE_INVITE:
                     progress_ConferenceInvite(e.UserState);
                     break;
-                case 9:
+                case PROGRESS_REINIT_PJSIP:
                     progress_ReinitPJSIP();
                     break;
-                case 10:
+                case PROGRESS_MAKE_CONF_CALL:
                     progress_MakeConfCall(e.UserState);
                     break;
-                case 11:
+                case PROGRESS_UPDATE_CONF_GROUP:
                     progress_UPDATE_CONF_GROUP(e.UserState);
                     break;
-                case 98:
+                case PROGRESS_NETWORK_ERROR:
                     progress_NetworkError();
                     break;
-                case 99:
+                case PROGRESS_RELOGIN:
                     progress_Relogin();
                     break;
-                case 13:
+                case PROGRESS_REMOTE_CONTROL:
                     progress_RemoteControl(e.UserState);
                     break;
-                case 14:
+                case PROGRESS_REMOTE_MSG_HANLDE:
                     progress_RemoteMsgHandle(e.UserState);
                     break;
-                case 18:
+                case PROGRESS_LOGOUT:
                     progress_logout();
                     break;
-                case 19:
+                case PROGRESS_MEETING_INVITE:
                     progress_meetingInvite(e.UserState);
                     break;
-                case 20:
+                case PROGRESS_ACC_REGISTER_STATUS:
                     progress_acc_register_status(e.UserState);
                     break;
-                case 21:
+                case PROGRESS_MAKE_MEETING_CALL:
                     progress_make_meetingcall(e.UserState);
                     break;
-                case 22:
+                case PROGRESS_INCOMING_MEETING_CALL:
                     progress_incoming_meeting_call(e.UserState);
                     break;
-                case 23:
+                case PROGRESS_UPDATE_MEETING_CALL:
                     progress_update_meeting();
                     break;
                 case 12:
                     break;
-                case 15:
+                case PROGRESS_GET_HARD_ENCODE_STATUS:
                     break;
                 case 16:
                     break;

@@ -244,7 +244,7 @@ namespace EvsaNia
 
                 if (CylanexConfig.isInConferenceCall() || CylanexConfig.isInMeetingKey())
                 {
-                    PJSIPMsg pjsipObj = new PJSIPMsg(status.id, 5);
+                    PJSIPMsg pjsipObj = new PJSIPMsg(status.id, (int)CallControlCmdType.CONTROL_CMD_TYPE_BUSY);
                     PriorityQueue.push(pjsipObj);
 
                     MessageBean messageBean = new MessageBean();
@@ -266,7 +266,7 @@ namespace EvsaNia
                     UserInfo userInfo = UserDAO.getUserInfoByUserId(mUserId);
                     if (CylanexConfig.hasCall() && userInfo.is_cc_agent == 1)
                     {
-                        PJSIPMsg pjsipObj = new PJSIPMsg(status.id, HomeScreen.PROGRESS_MAKE_MEETING_CALL);
+                        PJSIPMsg pjsipObj = new PJSIPMsg(status.id, (int)CallControlCmdType.CONTROL_CMD_TYPE_CALL_END);
                         PriorityQueue.push(pjsipObj);
                         return;
                     }

@@ -603,7 +603,7 @@ namespace EvsaNia
                 }
                 else
                 {
-                    PJSIPMsg pjsipMsg = new PJSIPMsg(8);
+                    PJSIPMsg pjsipMsg = new PJSIPMsg(PJSIPMsg.TYPE_RESTART_PJSIP);
                     PriorityQueue.push(pjsipMsg);
                 }
             };

@@ -292,7 +292,7 @@ namespace EvsaNia.Call
             CylanexConstants.showLog(TAG, "answerVoiceCall...CallId=" + mCallId);
             stopCallingMusic();
 
-            PJSIPMsg pJSIPMsg = new PJSIPMsg(mCallId, 4);
+            PJSIPMsg pJSIPMsg = new PJSIPMsg(mCallId, (int)CallControlCmdType.CONTROL_CMD_TYPE_ANSWER);
             pJSIPMsg.response_code = 0;
             pJSIPMsg.has_video = false;
             PriorityQueue.push(pJSIPMsg);
@@ -303,7 +303,7 @@ namespace EvsaNia.Call
             CylanexConstants.showLog(TAG, "answerVideoCall...CallId=" + mCallId);
             stopCallingMusic();
 
-            PJSIPMsg pJSIPMsg = new PJSIPMsg(mCallId, 4);
+            PJSIPMsg pJSIPMsg = new PJSIPMsg(mCallId, (int)CallControlCmdType.CONTROL_CMD_TYPE_ANSWER);
             pJSIPMsg.response_code = 0;
             pJSIPMsg.has_video = true;
             PriorityQueue.push(pJSIPMsg);
@@ -314,7 +314,7 @@ namespace EvsaNia.Call
             CylanexConstants.showLog(TAG, "rejectIncomingCall...CallId=" + mCallId);
             stopCallingMusic();
             SystemSleepUtils.RestoreSleep();
-            PJSIPMsg pJSIPMsg = new PJSIPMsg(mCallId, 21);
+            PJSIPMsg pJSIPMsg = new PJSIPMsg(mCallId, (int)CallControlCmdType.CONTROL_CMD_TYPE_CALL_END);
             PriorityQueue.push(pJSIPMsg);
             CylanexConfig.removeCallInfoByCallId(mCallId);
             Close();

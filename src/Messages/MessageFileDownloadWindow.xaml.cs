@@ -110,7 +110,7 @@ namespace EvsaNia.Messages
                      else
                      {
                          MessageDAO.updateMessageLocalFFilePathById(mUserId, mFileName, mFileBean.database_id);
-                         PJSIPMsg mSendMessage = new PJSIPMsg(4, mTargetId, mMsg_id, 0);
+                         PJSIPMsg mSendMessage = new PJSIPMsg(PJSIPMsg.TYPE_UPDATE_CURRENT_MESSAGE, mTargetId, mMsg_id, 0);
                          PriorityQueue.push(mSendMessage);
                      }
                  });

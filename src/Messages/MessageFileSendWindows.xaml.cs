@@ -310,7 +310,7 @@ namespace EvsaNia.Messages
                 pjsipMsg_msg.msg_content = jsonContent;
                 PriorityQueue.push(pjsipMsg_msg);
 
-                PJSIPMsg pjsipMsg_event = new PJSIPMsg(4, this.mOppositeUserId, localMsgId.ToString(), 1);
+                PJSIPMsg pjsipMsg_event = new PJSIPMsg(PJSIPMsg.TYPE_UPDATE_CURRENT_MESSAGE, this.mOppositeUserId, localMsgId.ToString(), 1);
                 PriorityQueue.push(pjsipMsg_event);
             }
 

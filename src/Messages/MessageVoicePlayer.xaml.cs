@@ -252,7 +252,7 @@ namespace EvsaNia.Messages
                             //更新数据库中的内容，使长度与播放时间一致
                             MessageDAO.updateVoiceMessageLengthByAttachName(mUserId, mUrl, length);
                             //通知系统语音已播放，隐藏数字角标
-                            PJSIPMsg msg = new PJSIPMsg(4, mOppositeUserId, mMsg_id, 0);
+                            PJSIPMsg msg = new PJSIPMsg(PJSIPMsg.TYPE_UPDATE_CURRENT_MESSAGE, mOppositeUserId, mMsg_id, 0);
                             PriorityQueue.push(msg);
                         }
                     }

@@ -139,7 +139,7 @@ namespace EvsaNia.PJSIP
         /// </summary>
         public PJSIPMsg(int callId, int controlType)
         {
-            this.type = 2;
+            this.type = TYPE_CONTROL_CALL;
             this.call_id = callId;
             this.control_type = controlType;
         }

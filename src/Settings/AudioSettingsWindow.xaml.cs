@@ -438,7 +438,7 @@ namespace EvsaNia.Settings
                     // parameters.
                     CallUtils.matchResolutionByindex(resolution_index, ref mWidth, ref mHeight);
 
-                    PJSIPMsg message = new PJSIPMsg(22);
+                    PJSIPMsg message = new PJSIPMsg(PJSIPMsg.TYPE_SET_VIDEO_SETTINGS);
                     message.resolution_width = mWidth;
                     message.resolution_height = mHeight;
                     message.frame_rate = mframe_rate;
@@ -453,7 +453,7 @@ namespace EvsaNia.Settings
                     // current size.
                     CallUtils.matchframerateByindex(secondframes_index, ref mframe_rate);
 
-                    PJSIPMsg message = new PJSIPMsg(22);
+                    PJSIPMsg message = new PJSIPMsg(PJSIPMsg.TYPE_SET_VIDEO_SETTINGS);
                     message.resolution_width = mWidth;
                     message.resolution_height = mHeight;
                     message.frame_rate = mframe_rate;
@@ -468,7 +468,7 @@ namespace EvsaNia.Settings
                     // transport parameter.
                     CallUtils.matchTransportByindex(transport_index, ref transport);
 
-                    PJSIPMsg message = new PJSIPMsg(8);
+                    PJSIPMsg message = new PJSIPMsg(PJSIPMsg.TYPE_RESTART_PJSIP);
                     message.resolution_width = mWidth;
                     message.resolution_height = mHeight;
                     message.frame_rate = mframe_rate;

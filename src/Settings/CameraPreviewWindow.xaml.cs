@@ -132,7 +132,7 @@ namespace EvsaNia.Settings
                 }
                 else
                 {
-                    PJSIPMsg msg_url = new PJSIPMsg(12);
+                    PJSIPMsg msg_url = new PJSIPMsg(PJSIPMsg.TYPE_STOP_ONVIF_PREVIEW);
                     PriorityQueue.push(msg_url);
                     CylanexConfig.setIsMonitorCams(false);
                 }
@@ -213,7 +213,7 @@ namespace EvsaNia.Settings
                     }
                     else
                     {
-                        PJSIPMsg msg_url = new PJSIPMsg(12);
+                        PJSIPMsg msg_url = new PJSIPMsg(PJSIPMsg.TYPE_STOP_ONVIF_PREVIEW);
                         PriorityQueue.push(msg_url);
                         Thread.Sleep(500);
                     }
@@ -221,7 +221,7 @@ namespace EvsaNia.Settings
                 Preview_Playing.Visibility = Visibility.Visible;
                 PreviewStart.Visibility = Visibility.Collapsed;
                 rtspText.Text = camera_rtsp.ToString();
-                PJSIPMsg msg = new PJSIPMsg(13);
+                PJSIPMsg msg = new PJSIPMsg(PJSIPMsg.TYPE_START_ONVIF_PREVIEW);
                 msg.onvif_preview_url = camera_rtsp.ToString();
                 PriorityQueue.push(msg);
                 IsPreviewPlaying = true;
@@ -241,7 +241,7 @@ namespace EvsaNia.Settings
                 {
                     PreviewStart.Visibility = Visibility.Visible;
                     Preview_Playing.Visibility = Visibility.Collapsed;
-                    PJSIPMsg msg = new PJSIPMsg(12);
+                    PJSIPMsg msg = new PJSIPMsg(PJSIPMsg.TYPE_STOP_ONVIF_PREVIEW);
                     PriorityQueue.push(msg);
                     IsPreviewPlaying = false;
                     CylanexConfig.setIsMonitorCams(false);

@@ -249,7 +249,7 @@ namespace EvsaNia
 
                     MessageBean messageBean = new MessageBean();
                     messageBean.message_state = EvsaNia.SqliteHelpers.SQLiteHelperUtils.MessageTable.STATE_RECEIVED;
-                    messageBean.message_type = 11102;
+                    messageBean.message_type = MessageType.MSG_VOICE_CALL_MISSED;
                     messageBean.opposite_user_id = status.str;
                     messageBean.opposite_user_name = "";
                     messageBean.opposite_head_image = "";

@@ -66,7 +66,7 @@ namespace EvsaNia.Call
         {
             MessageBean messageItem = new MessageBean();
             messageItem.message_state = mIsIncoming ? SQLiteHelperUtils.MessageTable.STATE_RECEIVED : SQLiteHelperUtils.MessageTable.STATE_SENT;
-            messageItem.message_type = mHasVideo ? 11105 : 11102;
+            messageItem.message_type = mHasVideo ? MessageType.MSG_VIDEO_CALL_MISSED : MessageType.MSG_VOICE_CALL_MISSED;
 
             CompanyUser user = ContactsDAO.getCompanyUserByUserId(mUserId, mOppositeUserId);
             if (user != null)

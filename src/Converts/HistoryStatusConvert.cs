@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
+using EvsaNia.Messages;
 
 namespace EvsaNia.Converts
 {
@@ -21,22 +22,22 @@ namespace EvsaNia.Converts
 
                 switch (status)
                 {
-                    case 11103:
+                    case MessageType.MSG_VIDEO_CALL_IN:
                         tags = Application.Current.TryFindResource("call_log_type_video_in") as string;
                         break;
-                    case 11105:
+                    case MessageType.MSG_VIDEO_CALL_MISSED:
                         tags = Application.Current.TryFindResource("call_log_type_video_miss") as string;
                         break;
-                    case 11104:
+                    case MessageType.MSG_VIDEO_CALL_OUT:
                         tags = Application.Current.TryFindResource("call_log_type_video_out") as string;
                         break;
-                    case 11100:
+                    case MessageType.MSG_VOICE_CALL_IN:
                         tags = Application.Current.TryFindResource("call_log_type_voice_in") as string;
                         break;
-                    case 11102:
+                    case MessageType.MSG_VOICE_CALL_MISSED:
                         tags = Application.Current.TryFindResource("call_log_type_voice_miss") as string;
                         break;
-                    case 11101:
+                    case MessageType.MSG_VOICE_CALL_OUT:
                         tags = Application.Current.TryFindResource("call_log_type_voice_out") as string;
                         break;
 

@@ -175,7 +175,7 @@ namespace EvsaNia.Meeting
             ConferenceChatBean bean = ConferenceDAO.getConferenceChatBychat_local_id(mUserId, local_msg_id);
             if (bean != null && mUpdateGroupMessageList.Count > 0)
             {
-                if (control_type == 0)
+                if (control_type == MessageType.MSG_CONTROL_UPDATE)
                 {
                     mUpdateGroupMessageList.Any(x =>
                     {
@@ -189,7 +189,7 @@ namespace EvsaNia.Meeting
                         return false;
                     });
                 }
-                else if (control_type == 2)
+                else if (control_type == MessageType.MSG_CONTROL_REMOVE)
                 {
                     mUpdateGroupMessageList.Any(x =>
                     {
@@ -203,7 +203,7 @@ namespace EvsaNia.Meeting
                 }
             }
 
-            if (bean != null && control_type == 1)
+            if (bean != null && control_type == MessageType.MSG_CONTROL_ADD)
             {
                 mUpdateGroupMessageList.Add(bean);
             }
@@ -234,7 +234,7 @@ namespace EvsaNia.Meeting
 
                     ConferenceChatBean bean = (ConferenceChatBean)o;
                     Int64 localMsgId = bean.chat_local_id;
-                    updateGroupMessageList(2, localMsgId);
+                    updateGroupMessageList(MessageType.MSG_CONTROL_REMOVE, localMsgId);
                     ConferenceDAO.deleteSingleGroupChat(mUserId, localMsgId);
                 }
             }
@@ -353,7 +353,7 @@ namespace EvsaNia.Meeting
                 Action<IAsyncResult> resultFunction = (asyncresult) =>
                 {
                     handler.EndInvoke(asyncresult);
-                    updateGroupMessageList(0, bean.chat_local_id);
+                    updateGroupMessageList(MessageType.MSG_CONTROL_UPDATE, bean.chat_local_id);
                 };
                 AsyncCallback callback = asyResult =>
                 {
@@ -456,7 +456,7 @@ namespace EvsaNia.Meeting
                 Action<IAsyncResult> resultFunction = (asyncresult) =>
                 {
                     handler.EndInvoke(asyncresult);
-                    updateGroupMessageList(0, bean.chat_local_id);
+                    updateGroupMessageList(MessageType.MSG_CONTROL_UPDATE, bean.chat_local_id);
                 };
                 AsyncCallback callback = asyResult =>
                 {

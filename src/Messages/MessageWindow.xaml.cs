@@ -72,7 +72,7 @@ namespace EvsaNia.Messages
             MessageBean bean = MessageDAO.getMessageContentBylocalmsgid(mUserId, local_msg_id);
             if (bean != null && UpdateMessageList.Count > 0)
             {
-                if (control_type == 0) //更新消息内容
+                if (control_type == MessageType.MSG_CONTROL_UPDATE) //更新消息内容
                 {
                     UpdateMessageList.Any(x =>
                     {
@@ -87,7 +87,7 @@ namespace EvsaNia.Messages
                             return false;
                     });
                 }
-                else if (control_type == 2) //删除item
+                else if (control_type == MessageType.MSG_CONTROL_REMOVE) //删除item
                 {
                     UpdateMessageList.Any(x =>
                     {
@@ -103,7 +103,7 @@ namespace EvsaNia.Messages
             }
             if (bean != null)
             {
-                if (control_type == 1)
+                if (control_type == MessageType.MSG_CONTROL_ADD)
                 {
                     UpdateMessageList.Add(bean);
                 }
@@ -119,7 +119,7 @@ namespace EvsaNia.Messages
         public void receiveNewMessage(string msg_id)
         {
             MessageDAO.updateMessageRead(mUserId, mOppositeUserId);
-            updateMessageList(1, msg_id);
+            updateMessageList(MessageType.MSG_CONTROL_ADD, msg_id);
             this.FlashWindow(3u);
         }
 
@@ -915,7 +915,7 @@ namespace EvsaNia.Messages
                         return;
                     MessageBean bean = (MessageBean)selectedItem;
                     int id = bean.id;
-                    updateMessageList(2, bean.message_id);
+                    updateMessageList(MessageType.MSG_CONTROL_REMOVE, bean.message_id);
                     MessageDAO.removeMessageItem(mUserId, id);
                 }
             }
@@ -984,7 +984,7 @@ namespace EvsaNia.Messages
                 {
                     MessageDAO.updateMessageState(CylanexConfig.getCurrentUserId(), localMsgId, SQLiteHelperUtils.MessageTable.STATE_ERROR);
                 }
-                updateMessageList(0, localMsgId);
+                updateMessageList(MessageType.MSG_CONTROL_UPDATE, localMsgId);
             };
             AsyncCallback asyMergeContacts = delegate(IAsyncResult asyResult)
             {

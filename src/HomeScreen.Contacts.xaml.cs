@@ -497,7 +497,7 @@ namespace EvsaNia
                 {
                     return;
                 }
-                DataRow dataRow = (DataRow)d.Row;
+                DataRow dataRow = d.Row;
 
                 if (dataRow == null)
                 {

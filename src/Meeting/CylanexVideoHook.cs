@@ -32,16 +32,16 @@ namespace EvsaNia.Meeting
                     {
                         case WM_MOVE:
                             {
-                                long lp = ((IntPtr)m.lParam).ToInt64();
+                                long lp = m.lParam.ToInt64();
                                 MoveEventHandler(unchecked((short)(lp & 0xFFFF)), unchecked((short)((lp >> 16) & 0xFFFF)));
                             }
                             break;
                         case WM_SIZE:
                             {
-                                int type = ((IntPtr)m.wParam).ToInt32();
+                                int type = m.wParam.ToInt32();
                                 if (type == SIZE_RESTORED)
                                 {
-                                    long lp = ((IntPtr)m.lParam).ToInt64();
+                                    long lp = m.lParam.ToInt64();
                                     SizeEventHandler(unchecked((short)(lp & 0xFFFF)), unchecked((short)((lp >> 16) & 0xFFFF)));
                                 }
                                 else if (type == SIZE_MINIMIZED)

@@ -104,7 +104,7 @@ namespace EvsaNia.Meeting
                     dicParam.Add("priority", priority);
                 String clientUrl = HttpConstants.CreateMeetingKeyUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -153,7 +153,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.UpdateMeetingKeyUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -202,7 +202,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.DeleteMeetingKeyUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -237,7 +237,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.GetJoinMeetingInfoUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -279,7 +279,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.GetJoinMeetingInfoUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -364,7 +364,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.StartMeetingUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -397,7 +397,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.StopMeetingUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -432,7 +432,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.UpdateJoinMeetingInfoUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -471,7 +471,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.GetTemporaryUserUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, false))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, false))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -512,7 +512,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.GetMeetingStatusUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {
@@ -549,7 +549,7 @@ namespace EvsaNia.Meeting
 
                 String clientUrl = HttpConstants.getUserInfoUrl(server);
                 string ret;
-                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, (string)null, encoding, true))
+                using (HttpWebResponse myResponse = HttpWebResponseUtility.postHttpResponse(clientUrl, dicParam, null, null, encoding, true))
                 using (Stream streamResponse = myResponse.GetResponseStream())
                 using (StreamReader streamRead = new StreamReader(streamResponse, Encoding.GetEncoding("utf-8")))
                 {

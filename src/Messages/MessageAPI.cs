@@ -53,7 +53,7 @@ namespace EvsaNia.Messages
                 parameters.Add("cylanex_id", CylanexConfig.getCurrentUserId());
                 parameters.Add("token", CylanexConfig.getAccessToken());
                 parameters.Add("message", msg);
-                HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponse(HttpConferenceConstants.sendMsgToGroupUrl(domain), parameters, null, (String)null, encoding);
+                HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponse(HttpConferenceConstants.sendMsgToGroupUrl(domain), parameters, null, null, encoding);
                 string ret_string;
                 using (httpWebResponse)
                 using (Stream responseStream = httpWebResponse.GetResponseStream())
@@ -87,7 +87,7 @@ namespace EvsaNia.Messages
                 parameters.Add("cylanex_id", CylanexConfig.getCurrentUserId());
                 parameters.Add("token", CylanexConfig.getAccessToken());
                 parameters.Add("message", msg);
-                HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponse(HttpConferenceConstants.sendMsgToGroupUrl(server), parameters, null, (String)null, encoding);
+                HttpWebResponse httpWebResponse = HttpWebResponseUtility.postHttpResponse(HttpConferenceConstants.sendMsgToGroupUrl(server), parameters, null, null, encoding);
                 string ret_string;
                 using (httpWebResponse)
                 using (Stream responseStream = httpWebResponse.GetResponseStream())

@@ -1464,7 +1464,7 @@ namespace EvsaNia.Settings
                 Encoding encoding = Encoding.GetEncoding("utf-8");
                 string url = HttpConstants.getAppFooterInfoUrl(server);
                 string retString;
-                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, (IDictionary<string, string>)null, null, null, encoding, false))
+                using (HttpWebResponse response = HttpWebResponseUtility.postHttpResponse(url, null, null, null, encoding, false))
                 using (Stream streamReceive = response.GetResponseStream())
                 using (StreamReader streamReader = new StreamReader(streamReceive, Encoding.GetEncoding("utf-8")))
                 {

@@ -71,7 +71,7 @@ namespace EvsaNia.Lanvolio
         private string API_KEY = "YOUR_API_KEY";
         private string SECRET_KEY = "YOUR_SECRET_KEY";
 
-        private void vosk()
+        private void recognizeSpeech()
         {
             var client = new Asr(APP_ID, API_KEY, SECRET_KEY);
             client.Timeout = 60000; // 修改超时时间

@@ -75,7 +75,7 @@ namespace EvsaNia.Contacts
                     // stored ones go to updateUserStatusByCylanexId with the agent instead.
                     if (!Messages.EchatDAO.isContactExists(userid, wpid))
                     {
-                        WebVisitorInfo personinfo = getPersionData(uuid);
+                        WebVisitorInfo personinfo = getPersionData(uuid) ?? new WebVisitorInfo();
 
                         // Ticks are 100 ns, so subtracting the fixed tick offset and dividing by
                         // 10000 gives whole milliseconds past that offset, kept as a decimal
@@ -83,7 +83,7 @@ namespace EvsaNia.Contacts
                         info.time = (DateTime.Now.ToUniversalTime().Ticks - 621355968000000000L) / 10000L + "";
                         // The display name is country code, city and region name joined by spaces,
                         // so "US", "Austin" and "Texas" give "US Austin Texas"; empty parts still
-                        // leave their spaces.
+                        // leave their spaces, and a failed lookup leaves all three empty.
                         info.displayname = personinfo.countryCode + " " + personinfo.city + " " + personinfo.regionName;
                         list.Add(info);
 
@@ -100,9 +100,9 @@ namespace EvsaNia.Contacts
                 // discards every new visitor collected so far.
                 if (list.Count > 0)
                 {
-                    Messages.EchatDAO.saveEchatUserList(userid, list, false);
+                    return Messages.EchatDAO.saveEchatUserList(userid, list, false);
                 }
-
+                return true;
             }
             catch (Exception e)
             {

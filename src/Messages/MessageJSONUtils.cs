@@ -679,6 +679,8 @@ namespace EvsaNia.Messages
                         String from_user = jArray[i]["from"].ToString();
                         String message_content = jArray[i]["content"].ToString();
                         MessageJSONBean messageJSONBean = readMessageJSON(message_content);
+                        if (messageJSONBean == null)
+                            continue;
 
                         //处理群聊消息和会议通话
                         if (messageJSONBean.is_group_conference)

@@ -87,6 +87,9 @@ namespace EvsaNia.Tests
         public void OfflineMessageIsFetchedOnceStoredAndCountedUnread()
         {
             Backend.LogIn();
+            // One message that cannot be read costs none of the others.
+            Assert.True(MessageAPI.sendSocketMessage(Bob, new Newtonsoft.Json.Linq.JObject { ["cylanex_id"] = Alice, ["group_uuid"] = Bob,
+                ["type"] = MessageType.MSG_TYPE_FRIEND, ["message"] = MessageJSONUtils.encodeBase64String("{}") }.ToString()));
             MessageJSONBean sent = send(Alice, Bob, "Call me back");
             Assert.Equal(Msg.STATE_SENT, MessageDAO.getMessageContentBylocalmsgid(Alice, sent.local_msg_id).message_state);
 
@@ -122,10 +125,17 @@ namespace EvsaNia.Tests
 
             // Then, with the profile the home screen fetches at start, its timer marks the visitors now on the sites online, with their agent.
             Assert.True(GetUserInfo.getUserInfo(CylanexConfig.getDomainBean().php_restapi, Alice));
-            EchatApi.getEchatOnLineData(Alice, UserDAO.getUserInfoByUserId(Alice).org_id);
+            Assert.True(EchatApi.getEchatOnLineData(Alice, UserDAO.getUserInfoByUserId(Alice).org_id));
             EchatInfo online = EchatDAO.getVistorInfoByCylanexId("7990000101");
             Assert.Equal(new object[] { SQLiteHelperUtils.CompanyUserTable.VISITOR_STATUS_ONLINE, Alice }, new object[] { online.status, online.agent });
-            // A visitor not stored yet is named after where it comes from, looked up by its uuid.
+            // A visitor not stored yet is still listed online when the lookup of where it comes from fails.
+            EchatDAO.clearEchat(Alice);
+            string locations = CylanexConfig.getDomainBean().new_php_restapi;
+            CylanexConfig.getDomainBean().new_php_restapi = "http://127.0.0.1:1/";
+            try { EchatApi.getEchatOnLineData(Alice, "1"); }
+            finally { CylanexConfig.getDomainBean().new_php_restapi = locations; }
+            Assert.Equal(SQLiteHelperUtils.CompanyUserTable.VISITOR_STATUS_ONLINE, EchatDAO.getVistorInfoByCylanexId("7990000101").status);
+            // Else it is named after where it comes from, looked up by its uuid.
             EchatDAO.clearEchat(Alice);
             EchatApi.getEchatOnLineData(Alice, "1");
             online = EchatDAO.getVistorInfoByCylanexId("7990000101");

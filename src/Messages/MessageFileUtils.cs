@@ -145,6 +145,10 @@ namespace EvsaNia.Messages
                 {
                     LogUtils.error(TAG, "parseServerFiles failed,org documents, ex " + ex.Message.ToString());
                 }
+                detailObj.user_file_list = documents;
+                detailObj.org_file_list = orgFiles;
+                detailObj.group_list = groups;
+                detailObj.group_file_list = groupFiles;
                 return detailObj;
             }
             catch (Exception ex)

@@ -1895,9 +1895,8 @@ namespace EvsaNia.SqliteHelpers
                 {
                     command.Connection = connection;
                     var helper = new SQLiteHelper(command);
-                    // The drop comes before the create, so CreateTable always starts with no table
-                    // of this name.
-                    helper.DropTable(table_name);
+                    // CreateTable creates only a missing table, so a table that a failed existence
+                    // check missed keeps its rows.
                     helper.CreateTable(tb);
                 }
             }
@@ -1924,19 +1923,19 @@ namespace EvsaNia.SqliteHelpers
                 // Throws if DataSourceVersion is not an integer; isNewVersion has already returned
                 // true for that case, so the exception is caught in initDatabase.
                 int verion_newVersion = Int32.Parse(config.DataSourceVersion);
-                // The new version is written to the file before the table structures are updated.
-                setNewVersion(verion_newVersion);
-
-                doUpgradeTable();
+                // The new version is written to the file only after the table structures are
+                // updated, so a failed upgrade runs again at the next start.
+                if (doUpgradeTable())
+                    setNewVersion(verion_newVersion);
             }
         }
 
         /// <summary>
         /// Hands the current definition of each listed table to UpdateTableStructure over one
         /// connection and command. All calls share a single try, so an exception in one skips the
-        /// tables after it.
+        /// tables after it and the method returns false.
         /// </summary>
-        private static void doUpgradeTable()
+        private static bool doUpgradeTable()
         {
             SQLiteConnection connection = null;
             try
@@ -1976,10 +1975,12 @@ namespace EvsaNia.SqliteHelpers
                     // AnswerTable and CompanyFilesTable keep the structure they were created with.
                     helper.UpdateTableStructure(CallTaskTable.TABLE_NAME, CallTaskTable.getTable());
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 CylanexConstants.showLog("doUpgradeTable failed, ex : " + ex.Message.ToString());
+                return false;
             }
             finally
             {

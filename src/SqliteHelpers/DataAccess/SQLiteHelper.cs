@@ -76,11 +76,6 @@ namespace EvsaNia.SqliteHelpers.DataAccess
             cmd.ExecuteNonQuery();
         }
 
-        public void DropTable(string tableName)
-        {
-            Execute("DROP TABLE IF EXISTS `" + tableName + "`");
-        }
-
         public void CreateTable(SQLiteTable table)
         {
             StringBuilder sb = new StringBuilder("CREATE TABLE IF NOT EXISTS `" + table.TableName + "`(");

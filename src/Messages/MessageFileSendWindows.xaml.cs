@@ -429,7 +429,7 @@ namespace EvsaNia.Messages
             catch (Exception e)
             {
                 CylanexConstants.showLog("uploadMsgFileToServer failed: ex = " + e.Message.ToString());
-                return "";
+                throw;
             }
         }
     }

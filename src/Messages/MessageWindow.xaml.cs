@@ -701,6 +701,12 @@ namespace EvsaNia.Messages
             FileUtils.streamToFile(encryptStream, FileUtils.getEncryptedMsgFilePath(filename));
 
             String response = HttpWebResponseUtility.uploadMsgFileToServer(filename, mUserId, MessageType.MSG_TYPE_IMAGE);
+            if (response == null)
+            {
+                MessageDAO.updateMessageState(mUserId, local_msg_id, SQLiteHelperUtils.MessageTable.STATE_ERROR);
+                this.Dispatcher.BeginInvoke(new Action(() => updateMessageList(MessageType.MSG_CONTROL_UPDATE, local_msg_id)));
+                return;
+            }
 
             CylanexConstants.showLog("sendImageMessage upload image, response = " + response);
 
@@ -1225,6 +1231,12 @@ namespace EvsaNia.Messages
             FileUtils.streamToFile(encryptStream, FileUtils.getEncryptedMsgFilePath(filename));
 
             String response = HttpWebResponseUtility.uploadMsgFileToServer(filename, mUserId, MessageType.MSG_TYPE_VOICE);
+            if (response == null)
+            {
+                MessageDAO.updateMessageState(mUserId, local_msg_id, SQLiteHelperUtils.MessageTable.STATE_ERROR);
+                this.Dispatcher.BeginInvoke(new Action(() => updateMessageList(MessageType.MSG_CONTROL_UPDATE, local_msg_id)));
+                return;
+            }
 
             CylanexConstants.showLog("sendVoiceMessage upload voice, response = " + response);
 

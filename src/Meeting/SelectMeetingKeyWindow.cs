@@ -1,3 +1,4 @@
+using EvsaNia.user;
 using EvsaNia.Widgets;
 using System;
 using System.Collections.Generic;
@@ -187,6 +188,9 @@ namespace EvsaNia.Meeting
                 return;
             }
             if (CylanexConfig.mMeetingCallScreen != null) CylanexConfig.mMeetingCallScreen.Close();
+            UserInfo userinfo = UserDAO.getUserInfoByUserId(CylanexConfig.getCurrentUserId());
+            CylanexConfig.mMeetingCallScreen = new MeetingCallScreen(keyBean.meeting_key, true, false, userinfo != null ? userinfo.displayName : "");
+            CylanexConfig.mMeetingCallScreen.Show();
             Close();           
         }
     }

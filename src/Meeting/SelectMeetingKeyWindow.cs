@@ -189,8 +189,7 @@ namespace EvsaNia.Meeting
             }
             if (CylanexConfig.mMeetingCallScreen != null) CylanexConfig.mMeetingCallScreen.Close();
             UserInfo userinfo = UserDAO.getUserInfoByUserId(CylanexConfig.getCurrentUserId());
-            CylanexConfig.mMeetingCallScreen = new MeetingCallScreen(keyBean.meeting_key, true, false, userinfo != null ? userinfo.displayName : "");
-            CylanexConfig.mMeetingCallScreen.Show();
+            CylanexConfig.showMeetingWindow(keyBean.meeting_key, false, userinfo != null ? userinfo.displayName : "");
             Close();           
         }
     }
